@@ -1,0 +1,43 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class InGameFriendProgressIndicator : MonoBehaviour
+{	
+    private static readonly int MaterialTexture = Shader.PropertyToID("_Texture");
+    
+    public GameObject ImageQuad;
+    
+    public MeshRenderer ImageMeshRenderer;
+
+    public Material MaskCircleMaterialPrefab;
+
+    /// <summary>
+    /// A null sprite clears the material; otherwise a new material copy is made each call so
+    /// markers do not share a texture.
+    /// </summary>
+    public void SetSprite(Sprite sprite)
+    {
+        if (sprite == null)
+        {
+            ImageMeshRenderer.material = null;
+            return;
+        }
+        Material material = Instantiate(MaskCircleMaterialPrefab);
+        material.SetTexture(MaterialTexture, sprite.texture);
+        ImageMeshRenderer.material = material;      
+    }
+
+    public void SetImageYRotation(float rotationY)
+    {
+        ImageQuad.gameObject.transform.rotation = Quaternion.Euler(90, rotationY, 0);
+    }
+
+    /// <summary>
+    /// Clears the image and restores its rotation so a reused marker shows nothing stale.
+    /// </summary>
+    public void Reset()
+    {
+        ImageMeshRenderer.material = null;
+        SetImageYRotation(0);
+    }
+}

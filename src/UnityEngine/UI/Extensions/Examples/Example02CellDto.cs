@@ -1,0 +1,17 @@
+namespace UnityEngine.UI.Extensions.Examples
+{
+    /// <summary>
+    /// Cell cell dto.
+    /// </summary>
+    public class Example02CellDto
+    {
+        /*====================================================================*/
+        #region Public Properties
+        /*====================================================================*/
+
+        /// <summary>Message.</summary>
+        public string Message;
+
+        #endregion
+    }
+}
