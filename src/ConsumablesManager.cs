@@ -1,5 +1,4 @@
 using UnityEngine;
-using stories.io;
 
 public class ConsumablesManager : MonoBehaviour
 {

@@ -2,10 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using FendaVex;
-using DG.Tweening;
 using FenroVioAds;
 using User;
-using Purchase;
 using Skins;
 using UnityEngine.UI;
 

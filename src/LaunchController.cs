@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using FendaVex.GameModels;
+using static FendaVex.GameModels;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

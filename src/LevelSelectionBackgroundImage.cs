@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FendaVex.GameModels;
+using static FendaVex.GameModels;
 using System.Diagnostics.CodeAnalysis;
 
 public class LevelSelectionBackgroundImage : MonoBehaviour {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using FendaVex;
-using CinemaDirector;
 
 /// <summary>
 /// Holds inspector references only; Start and Update are empty.

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DataV2;
-using Core;
 using FendaVex;
-using FontTextureBaker;
 using Skins;
 using User;
 using FenroVioAds;

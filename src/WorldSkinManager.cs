@@ -1,6 +1,4 @@
 using UnityEngine;
-using DataV2;
-using DG.Tweening;
 using CUtils;
 using Skins;
 using User;

@@ -1,4 +1,4 @@
-using FendaVex.GameModels;
+using static FendaVex.GameModels;
 using InApp;
 using User;
 using UnityEngine;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using FendaVex.User;
+using User;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using FendaVex.Challenges.ChallengeUtils;
 using JetBrains.Annotations;
 using UnityEngine;
 

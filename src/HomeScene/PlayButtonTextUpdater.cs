@@ -1,5 +1,4 @@
 using FendaVex;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using User;
