@@ -34,7 +34,7 @@ public class ApplicationGraph : MonoBehaviour
 
     public InGameFriendProgressController InGameFriendProgressController;
 
-    public InGameOverboardController InGameOverboardController;
+    public FendaVex.Hoverboard.InGameOverboardController InGameOverboardController;
 
     public Skins.SkinSelector SkinSelector;
 
@@ -123,7 +123,7 @@ public class ApplicationGraph : MonoBehaviour
         return Get().InGameFriendProgressController;
     }
 
-    public static InGameOverboardController GetInGameCollectibleController()
+    public static FendaVex.Hoverboard.InGameOverboardController GetInGameCollectibleController()
     {
         return Get().InGameOverboardController;
     }

@@ -40,6 +40,8 @@ public class BRAROTIAScreenRecorder : MonoBehaviour
 		
 	public void CaptureScreenshot(Action callback = null)
 	{
+		captureCallback = callback;
+		captureScreenshot = true;
 	}
 	
 	public void SaveScreenshot(Action<string> callback = null)

@@ -168,7 +168,7 @@ public class CameraControler : MonoBehaviour
 
         _isCameraReversed = true;
     }
-    public void MoveCameraToReversePosition(bool isInstant)
+    public void MoveCameraToReversePosition(bool isInstant = false)
     {
         MoveCameraToReversePosition(isInstant, player.transform.position);
     }

@@ -30,6 +30,7 @@ public class FacebookConnectIncitement : MonoBehaviour
 
     public void SetIndex(int index)
     {
+        _currentIndex = index;
     }
 
     public void Show()

@@ -120,7 +120,7 @@ public class FacebookIncitementManager : MonoBehaviour
                 {
                     return false;
                 }
-                if (_storage.GetNbFbConnectDisplayed() >= MaxInviteFriendsToDisplay)
+                if (_storage.GetNbInviteFriendsDisplayed() >= MaxInviteFriendsToDisplay)
                 {
                     return false;
                 }

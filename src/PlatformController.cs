@@ -56,7 +56,7 @@ public class PlatformController : MonoBehaviour
 
     public void PrepareGameSegment(FendaVex.GameSegment gameSegment, FendaVex.Level currentLevel)
     {
-        if (gameSegment.SegmentType == FendaVex.GameSegment.Type.FixedPlatform || gameSegment.SegmentType == FendaVex.GameSegment.Type.SmallPlatform)
+        if (gameSegment.SegmentType == FendaVex.GameSegment.Type.Platform || gameSegment.SegmentType == FendaVex.GameSegment.Type.SmallPlatform)
         {
             var platformWidth = gameSegment.SegmentType == FendaVex.GameSegment.Type.SmallPlatform ? currentLevel.SmallPlatformRelativeWidth : PlaformWidth;
             PutPlatform(gameSegment.StartPoint, gameSegment.EndPoint, platformWidth);

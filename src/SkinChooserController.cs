@@ -172,7 +172,7 @@ public class SkinChooserController: MonoBehaviour
             UnlockEvolve unlockEvolve = GameModels.EvolveUnicorn;
             float minScoreRequired = unlockEvolve.MandatoryMinimumScore;
             string worldId = unlockEvolve.UniverseUnlockId;
-            int evolvedUnicornId = unlockEvolve.EvolvedSkinId;
+            string evolvedUnicornId = unlockEvolve.EvolvedSkinId;
 
             float score = UserManager.GetInstance().GetScoreForUniverse(worldId);
             if (score >= minScoreRequired && !UserManager.GetInstance().IsSkinAvailable(ApplicationGraph.GetSkinSelector().GetSkinById(evolvedUnicornId)))

@@ -23,6 +23,7 @@ public class UserMusicWorldManager : MonoBehaviour
             null,
             true,
             json);
+        GameModels.currentUserMusicWorld = userWorld;
         return userWorld;
     }
 
@@ -30,6 +31,7 @@ public class UserMusicWorldManager : MonoBehaviour
     {
         // A universe that holds only the given world, with the id used by getWorldForJSON.
         var userUniverse = new Universe("USER_MUSIC_UNIVERSE", "User Music Universe", string.Empty, new []{ userWorld }, null);
+        GameModels.currentUserMusicUniverse = userUniverse;
         return userUniverse;
     }
 }

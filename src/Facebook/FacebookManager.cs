@@ -128,6 +128,7 @@ namespace Facebook {
             FacebookGraphAPI.send(query, Facebook.Unity.HttpMethod.GET, (result) => {
                 switch (result.response) {
                     case FacebookGraphAPIResponse.Failure:
+                    case FacebookGraphAPIResponse.TimeOut:
                         callback(SocialPackage.StandardResult.Failure, null);
                         break;
 
@@ -156,6 +157,7 @@ namespace Facebook {
             FacebookGraphAPI.send(query, Facebook.Unity.HttpMethod.GET, (result) => {
                 switch (result.response) {
                     case FacebookGraphAPIResponse.Failure:
+                    case FacebookGraphAPIResponse.TimeOut:
                         callback(SocialPackage.StandardResult.Failure, null);
                         break;
 
@@ -192,6 +194,7 @@ namespace Facebook {
             FacebookGraphAPI.send(query, Facebook.Unity.HttpMethod.GET, (result) => {
                 switch (result.response) {
                     case FacebookGraphAPIResponse.Failure:
+                    case FacebookGraphAPIResponse.TimeOut:
                         if (callback != null) {
                             callback(SocialPackage.StandardResult.Failure, new List<FacebookFriend>());
                         }

@@ -40,7 +40,7 @@ namespace FendaVex {
         cameraControler.StartRotateCamera(_newDirection);
       } else if (level.CameraMovementType == Level.CameraMovementTypeEnum.ReverseRotate) {
         cameraControler.StartRotateCamera(_newDirection);
-      } else if (level.CameraMovementType == Level.CameraMovementTypeEnum.FocusZoom ||
+      } else if (level.CameraMovementType == Level.CameraMovementTypeEnum.Zoom ||
                  level.CameraMovementType == Level.CameraMovementTypeEnum.ReverseZoom) {
         cameraControler.StartZoomCamera();
       }

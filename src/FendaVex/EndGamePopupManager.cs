@@ -84,8 +84,8 @@ namespace FendaVex
         static DeathCountTracker _giftAsticornDeathTracker;
 
         /// <summary>
-        /// Two separate skip-level states. _GiftSkipLevelPopupState drives the flow in
-        /// InternalPerformFlow and DisplayGiftSkipLevel. _giftSkipLevelPopupState is only assigned.
+        /// The skip-level gift state: _GiftSkipLevelPopupState drives the flow in InternalPerformFlow
+        /// and DisplayGiftSkipLevel, and the other offers rule it out through it.
         /// </summary>
         PopupDisplayState _giftSkipLevelPopupState,_GiftSkipLevelPopupState;
 
@@ -502,7 +502,7 @@ namespace FendaVex
             // Showing the use-snail offer rules out both gift offers for this flow.
             _useAsticornPopupState = PopupDisplayState.DidDisplay;
             _giftAsticornPopupState = PopupDisplayState.WontDisplay;
-            _giftSkipLevelPopupState = PopupDisplayState.WontDisplay;
+            _GiftSkipLevelPopupState = PopupDisplayState.WontDisplay;
 
             // With snails in stock, offer to use one. With none, offer to invite friends if the
             // social account is connected, otherwise offer a rewarded video.
@@ -617,7 +617,7 @@ namespace FendaVex
             {
                 // The gift snail is granted as soon as this popup opens, before the player
                 // answers. Showing it also rules out the skip-level gift.
-                _giftSkipLevelPopupState = PopupDisplayState.WontDisplay;
+                _GiftSkipLevelPopupState = PopupDisplayState.WontDisplay;
                 _giftAsticornPopupState = PopupDisplayState.DidDisplay;
 
                 SnailBonusRewarder.sharedInstance().rewardSnails(1);

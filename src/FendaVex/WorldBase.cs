@@ -47,7 +47,7 @@ namespace FendaVex
 		public bool IsUserMusicWorld;
 		public string LinkJSON;
 
-		internal World(string id, string universeId, string resourceName, int userActionSeed, string displayName, GameUtils.Direction startDirection, Level[] levels, World nextWorld, bool isUserMusicWorld = false, string linkJSON = null)
+		internal World(string id, string universeId, string resourceName, int userActionSeed, string displayName, GameUtils.Direction startDirection, Level[] levels, World previousWorld = null, bool isUserMusicWorld = false, string linkJSON = null)
 		{
 			Id = id;
 			UniverseId = universeId;
@@ -56,7 +56,7 @@ namespace FendaVex
 			DisplayName = displayName;
 			StartDirection = startDirection;
 			Levels = levels;
-			NextWorld = nextWorld;
+			NextWorld = previousWorld;
 
 			IsUserMusicWorld = isUserMusicWorld;
 			LinkJSON = linkJSON;

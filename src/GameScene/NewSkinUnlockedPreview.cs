@@ -53,7 +53,7 @@ namespace GameScene
         private void HasCatchedCollectible(string id)
         {
             // Any collectible other than the hoverboard shows the universe-2 platform preview.
-            if (id.Equals(InGameOverboardController.Hoverboard_collectible_id))
+            if (id.Equals(FendaVex.Hoverboard.InGameOverboardController.Hoverboard_collectible_id))
             {
                 SkinPreview.sprite = OverboardPreview;
             }

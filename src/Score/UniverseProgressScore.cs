@@ -4,7 +4,7 @@ namespace Score
 {
 	public class UniverseProgressScore
 	{
-		public UniverseProgressScore(string universeId, int levelIndex, float levelProgress)
+		public UniverseProgressScore(string universeId, int levelIndex, float levelProgress = 0f)
 		{
 			this.universeId = universeId;
 			this.levelIndex = levelIndex;

@@ -33,13 +33,13 @@ public class UniverseUnlockPopupScript : MonoBehaviour {
 		public void ShowPopup(string id) 
 		{
 			// Any other id leaves the text and the objects as they were from the previous call.
-			if(id.Equals(InGameOverboardController.Hoverboard_collectible_id))
+			if(id.Equals(FendaVex.Hoverboard.InGameOverboardController.Hoverboard_collectible_id))
 			{
 				this.GiftText.text = this._skatePopupText;
 				this.Skate.SetActive(true);
 				this.Key.SetActive(false);
 			}
-			else if(id.Equals(InGameOverboardController.Key_collectible_id))
+			else if(id.Equals(FendaVex.Hoverboard.InGameOverboardController.Key_collectible_id))
 			{
 				this.GiftText.text = this._keyPopupText;
 				this.Key.SetActive(true);

@@ -62,6 +62,7 @@ namespace User
             _scores = _userStorage.GetScore();
             _hasNoAds = _userStorage.GetHasNoAds();
             _pointsEarned = _userStorage.GetPointsEarned();
+            _userBirthday = _userStorage.GetSavedUserBirthday();
 
             _tutorialDiscovered = _userStorage.GetTutorialDiscovered();
             _readyForAdventureScreenSeen = _userStorage.GetHasSeenReadyForAdventureScreen();
@@ -84,8 +85,6 @@ namespace User
             // Uses device local time, so the result follows the device's clock and time zone.
             var now = System.DateTime.Now;
 
-            // The stored birthday is not read back in the constructor, so after a restart this is
-            // false until SetUserBirthday is called again.
             return now.Month == _userBirthday.Month && now.Day == _userBirthday.Day;
         }
 

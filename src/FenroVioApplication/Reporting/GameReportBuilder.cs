@@ -110,7 +110,7 @@ namespace FenroVioApplication.Reporting
                 universe_id = _universeId
             };
             string gameReportJson = JsonUtility.ToJson(gameReport);
-            ApplicationGraph.GetLtvEventSender().SendGameReport(gameReportJson);
+            global::ApplicationGraph.GetLtvEventSender().SendGameReport(gameReportJson);
             return this;
         }
 

@@ -110,7 +110,7 @@ namespace Music.Midi {
         private const int KeyNoteSizeIncreased = 65;
 
         //-------------------------------------public Methods
-        public static List<MidiEvent> ParseMidiEvents(TextAsset jsonTextAsset, float startTimeOffset) {
+        public static List<MidiEvent> ParseMidiEvents(TextAsset jsonTextAsset, float startTimeOffset = 0f) {
             return ParseMidiEvents(jsonTextAsset.text, startTimeOffset);
         }
 
@@ -118,7 +118,7 @@ namespace Music.Midi {
         /// The same text is parsed twice: JsonUtility gives the typed tracks, while Newtonsoft
         /// gives the raw controlChanges dictionary that the typed classes do not model.
         /// </summary>
-        public static List<MidiEvent> ParseMidiEvents(string jsonTextAssetText, float startTimeOffset) {
+        public static List<MidiEvent> ParseMidiEvents(string jsonTextAssetText, float startTimeOffset = 0f) {
             MidiFile midiFile = JsonUtility.FromJson<MidiFile>(jsonTextAssetText);
             var midiDictionary = JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonTextAssetText);
 

@@ -1,0 +1,8 @@
+namespace CAdvertisingId
+{
+    public interface IAdvertisingIdProvider
+    {
+        string GetAdvertisingId();
+        bool IsTrackingEnabled();
+    }
+}

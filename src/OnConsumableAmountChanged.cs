@@ -1,0 +1,1 @@
+public delegate void OnConsumableAmountChanged(Consumable consumable, int oldAmount, int newAmount);

@@ -1,0 +1,3 @@
+public delegate void OnPositiveAnswer();
+
+public delegate void OnNegativeAnswer();

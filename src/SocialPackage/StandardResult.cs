@@ -1,0 +1,8 @@
+namespace SocialPackage
+{
+    public enum StandardResult
+    {
+        Success,
+        Failure
+    }
+}
