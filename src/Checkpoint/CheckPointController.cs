@@ -1,4 +1,5 @@
 using System;
+using ApplicationDomain;
 using FendaVex;
 using UnityEngine;
 

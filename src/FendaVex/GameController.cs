@@ -15,7 +15,6 @@ using Music.Midi;
 using Newtonsoft.Json.Linq;
 using Player;
 using FenroVioApplication.Reporting;
-using MNPopup = Prime31.MNPopup;
 using MainAssetBundle;
 using Skins;
 using FenroVioAds;

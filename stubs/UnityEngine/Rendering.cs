@@ -246,6 +246,8 @@ namespace UnityEngine
         }
     }
 
+    public class ParticleSystemRenderer : Renderer { public Material trailMaterial = new Material(); }
+
     public class RuntimeAnimatorController : Object { }
     public class AnimationClip : Object { public float length = 1; }
     public struct AnimatorStateInfo { public float normalizedTime, length; public int shortNameHash, fullPathHash; public bool IsName(string n) { return false; } }
