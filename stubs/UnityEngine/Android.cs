@@ -13,6 +13,7 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         private static readonly Dictionary<string, object> classes = new Dictionary<string, object>();
+        static AndroidJavaObject() { global::Android.AndroidDevice.RegisterAll(); }
         /// <summary>Registers the C# object that serves a Java class's static members.</summary>
         public static void Register(string javaClass, object statics) { classes[javaClass] = statics; }
 
