@@ -89,7 +89,11 @@ public static class Vungle
     public static bool isAdvertAvailable(string placement) { return loaded.Contains(placement); }
     public static void playAd(string placement)
     {
-        if (!loaded.Remove(placement)) return;
+        if (!loaded.Remove(placement))
+        {
+            Engine.Later(() => { if (onAdFinishedEvent != null) onAdFinishedEvent(placement, new AdFinishedEventArgs { IsCompletedView = false }); });
+            return;
+        }
         AdsSetting.Show("vungle", placement);
         Engine.Later(() =>
         {

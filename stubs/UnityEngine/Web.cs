@@ -27,6 +27,7 @@ namespace UnityEngine
     public static class Web
     {
         private static readonly Dictionary<string, Func<WebRequest, WebResponse>> servers = new Dictionary<string, Func<WebRequest, WebResponse>>(StringComparer.OrdinalIgnoreCase);
+        static Web() { global::Servers.WebServers.RegisterAll(); }
         private static readonly List<Action> pending = new List<Action>();
         public static readonly List<WebRequest> Log = new List<WebRequest>();
         public static void Register(string host, Func<WebRequest, WebResponse> server) { servers[host] = server; }

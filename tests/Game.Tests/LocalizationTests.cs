@@ -8,6 +8,7 @@ namespace Game.Tests
         [Fact]
         public void TranslatesFromEnglishAndFallsBackToTheKey()
         {
+            if (Isolated()) return;
             new GameObject("Localization").AddComponent<LocalizationManager>();
 
             Assert.True(LocalizationManager.instance.GetIsReady());

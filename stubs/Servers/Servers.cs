@@ -1,0 +1,112 @@
+// Stand-ins for the web servers the game calls, in process: the game backend (users, scores, friends'
+// scores, gifts), the mediation config and events, the End installations (bodies kept as sent, never
+// decoded), the cross-promo ad list, demographics, the LTV analytics events and an image host. Each
+// keeps what it is sent in memory and answers from it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+namespace Servers
+{
+    public static class WebServers
+    {
+        /// <summary>Every request body each host received, in order.</summary>
+        public static readonly Dictionary<string, List<string>> Received = new Dictionary<string, List<string>>();
+        public static readonly Dictionary<string, JObject> Users = new Dictionary<string, JObject>();
+        public static readonly Dictionary<string, string> Installations = new Dictionary<string, string>();
+        /// <summary>The mediation config the server hands out; null answers 404.</summary>
+        public static JObject MediationConfig = JObject.FromObject(new
+        {
+            mediation_id = "mediation-1",
+            placements = new[] { "single_asticorn_reward_video", "double_asticorn_reward_video", "end_tuto_reward_video", "snail_after_multiple_fails", "death_interstitial" }
+                .Select(p => new { placement_id = p, rule_id = "rule-" + p, advertisers = new[] { new { advertiser_id = "vungle", interstitial_timeout = 5f, rewarded_timeout = 5f } } })
+        });
+        /// <summary>The cross-promo ads on offer: {"ads":[...]} as the client reads it.</summary>
+        public static JObject CrossPromoAds = new JObject { { "ads", new JArray() } };
+        private static readonly Dictionary<string, HashSet<string>> giftedFriends = new Dictionary<string, HashSet<string>>();
+
+        internal static void RegisterAll()
+        {
+            Register("api.game-backend.example", Backend);
+            Register("api.mediation-config.example", r => Json(MediationConfig));
+            Register("ev.mediation-config.example", r => Json(new JObject { { "ok", true } }));
+            Register("end-sdk.example", End);
+            Register("dev.end-sdk.example", End);
+            Register("ads-backend.example", r => Json(CrossPromoAds));
+            Register("demographics.example", r => Json(new JObject { { "ok", true } }));
+            Register("ltv.example", r => Json(new JObject { { "ok", true } }));
+            Register("images.example", r => new WebResponse { Body = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==") });
+        }
+
+        private static void Register(string host, Func<WebRequest, WebResponse> server)
+        {
+            Web.Register(host, r =>
+            {
+                List<string> list;
+                if (!Received.TryGetValue(host, out list)) Received[host] = list = new List<string>();
+                list.Add(r.Method + " " + r.Path + " " + r.BodyText);
+                return server(r);
+            });
+        }
+
+        private static WebResponse Json(JToken body) { return body == null ? WebResponse.Text("", 404) : WebResponse.Text(body.ToString(Formatting.None)); }
+
+        private static JObject UserOf(string id)
+        {
+            JObject user;
+            if (!Users.TryGetValue(id, out user)) Users[id] = user = new JObject { { "id", id }, { "friend_ids", new JArray() }, { "universes", new JObject() } };
+            return user;
+        }
+
+        private static JArray Universes(JObject user)
+        {
+            return new JArray(((JObject)user["universes"]).Properties().Select(p => p.Value));
+        }
+
+        /// <summary>/v1/user/{id}, /v1/user/score/{id}, /v1/user/friend_score/{id}, /v1/gift/{id}.</summary>
+        private static WebResponse Backend(WebRequest r)
+        {
+            string[] parts = r.Path.Trim('/').Split('/');
+            string id = parts.Last();
+            if (parts.Length == 3 && parts[1] == "user" && r.Method == "POST")
+            {
+                JObject input = JObject.Parse(r.BodyText), user = UserOf(id);
+                foreach (var field in input.Properties()) user[field.Name] = field.Value;
+                return Json(new JObject { { "universes", Universes(user) } });
+            }
+            if (parts.Length == 4 && parts[2] == "score" && r.Method == "POST")
+            {
+                JObject input = JObject.Parse(r.BodyText);
+                ((JObject)UserOf(id)["universes"])[(string)input["universe_id"]] = input;
+                return Json(input);
+            }
+            if (parts.Length == 4 && parts[2] == "friend_score")
+            {
+                var friends = UserOf(id)["friend_ids"].Select(f => (string)f).Where(Users.ContainsKey)
+                    .Select(f => new JObject { { "friend_id", f }, { "universes", new JArray(Universes(Users[f]).Select(u => new JObject { { "universe_id", u["universe_id"] }, { "progress", u["progress"] } })) } });
+                return Json(new JObject { { "friend_scores", new JArray(friends) } });
+            }
+            if (parts.Length == 3 && parts[1] == "gift")
+            {
+                HashSet<string> gifted;
+                if (!giftedFriends.TryGetValue(id, out gifted)) giftedFriends[id] = gifted = new HashSet<string>();
+                var joined = UserOf(id)["friend_ids"].Select(f => (string)f).Where(f => Users.ContainsKey(f) && gifted.Add(f)).ToList();
+                return Json(new JObject { { "new_friend_names", new JArray(joined.Select(f => (string)Users[f]["user_name"] ?? f)) }, { "nb_new_asticorns", joined.Count } });
+            }
+            return WebResponse.Text("not found", 404);
+        }
+
+        /// <summary>.../object/_Installation/create makes an installation; .../{id} updates it. Bodies are kept as sent.</summary>
+        private static WebResponse End(WebRequest r)
+        {
+            string last = r.Path.Split('/').Last();
+            string id = last == "create" ? Guid.NewGuid().ToString("N") : last;
+            if (last != "create" && !Installations.ContainsKey(id)) return WebResponse.Text("unknown installation", 404);
+            Installations[id] = r.BodyText;
+            return Json(new JObject { { "id", id }, { "send_events", true } });
+        }
+    }
+}
