@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using FendaVex.Hoverboard;
-using Score;
 using User;
 using CTime;
 using CUtils;
