@@ -87,7 +87,7 @@ namespace FendaVex
         /// The skip-level gift state: _GiftSkipLevelPopupState drives the flow in InternalPerformFlow
         /// and DisplayGiftSkipLevel, and the other offers rule it out through it.
         /// </summary>
-        PopupDisplayState _giftSkipLevelPopupState,_GiftSkipLevelPopupState;
+        PopupDisplayState _GiftSkipLevelPopupState;
 
         static DeathCountTracker _giftSkipLevelDeathTracker;
 
@@ -147,7 +147,6 @@ namespace FendaVex
             _interstitialPopupState = PopupDisplayState.NotChecked;
             _useAsticornPopupState = PopupDisplayState.NotChecked;
             _giftAsticornPopupState = PopupDisplayState.NotChecked;
-            _giftSkipLevelPopupState = PopupDisplayState.NotChecked;
             _GiftSkipLevelPopupState = PopupDisplayState.NotChecked;
         }
 
