@@ -29,7 +29,6 @@ namespace UnityEngine
             target = ctor != null ? ctor.Invoke(statics, Unwrap(args)) : statics;
         }
         internal AndroidJavaObject(object target) { this.target = target; className = target.GetType().Name; }
-        public object Target { get { return target; } }
 
         internal static object Statics(string className)
         {
@@ -66,18 +65,11 @@ namespace UnityEngine
             if (p == null) throw new AndroidJavaException("java.lang.NoSuchFieldError: " + field + " in " + className);
             return Convert<T>(p.GetValue(s));
         }
-        public IntPtr GetRawObject() { return IntPtr.Zero; }
         public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) { this.className = className; target = Statics(className); }
-    }
-
-    public class AndroidJavaProxy
-    {
-        public readonly string javaInterface;
-        public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static int frameCount { get; private set; }
@@ -139,7 +138,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int b) { return false; }
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int i) { return touches[i]; }
-        public static Touch[] touchesArray { get { return touches.ToArray(); } }
         public static bool anyKeyDown { get { return down.Count > 0 || mouseDown; } }
     }
 

@@ -107,7 +107,6 @@ namespace UnityEngine
                     .FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod);
             return methods[(t, name)] = m;
         }
-        internal static bool Has(MonoBehaviour mb, string name) { return Find(mb.GetType(), name) != null; }
 
         /// <summary>Calls a Unity message by name; an exception is logged, as the player does.</summary>
         public static object Call(MonoBehaviour mb, string name, object arg)
@@ -276,7 +275,7 @@ namespace UnityEngine
             var created = map.Values.OfType<GameObject>().ToList();
             bool outerDeferred = deferred != null;
             if (!outerDeferred) deferred = new List<GameObject>();
-            foreach (GameObject g in created) { Register(g); if (outerDeferred) { } else deferred.Add(g); }
+            foreach (GameObject g in created) Register(g);
             if (parent != null) root.transform.SetParent(parent, worldStays);
             if (setPose) { root.transform.position = pos; root.transform.rotation = rot; }
             if (!outerDeferred) { List<GameObject> list = deferred; deferred = null; if (assetDepth == 0) WakeAll(list); }

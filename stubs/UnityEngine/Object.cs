@@ -217,7 +217,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string method) { return StartCoroutine((IEnumerator)Engine.Call(this, method, null)); }
         public void StopCoroutine(Coroutine c) { if (c != null) c.stopped = true; }
         public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in coroutines) if (c.root == routine) c.stopped = true; }
-        public void StopCoroutine(string method) { }
         public void StopAllCoroutines() { foreach (Coroutine c in coroutines) c.stopped = true; }
         public void Invoke(string method, float time) { InvokeRepeating(method, time, -1); }
         public void InvokeRepeating(string method, float time, float repeat)

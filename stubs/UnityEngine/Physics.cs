@@ -168,15 +168,19 @@ namespace UnityEngine
                 }
             }
             Collider[] all = Colliders();
+            // Each collider's body, root and box are read once a step, not once a pair.
+            bool[] hasBody = all.Select(c => c.attachedRigidbody != null).ToArray();
+            Transform[] roots = all.Select(c => c.transform.root).ToArray();
+            Bounds[] boxes = all.Select(c => c.bounds).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Length; i++)
                 for (int j = i + 1; j < all.Length; j++)
                 {
                     Collider a = all[i], b = all[j];
                     if (!a.isTrigger && !b.isTrigger) continue;
-                    if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
-                    if (a.transform.root == b.transform.root) continue;
-                    if (!a.bounds.Intersects(b.bounds)) continue;
+                    if (!hasBody[i] && !hasBody[j]) continue;
+                    if (roots[i] == roots[j]) continue;
+                    if (!boxes[i].Intersects(boxes[j])) continue;
                     var pair = (a, b);
                     now.Add(pair);
                     if (touching.Contains(pair)) continue;

@@ -29,7 +29,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, Func<WebRequest, WebResponse>> servers = new Dictionary<string, Func<WebRequest, WebResponse>>(StringComparer.OrdinalIgnoreCase);
         static Web() { global::Servers.WebServers.RegisterAll(); }
         private static readonly List<Action> pending = new List<Action>();
-        public static readonly List<WebRequest> Log = new List<WebRequest>();
         public static void Register(string host, Func<WebRequest, WebResponse> server) { servers[host] = server; }
 
         /// <summary>Answers a request; null is a network error.</summary>
@@ -41,7 +40,6 @@ namespace UnityEngine
             Func<WebRequest, WebResponse> server;
             if (uri.IsFile) return System.IO.File.Exists(uri.LocalPath) ? new WebResponse { Body = System.IO.File.ReadAllBytes(uri.LocalPath) } : WebResponse.Text("", 404);
             if (!servers.TryGetValue(uri.Host, out server)) return null;
-            Log.Add(req);
             try { return server(req); }
             catch (Exception ex) { Debug.LogException(ex); return WebResponse.Text(ex.Message, 500); }
         }
