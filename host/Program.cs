@@ -1,7 +1,12 @@
-// The start: does the Unity player's part for the game in src/.
+// The start: does the Unity player's part for the game in src/. It registers the scenes and
+// prefabs of host/Layouts, loads the first scene and runs frames as the typed commands ask.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -9,6 +14,88 @@ public static class Program
     {
         Application.persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".music-runner");
         Console.WriteLine("Host started; saved data in " + Application.persistentDataPath);
+        Start();
+        string line;
+        while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            if (!Command(line)) Console.WriteLine("Unknown command: " + line);
+        }
         return 0;
+    }
+
+    /// <summary>Registers the layouts and loads the first scene, as the player does at launch.</summary>
+    public static void Start()
+    {
+        Engine.RegisterScene(GameSceneConstants.StartApplicationSceneName, Layouts.StartApplicationScene.Build);
+        Engine.RegisterScene(GameSceneConstants.LaunchSceneName, Layouts.LaunchScene.Build);
+        Engine.RegisterScene(GameSceneConstants.UniverseSelectionSceneName, Layouts.UniverseSelectionScene.Build);
+        Engine.RegisterScene(GameSceneConstants.HomeSceneName, Layouts.HomeScene.Build);
+        Engine.RegisterScene(GameSceneConstants.GameSceneName, Layouts.GameScene.Build);
+        Engine.RegisterAsset("mainassetsbundle/ApplicationGraph", Layouts.ApplicationGraphPrefab.Build);
+        Engine.RegisterAsset("mainassetsbundle/SettingsMenu", Layouts.SettingsMenuPrefab.Build);
+        Engine.LoadNow(GameSceneConstants.StartApplicationSceneName, LoadSceneMode.Single);
+        Engine.Frame();
+    }
+
+    /// <summary>Runs one typed command; false if it is not one.</summary>
+    public static bool Command(string line)
+    {
+        string[] parts = line.Trim().Split(new[] { ' ' }, 2);
+        string argument = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0])
+        {
+            case "":
+                return true;
+            case "wait":
+                Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
+                return true;
+            case "tap":
+                Input.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+                Engine.Frame();
+                return true;
+            case "click":
+                Click(argument);
+                Engine.Frame();
+                return true;
+            case "back":
+                Input.PressKey(KeyCode.Escape);
+                Engine.Frame();
+                return true;
+            case "popup":
+                if (!MNPopup.Choose(argument)) Console.WriteLine("No popup action " + argument);
+                Engine.Frame();
+                return true;
+            case "show":
+                Show();
+                return true;
+            case "quit":
+                Application.Quit();
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>Presses the active button of that name, or pointer-clicks the active object.</summary>
+    public static void Click(string name)
+    {
+        GameObject target = GameObject.Find(name);
+        if (target == null)
+        {
+            Console.WriteLine("No active object " + name);
+            return;
+        }
+        var data = new PointerEventData(EventSystem.current) { position = new Vector2(Screen.width / 2f, Screen.height / 2f), pointerPress = target };
+        foreach (IPointerClickHandler handler in target.GetComponents<Component>().OfType<IPointerClickHandler>())
+        {
+            Engine.Guard(() => handler.OnPointerClick(data));
+        }
+    }
+
+    public static void Show()
+    {
+        for (int i = 0; i < SceneManager.sceneCount; i++) Console.WriteLine("scene " + SceneManager.GetSceneAt(i).name);
+        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text))) Console.WriteLine("text " + text.name + ": " + text.text);
+        foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.isActiveAndEnabled)) Console.WriteLine("button " + button.name + (button.interactable ? "" : " (disabled)"));
+        if (MNPopup.Current != null) Console.WriteLine("popup " + MNPopup.Current.title + ": " + MNPopup.Current.message + " [" + string.Join(" | ", MNPopup.Current.actions.Select(a => a.Key)) + "]");
     }
 }

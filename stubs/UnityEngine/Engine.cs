@@ -328,6 +328,7 @@ namespace UnityEngine
         {
             object m;
             if (v is Object) return map.TryGetValue(v, out m) ? m : v;
+            if (v is Delegate d) return d.Target != null && map.TryGetValue(d.Target, out m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : v;
             if (v is string || v.GetType().IsPrimitive || v.GetType().IsEnum || depth > 3) return v;
             if (v is Array a)
             {

@@ -15,6 +15,7 @@ namespace Game.Tests
     /// </summary>
     public abstract class GameTest
     {
+        private const string RestartData = "GAME_TEST_RESTART_DATA";
         private static readonly string[] GameAssemblies = { "Game", "Stubs", "Host", "Game.Tests" };
 
         private class TestContext : AssemblyLoadContext
@@ -31,14 +32,28 @@ namespace Game.Tests
         {
             if (AssemblyLoadContext.GetLoadContext(GetType().Assembly).Name == "test")
             {
-                Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+                Application.persistentDataPath = Environment.GetEnvironmentVariable(RestartData) ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
                 return false;
             }
+            RunInNewContext(test);
+            return true;
+        }
+
+        /// <summary>Runs the named method as a new start of the game on the saved data of this one.</summary>
+        protected void Restart(string method)
+        {
+            Environment.SetEnvironmentVariable(RestartData, Application.persistentDataPath);
+            try { RunInNewContext(method); }
+            finally { Environment.SetEnvironmentVariable(RestartData, null); }
+        }
+
+        private void RunInNewContext(string test)
+        {
             var context = new TestContext();
             try
             {
                 Type type = context.LoadFromAssemblyName(new AssemblyName("Game.Tests")).GetType(GetType().FullName);
-                type.GetMethod(test).Invoke(Activator.CreateInstance(type), null);
+                type.GetMethod(test, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Activator.CreateInstance(type), null);
             }
             catch (TargetInvocationException ex)
             {
@@ -48,7 +63,6 @@ namespace Game.Tests
             {
                 context.Unload();
             }
-            return true;
         }
     }
 }

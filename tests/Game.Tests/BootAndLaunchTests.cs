@@ -1,0 +1,75 @@
+using MainAssetBundle;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using User;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BootAndLaunchTests : GameTest
+    {
+        private static bool Loaded(string scene)
+        {
+            return SceneManager.GetSceneByName(scene).isLoaded;
+        }
+
+        [Fact]
+        public void BootShowsLoadingProgressThenLaunchesWithEveryServiceUp()
+        {
+            if (Isolated()) return;
+            Program.Start();
+            Assert.Equal("Loading 0%", GameObject.Find("LoadingMessage").GetComponent<Text>().text);
+
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.LaunchSceneName), 10));
+            Assert.False(Loaded(GameSceneConstants.StartApplicationSceneName));
+            Assert.Equal(FendaVex.GameModels.AllWorlds.Length, MainAssetBundleManager.instance.allMidiSongAsset.Count);
+            Assert.True(ApplicationGraph.GetMusicPlayer().isActiveAndEnabled);
+            Assert.True(ApplicationGraph.GetMediationManager().isActiveAndEnabled);
+            Assert.True(ApplicationGraph.GetQualityConfigSelector().isActiveAndEnabled);
+            Assert.Equal("skin_1", ApplicationGraph.GetSkinSelector().GetSelectedSkin().Id);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void FirstLaunchOffersFacebookOrSkipAndLaterLaunchesGoStraightOn()
+        {
+            if (Isolated()) return;
+            Program.Start();
+            Assert.True(Engine.RunUntil(() => GameObject.Find("SkipButton") != null, 10));
+            Assert.Equal("Connect with Facebook to get a free unicorn and play with your friends!", GameObject.Find("MainText").GetComponent<Text>().text);
+
+            Program.Command("click SkipButton");
+            Engine.Run(0.5f);
+            Assert.False(Loaded(GameSceneConstants.LaunchSceneName));
+            Assert.True(Loaded(GameSceneConstants.GameSceneName));
+            Assert.Equal(FendaVex.GameModels.TutorialUniverse.Worlds[0], ApplicationGraph.GetGameSceneBundle().GetWorldToLoad());
+            Restart(nameof(SecondLaunch));
+        }
+
+        private void SecondLaunch()
+        {
+            if (Isolated()) return;
+            Program.Start();
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName) && !Loaded(GameSceneConstants.LaunchSceneName), 15));
+            Assert.Equal(2, LaunchPersistence.GetInstance().getNumberOfApplicationLaunch());
+        }
+
+        [Fact]
+        public void FacebookConnectOnFirstLaunchRewardsTheFacebookSkin()
+        {
+            if (Isolated()) return;
+            Program.Start();
+            Assert.True(Engine.RunUntil(() => GameObject.Find("FacebookConnectButton") != null, 10));
+
+            Program.Command("click FacebookConnectButton");
+            Engine.Run(1f);
+            Assert.Equal("New skin unlocked: Blue Unicorn", GameObject.Find("Title").GetComponent<Text>().text);
+            Assert.True(UserManager.GetInstance().WasRewardedForFacebookLogin());
+
+            Program.Command("click CloseButton");
+            Engine.Run(0.5f);
+            Assert.False(Loaded(GameSceneConstants.LaunchSceneName));
+        }
+    }
+}
