@@ -51,6 +51,7 @@ public static class Program
                 return true;
             case "tap":
                 Input.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+                if (GameObject.Find("TouchArea") != null) Click("TouchArea");
                 Engine.Frame();
                 return true;
             case "click":
@@ -75,7 +76,10 @@ public static class Program
         return false;
     }
 
-    /// <summary>Presses the active button of that name, or pointer-clicks the active object.</summary>
+    /// <summary>
+    /// Presses the active object of that name: pointer down, up and click, as a finger on it. A tap
+    /// lands on the scene's full-screen touch area (TouchArea) where it is shown.
+    /// </summary>
     public static void Click(string name)
     {
         GameObject target = GameObject.Find(name);
@@ -85,10 +89,10 @@ public static class Program
             return;
         }
         var data = new PointerEventData(EventSystem.current) { position = new Vector2(Screen.width / 2f, Screen.height / 2f), pointerPress = target };
-        foreach (IPointerClickHandler handler in target.GetComponents<Component>().OfType<IPointerClickHandler>())
-        {
-            Engine.Guard(() => handler.OnPointerClick(data));
-        }
+        Component[] components = target.GetComponents<Component>();
+        foreach (IPointerDownHandler handler in components.OfType<IPointerDownHandler>()) Engine.Guard(() => handler.OnPointerDown(data));
+        foreach (IPointerUpHandler handler in components.OfType<IPointerUpHandler>()) Engine.Guard(() => handler.OnPointerUp(data));
+        foreach (IPointerClickHandler handler in components.OfType<IPointerClickHandler>()) Engine.Guard(() => handler.OnPointerClick(data));
     }
 
     public static void Show()

@@ -108,39 +108,52 @@ namespace Layouts
             return skin;
         }
 
-        /// <summary>A platform the player runs on: a box one unit high, scaled along the track.</summary>
+        /// <summary>
+        /// A platform the player runs on: one unit high and long at scale one, scaled along the
+        /// track; its box is five units wide, so a tap a little early or late still lands on it.
+        /// </summary>
         private static GameObject Platform(string name, Transform parent = null)
         {
             var platform = Layout.Add<PlatformScript>(name, parent);
             platform.MeshRenderer = platform.gameObject.AddComponent<MeshRenderer>();
-            platform.gameObject.AddComponent<BoxCollider>();
+            platform.gameObject.AddComponent<BoxCollider>().size = new Vector3(5, 1, 1);
             return platform.gameObject;
         }
 
+        /// <summary>
+        /// A checkpoint, turned along the track: its floor (22 long, as GameSegment's checkpoints)
+        /// and, across its middle, the trigger the player runs through.
+        /// </summary>
         private static GameObject CheckpointPrefab()
         {
             var container = Layout.Add<CheckpointContainerScript>("Checkpoint");
-            container.CheckpointPlatform = Platform("CheckpointPlatform", container.transform);
+            container.CheckpointPlatform = Floor(Platform("CheckpointPlatform", container.transform));
             var trigger = Layout.Add<CheckPointTrigger>("CheckpointPlain", container.transform);
             trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            trigger.transform.localScale = new Vector3(4, 4, 1);
+            trigger.transform.localPosition = new Vector3(0, 2.5f, 0);
+            trigger.transform.localScale = new Vector3(4, 5, 0.5f);
             trigger.CheckpointContainer = container.gameObject;
             trigger.offSprite = Layout.Sprite("CheckpointOff");
             trigger.onSprite = Layout.Sprite("CheckpointOn");
             container.CheckpointPlain = trigger.gameObject;
             container.CheckpointParticles = Layout.Add<ParticleSystem>("CheckpointParticles", container.transform);
             container.CheckpointTrailParticles = Layout.Add<ParticleSystem>("CheckpointTrailParticles", container.transform);
+            container.CheckpointTrailParticles.gameObject.AddComponent<ParticleSystemRenderer>();
             container.CheckpointSprite = Layout.Add<SpriteRenderer>("CheckpointSprite", container.transform);
             container.CheckpointIndexText = Layout.Text<UnityEngine.UI.Text>("CheckpointIndexText", container.transform, "");
             return container.gameObject;
         }
 
+        /// <summary>The first and last checkpoint of a world: its floor carries the trigger, across its middle.</summary>
         private static GameObject StartEndPrefab()
         {
             var container = Layout.Add<StartEndPlatformScript>("StartEndPlatform");
             var trigger = Layout.Add<StartEndPointTrigger>("Platform", container.transform);
-            trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            trigger.transform.localScale = new Vector3(4, 4, 1);
+            Floor(trigger.gameObject).AddComponent<BoxCollider>().size = new Vector3(5, 1, 1);
+            var middle = trigger.gameObject.AddComponent<BoxCollider>();
+            middle.isTrigger = true;
+            middle.center = new Vector3(0, 3, 0);
+            middle.size = new Vector3(4, 5, 0.02f);
             trigger.StartPlatform = container.gameObject;
             trigger.MeshRenderer = trigger.gameObject.AddComponent<MeshRenderer>();
             container.Platform = trigger.gameObject;
@@ -152,6 +165,14 @@ namespace Layouts
             container.CheckpointIndexText = Layout.Text<TranslatedUIText>("CheckpointIndexText", container.TextContainer.transform, "");
             container.endUniverseParticle = Layout.Add<ParticleSystem>("EndUniverseParticle", container.transform);
             return container.gameObject;
+        }
+
+        /// <summary>A checkpoint's floor: one unit high with its top at the checkpoint's height, 22 long.</summary>
+        private static GameObject Floor(GameObject floor)
+        {
+            floor.transform.localPosition = new Vector3(0, -0.5f, 0);
+            floor.transform.localScale = new Vector3(1, 1, 22);
+            return floor;
         }
 
         private static IndicatorScript IndicatorPrefab()

@@ -1,5 +1,14 @@
-// GameScene: the game controller, the player, the camera and the in-game and menu canvases.
+// GameScene: the game controller, the player, the camera and the in-game and menu canvases with
+// their popups. The player's box rests on the platforms' boxes, whose tops are at y = 0.
+using Consumables;
+using FendaVex;
+using GameScene;
+using Player;
+using Skins;
 using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+using UnityEngine.Video;
 
 namespace Layouts
 {
@@ -7,7 +16,262 @@ namespace Layouts
     {
         public static void Build()
         {
-            Layout.Add<Camera>("GameCamera");
+            // Awake runs in this order: GameController's reads the banner space's instance and the
+            // player's mover, and the camera's reads GameController's instance.
+            var bannerSpace = Layout.Add<BannerUIManager>("BannerSpace");
+            bannerSpace.BannerHeight = 150;
+            PlayerBehaviour player = Player();
+            var game = Layout.Add<GameController>("GameController");
+            game.Unicorn = player;
+            var skin = game.gameObject.AddComponent<PlayerSkinAdapter>();
+            skin.SkinContainer = Layout.Object("SkinContainer", player.transform);
+            skin.PlayerAnimationController = player.GetComponent<PlayerAnimationController>();
+            skin.PlayerBehaviour = player;
+            skin.GameController = game;
+            game.SnailTimeFactor = 0.7f;
+            game.PlayerJumpForce = 10f;
+            game.gameObject.AddComponent<GameSceneController>();
+            var buttons = game.gameObject.AddComponent<IngameButtonController>();
+
+            game.GameCamera = Layout.Object("GameCamera");
+            game.GameCamera.tag = "MainCamera";
+            game.GameCamera.AddComponent<Camera>();
+            game.GameCamera.AddComponent<Skybox>();
+            game.GameCamera.AddComponent<CameraControler>();
+            Layout.Add<AmbientParticlesContainer>("AmbientParticles", game.GameCamera.transform).player = game.Unicorn.gameObject;
+
+            game.DeathPoint = Layout.Add<DeathPoint>("DeathPoint");
+            game.DeathPoint.Content = Layout.Object("Content", game.DeathPoint.transform, false);
+            game.DeathPoint.ParticleSystem = game.DeathPoint.gameObject.AddComponent<ParticleSystem>();
+            game.DeathPoint.animator = game.DeathPoint.gameObject.AddComponent<Animator>();
+            game.DeathPoint.clip = new AnimationClip();
+
+            game.screenRecorder = Layout.Add<BRAROTIAScreenRecorder>("ScreenRecorder");
+            game.screenRecorder.cameras = new[] { game.GameCamera.GetComponent<Camera>() };
+            game.screenRecorder.captureWidth = 720;
+            game.screenRecorder.captureHeight = 1280;
+            game.screenRecorder.folder = "screenshots";
+            buttons.screenRecorder = game.screenRecorder;
+
+            game.MenuUiCamera = Layout.Add<Camera>("MenuUiCamera").gameObject;
+            game.LoadingScreen = Layout.Canvas("LoadingScreen", null, false).gameObject;
+            buttons.loadingScreen = game.LoadingScreen;
+            game.unicornUnlock = LaunchScene.UnicornUnlockPopup(null);
+            game.NextWorldParticleSystem = Layout.Add<ParticleSystem>("NextWorldParticles");
+
+            ButtonDown start = MenuCanvas(game, buttons);
+            bannerSpace.ContentAboveBanner = game.MenuUICanvas.AddComponent<RectTransform>() as RectTransform;
+            TutorialMenuCanvas(game, buttons);
+            IngameCanvas(game);
+            Popups(game, start);
+            game.SkinChooser = Layout.Canvas("SkinChooser", null, false).gameObject;
+        }
+
+        /// <summary>The player: a box whose bottom is 2.5 below its pivot, so it runs at y = 2.5.</summary>
+        private static PlayerBehaviour Player()
+        {
+            var player = Layout.Add<PlayerBehaviour>("Unicorn");
+            var box = player.gameObject.AddComponent<BoxCollider>();
+            box.center = new Vector3(0, -1.25f, 0);
+            box.size = new Vector3(0.5f, 2.5f, 0.5f);
+            player.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
+            var mover = player.GetComponent<PlayerMover>();
+            mover.JumpHeight = 3f;
+            mover.YReference = 2.5f;
+            mover.AnimationController = player.gameObject.AddComponent<PlayerAnimationController>();
+            return player;
+        }
+
+        private static ButtonDown MenuCanvas(GameController game, IngameButtonController buttons)
+        {
+            Canvas canvas = Layout.Canvas("MenuUICanvas");
+            Transform menu = canvas.transform;
+            game.MenuUICanvas = canvas.gameObject;
+            game.MenuUICanvasAnimator = canvas.gameObject.AddComponent<Animator>();
+            game.ScoreTopBarMenuUi = MakeScoreTopBar("MenuScoreTopBar", menu);
+            game.MenuDeathCounter = Layout.Text<TranslatedUIText>("MenuDeathCounter", menu, "");
+
+            var start = Layout.Add<ButtonDown>("StartButton", menu);
+            start.rectTransform = start.gameObject.AddComponent<RectTransform>() as RectTransform;
+            start.downEvent = new UnityEngine.Events.UnityEvent();
+            start.downEvent.AddListener(buttons.ClickedStart);
+            Layout.Text<TranslatedUIText>("Label", start.transform, "ingame_start_button");
+
+            var snail = Layout.Add<StartWithSnailModeButton>("StartWithSnailButton", menu);
+            snail.Button = Layout.Button("SnailButton", snail.transform, buttons.OnStartWithSnailModeClicked);
+            snail.LabelText = Layout.Text<TranslatedUIText>("SnailLabel", snail.transform, "");
+            snail.AvailableSnailBonusAnimator = snail.gameObject.AddComponent<Animator>();
+
+            var skip = Layout.Button("SkipLevelButton", menu, buttons.UseSkip).gameObject.AddComponent<SkipLevelButton>();
+            game.SkipButtonText = Layout.Text<TranslatedUIText>("SkipButtonText", skip.transform, "");
+            skip.NumberSkipIndicator = Layout.Object("NumberSkipIndicator", skip.transform);
+            skip.NumberSkipLabelText = Layout.Text<TranslatedUIText>("NumberSkipLabel", skip.NumberSkipIndicator.transform, "");
+
+            game.SnailRewardButton = Layout.Button("SnailRewardButton", menu, buttons.OnSnailBonusVideoRewardClicked, false);
+            game.SnailRewardButton.gameObject.AddComponent<SnailBonusRewardButton>().buttonBonusMultiplicatorText =
+                Layout.Text<TranslatedUIText>("SnailRewardLabel", game.SnailRewardButton.transform, "");
+
+            Layout.Button("SkinChooserButton", menu, buttons.OnOpenSkinChooserClicked).gameObject.AddComponent<ShowSkinChooserBtn>().SkinPreviewImage =
+                Layout.Add<Image>("SkinPreview", menu);
+            Layout.Button("HomeButton", menu, buttons.GoBackHome);
+            Layout.Button("LeaderboardButton", menu, buttons.Leaderboard);
+            Layout.Button("ShareButton", menu, buttons.ShareScore);
+            Layout.Button("InviteButton", menu, buttons.InviteFriends);
+
+            var noAds = Layout.Add<NoAdsButton>("NoAds", menu);
+            noAds.Container = noAds.gameObject;
+            noAds.LoadingScreen = game.LoadingScreen;
+            Layout.Button("NoAdsButton", noAds.transform, noAds.OnNoAdsButtonClick);
+
+            var volume = Layout.Add<VolumeSwitch>("VolumeSwitch", menu);
+            volume.ImageBtn = volume.gameObject.AddComponent<Image>();
+            volume.SpriteWhenMute = Layout.Sprite("Mute");
+            volume.SpriteWhenNotMute = Layout.Sprite("Sound");
+
+            var banner = Layout.Add<FacebookBanner>("FacebookBanner", menu);
+            banner.facebookConnectUI = Layout.Object("FacebookConnect", banner.transform, false);
+            banner.facebookConnectingUI = Layout.Object("FacebookConnecting", banner.transform, false);
+            banner.facebookLeaderbordUI = Layout.Add<FacebookLeaderBoardBar>("FacebookLeaderboard", banner.transform, false).gameObject;
+            banner.facebookLeaderbordUI.GetComponent<FacebookLeaderBoardBar>().friendPrefab = Layout.Object("FriendMarker", banner.transform, false);
+            banner.facebookReloadUI = Layout.Object("FacebookReload", banner.transform, false);
+            banner.NotifactionAskRegistrationPopupScript = LaunchScene.NotificationPopup(banner.transform);
+            banner.unicornUnlock = game.unicornUnlock;
+            game.facebookBanner = banner;
+            return start;
+        }
+
+        private static void TutorialMenuCanvas(GameController game, IngameButtonController buttons)
+        {
+            Canvas canvas = Layout.Canvas("MenuTutoUICanvas", null, false);
+            game.MenuTutoUICanvas = canvas.gameObject;
+            game.MenuTutoUICanvasAnimator = canvas.gameObject.AddComponent<Animator>();
+            var start = Layout.Add<ButtonDown>("TutoStartButton", canvas.transform);
+            start.rectTransform = start.gameObject.AddComponent<RectTransform>() as RectTransform;
+            start.downEvent = new UnityEngine.Events.UnityEvent();
+            start.downEvent.AddListener(buttons.ClickedStart);
+            Button skipTuto = Layout.Button("SkipTutoButton", canvas.transform, null);
+            skipTuto.onClick.AddListener(skipTuto.gameObject.AddComponent<SkipTutoButton>().OnSkipTutoButtonClicked);
+
+            var slides = Layout.Add<TutoScrollSnap>("TutoSlides", canvas.transform, false);
+            game.MenuTutoUiSlider = slides.gameObject;
+            slides.MyHorizontalScrollSnap = slides.gameObject.AddComponent<HorizontalScrollSnap>();
+            slides.MyHorizontalScrollSnap.Content = Layout.Object("Pages", slides.transform).transform;
+            string[] videos = { TutoSlideVideoLinker.TapAnyWhereVideoName, TutoSlideVideoLinker.NoCircleVideoName, TutoSlideVideoLinker.NoSwipeVideoName };
+            var players = new VideoPlayer[3];
+            var images = new Image[3];
+            for (int i = 0; i < 3; i++)
+            {
+                images[i] = Layout.Add<Image>("Slide" + (i + 1), slides.MyHorizontalScrollSnap.Content);
+                players[i] = Layout.Add<VideoPlayer>("Video", images[i].transform);
+                players[i].gameObject.AddComponent<TutoSlideVideoLinker>().VideoFileName = videos[i];
+            }
+            slides.FirstVideoPlayer = players[0];
+            slides.SecondVideoPlayer = players[1];
+            slides.ThirdVideoPlayer = players[2];
+            slides.FirstBackgroundImage = images[0];
+            slides.SecondBackgroundImage = images[1];
+            slides.ThirdBackgroundImage = images[2];
+            slides.FirstSprite = Layout.Sprite("TapAnywhere");
+            slides.SecondSprite = Layout.Sprite("NoCircle");
+            slides.ThirdSprite = Layout.Sprite("NoSwipe");
+            Layout.Button("NextSlideButton", slides.transform, slides.MyHorizontalScrollSnap.NextScreen);
+            Layout.Button("CloseSlidesButton", slides.transform, slides.CloseTuto);
+        }
+
+        /// <summary>The in-game canvas: the score bar and the touch area, which also holds the tutorial hand.</summary>
+        private static void IngameCanvas(GameController game)
+        {
+            Canvas canvas = Layout.Canvas("IngameUICanvas", null, false);
+            game.IngameUICanvas = canvas.gameObject;
+            game.ScoreTopBarGameUi = MakeScoreTopBar("GameScoreTopBar", canvas.transform);
+            game.InGameDeathCounter = Layout.Text<TranslatedUIText>("InGameDeathCounter", canvas.transform, "");
+            game.GameTutoManager = Layout.Add<GameTutoManager>("TouchArea", canvas.transform);
+            game.GameTutoManager.gameObject.AddComponent<Image>();
+            game.GameTutoManager.Content = Layout.Object("TutoContent", game.GameTutoManager.transform, false);
+            game.GameTutoManager.HandElements = new[] { Layout.Add<Image>("Hand", game.GameTutoManager.Content.transform, false).gameObject };
+            game.NextWorldAnnouncementText = Layout.Text<TranslatedUIText>("NextWorldAnnouncement", canvas.transform, "");
+            game.NextWorldNameText = Layout.Text<TranslatedUIText>("NextWorldName", canvas.transform, "");
+            game.CongratulationText = Layout.Text<Text>("CongratulationText", canvas.transform, "", false).gameObject;
+        }
+
+        private static ScoreTopBar MakeScoreTopBar(string name, Transform parent)
+        {
+            var bar = Layout.Add<ScoreTopBar>(name, parent);
+            bar.TextCurrentPointsEarned = Layout.Text<TranslatedUIText>("PointsEarned", bar.transform, "");
+            bar.TextRecordPointsEarned = Layout.Text<TranslatedUIText>("RecordPoints", bar.transform, "");
+            bar.TextLevelProgressText = Layout.Text<TranslatedUIText>("LevelProgress", bar.transform, "");
+            bar.ImageStar1 = Layout.Add<Image>("Star1", bar.transform);
+            bar.ImageStar2 = Layout.Add<Image>("Star2", bar.transform);
+            bar.ImageStar3 = Layout.Add<Image>("Star3", bar.transform);
+            foreach (Image star in new[] { bar.ImageStar1, bar.ImageStar2, bar.ImageStar3 }) star.gameObject.AddComponent<Animator>();
+            return bar;
+        }
+
+        /// <summary>The end-of-game popups, the snail bonus popup and the new skin preview.</summary>
+        private static void Popups(GameController game, ButtonDown start)
+        {
+            var popups = Layout.Add<EndGamePopupManager>("EndGamePopupManager");
+            game.EndGamePopupManager = popups;
+            popups.startButton = start;
+            popups.LoadingScreen = game.LoadingScreen;
+            popups.unicornUnlock = game.unicornUnlock;
+            popups.useSnailPopup = Reward("UseSnailPopup", popups.transform);
+            popups.inviteFriendsForSnailPopup = Reward("InviteFriendsForSnailPopup", popups.transform);
+            popups.watchVideoForSnailPopup = Reward("WatchVideoForSnailPopup", popups.transform);
+            popups.useSnailPopupAfterVideo = Reward("UseSnailAfterVideoPopup", popups.transform);
+            popups.giftSnailPopup = Reward("GiftSnailPopup", popups.transform);
+            popups.giftSkipLevelPopup = Reward("GiftSkipLevelPopup", popups.transform);
+
+            var evolve = Layout.Add<EvolvePopupController>("EvolvePopup", popups.transform, false);
+            evolve.StartSkinContainer = Layout.Object("StartSkin", evolve.transform);
+            evolve.EndSkinContainer = Layout.Object("EndSkin", evolve.transform);
+            evolve.LoadingScreen = game.LoadingScreen;
+            evolve.starsParticles = Layout.Add<ParticleSystem>("Stars", evolve.transform);
+            evolve.HaloParticles = Layout.Add<ParticleSystem>("Halo", evolve.transform);
+            evolve.InternalCanvas = Layout.Canvas("EvolveCanvas", evolve.transform);
+            evolve.InternalGraphicRaycaster = evolve.InternalCanvas.GetComponent<GraphicRaycaster>();
+            evolve.EvolveAnimator = evolve.gameObject.AddComponent<Animator>();
+            evolve.EndTutoAnimationClip = new AnimationClip();
+            Layout.Button("EvolveSkipButton", evolve.InternalCanvas.transform, evolve.OnSkipClicked);
+            Layout.Button("EvolveCollectButton", evolve.InternalCanvas.transform, evolve.OnCollectClicked);
+            Layout.Button("EvolveVideoButton", evolve.InternalCanvas.transform, evolve.OnWatchVideoButtonClicked);
+            popups.EvolvePopupController = evolve;
+
+            var universe = Layout.Add<UniverseUnlockPopupScript>("UniverseUnlockPopup", popups.transform);
+            universe.uiCamera = Layout.Add<Camera>("UniverseUnlockUiCamera", universe.transform, false);
+            universe.Camera3d = Layout.Add<Camera>("UniverseUnlockCamera3d", universe.transform, false);
+            universe.uiCanvas = Layout.Canvas("UniverseUnlockCanvas", universe.transform, false).gameObject;
+            universe.GiftText = Layout.Text<TranslatedUIText>("GiftText", universe.uiCanvas.transform, "");
+            universe.Skate = Layout.Object("Skate", universe.transform, false);
+            universe.Key = Layout.Object("Key", universe.transform, false);
+            Layout.Button("UniverseUnlockCloseButton", universe.uiCanvas.transform, universe.OnClosePopupButtonPressed);
+            popups.UniverseUnlockPopup = universe;
+
+            var snail = Layout.Add<PopUpWinSnailBonus>("PopUpWinSnailBonus", null, false);
+            snail.TitleText = Layout.Text<TranslatedUIText>("SnailTitle", snail.transform, "");
+            snail.DescriptionText = Layout.Text<TranslatedUIText>("SnailDescription", snail.transform, "");
+            snail.CountText = Layout.Text<TranslatedUIText>("SnailCount", snail.transform, "");
+            snail.DoubleBonusButton = Layout.Button("DoubleBonusButton", snail.transform, snail.OnDoubleBonusVideoRewardButtonClicked);
+            Layout.Button("SnailContinueButton", snail.transform, snail.OnContinueButtonClicked);
+            game.PopUpWinSnailBonus = snail;
+
+            var preview = Layout.Add<NewSkinUnlockedPreview>("NewSkinUnlockedPreview");
+            preview.SkinPreview = preview.gameObject.AddComponent<Image>();
+            preview.OverboardPreview = Layout.Sprite("OverboardPreview");
+            preview.PlatformUniverse2Preview = Layout.Sprite("PlatformUniverse2Preview");
+            game.NewSkinUnlockedPreview = preview;
+        }
+
+        private static PopupGenericReward Reward(string name, Transform parent)
+        {
+            var popup = Layout.Add<PopupGenericReward>(name, parent, false);
+            popup.DelayInteractionEnablingAfterFirstAppear = true;
+            popup.Count = Layout.Text<TranslatedUIText>("Count", popup.transform, "");
+            popup.Description = Layout.Text<TranslatedUIText>("Description", popup.transform, "");
+            popup.PositiveAnswerText = Layout.Text<TranslatedUIText>("PositiveAnswer", popup.transform, "");
+            Layout.Button(name + "Yes", popup.transform, popup.OnPositiveAnswerClicked);
+            Layout.Button(name + "No", popup.transform, popup.OnNegativeAnswerClicked);
+            return popup;
         }
     }
 }

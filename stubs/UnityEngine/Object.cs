@@ -112,6 +112,16 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type t)
         {
+            // A UI object's RectTransform takes the place of its Transform, as in Unity.
+            if (t == typeof(RectTransform) && !(transform is RectTransform))
+            {
+                Transform old = transform;
+                var rect = new RectTransform { localPosition = old.localPosition, localRotation = old.localRotation, localScale = old.localScale, parentValue = old.parentValue, children = old.children, gameObjectValue = this, name = name };
+                if (old.parentValue != null) old.parentValue.children[old.parentValue.children.IndexOf(old)] = rect;
+                foreach (Transform child in old.children) child.parentValue = rect;
+                components[0] = rect;
+            }
+            if (t == typeof(RectTransform)) return transform;
             foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (r != null && GetComponent(r) == null) AddComponent(r);

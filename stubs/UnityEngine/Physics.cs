@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics, only what the game calls: Rigidbody (position, velocity,
-// MovePosition, constraints, gravity), box colliders, Physics.Raycast against enabled colliders, and
+// MovePosition, constraints, gravity, landing on solid boxes), box colliders, Physics.Raycast against
+// enabled colliders (not those the ray starts in, as in Unity), and
 // triggers raising OnTriggerEnter when boxes meet, in the fixed step.
 using System;
 using System.Collections.Generic;
@@ -126,7 +127,7 @@ namespace UnityEngine
             float best = maxDistance;
             foreach (Collider c in Colliders())
             {
-                if (c.isTrigger) continue;
+                if (c.isTrigger || c.bounds.Contains(origin)) continue;
                 float t;
                 if (RayBox(origin, d, c.bounds, out t) && t <= best) { best = t; hit = new RaycastHit { collider = c, distance = t, point = origin + d * t, normal = -d }; }
             }
@@ -148,6 +149,26 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>A falling body stops on the top of the solid box it comes down on.</summary>
+        private static void Land(Rigidbody rb)
+        {
+            if (rb.velocity.y > 0) return;
+            foreach (Collider own in rb.GetComponentsInChildren<Collider>())
+            {
+                if (own.isTrigger || !own.enabled) continue;
+                Bounds body = own.bounds;
+                foreach (Collider c in Colliders())
+                {
+                    if (c.isTrigger || c.transform.root == rb.transform.root) continue;
+                    Bounds box = c.bounds;
+                    if (!body.Intersects(box) || body.min.y < box.max.y - 0.5f) continue;
+                    rb.position += Vector3.up * (box.max.y - body.min.y);
+                    rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
+                    return;
+                }
+            }
+        }
+
         /// <summary>One fixed step: bodies move, then meeting boxes raise OnTriggerEnter.</summary>
         internal static void Simulate(float dt)
         {
@@ -165,6 +186,7 @@ namespace UnityEngine
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
                     rb.position += v * dt;
+                    Land(rb);
                 }
             }
             Collider[] all = Colliders();

@@ -4,7 +4,9 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
+using FendaVex;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Game.Tests
 {
@@ -63,6 +65,66 @@ namespace Game.Tests
             {
                 context.Unload();
             }
+        }
+    
+        protected static bool Loaded(string scene)
+        {
+            return SceneManager.GetSceneByName(scene).isLoaded;
+        }
+
+        /// <summary>Starts the host and runs it to the launch scene.</summary>
+        protected static void Boot()
+        {
+            Program.Start();
+            Expect(Engine.RunUntil(() => Loaded(GameSceneConstants.LaunchSceneName), 10), "the launch scene loads");
+        }
+
+        /// <summary>Opens the game scene on a level, as the home scene's level buttons do.</summary>
+        protected static GameController OpenLevel(World world, int levelIndex)
+        {
+            ApplicationGraph.GetGameSceneBundle().SetWorldToLoad(world);
+            ApplicationGraph.GetGameSceneBundle().SetStartLevelIndex(levelIndex);
+            SceneManager.LoadScene(GameSceneConstants.GameSceneName);
+            Engine.Run(0.5f);
+            return GameController.Instance;
+        }
+
+        /// <summary>
+        /// Runs frames while the game plays and taps (the host's `tap`) on the frame nearest the
+        /// time of each action of the track, offset by the given seconds, and wherever the tutorial
+        /// waits for a tap, until done() holds.
+        /// </summary>
+        protected static bool PlayInTime(Func<bool> done, float maxSeconds, float offset = 0)
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            FieldInfo actions = typeof(GameController).GetField("_actionsToExecute", flags);
+            FieldInfo playTime = typeof(GameController).GetField("_currentPlayTime", flags);
+            for (float t = 0; t < maxSeconds; t += Engine.FrameTime)
+            {
+                if (done()) return true;
+                GameController game = GameController.Instance;
+                if (game && game.GetCurrentGameState() == GameUtils.State.Frozen)
+                {
+                    Program.Command("tap");
+                }
+                else if (game && game.GetCurrentGameState() == GameUtils.State.Playing)
+                {
+                    var queue = (System.Collections.IList)actions.GetValue(game);
+                    if (queue.Count > 0)
+                    {
+                        object next = queue[0];
+                        float due = ((GameSegment)next.GetType().GetField("GameSegment").GetValue(next)).EndTime + offset;
+                        if (due - (float)playTime.GetValue(game) < Engine.FrameTime * 0.51f) Program.Command("tap");
+                    }
+                }
+                Engine.Frame();
+            }
+            return done();
+        }
+
+        private static void Expect(bool condition, string what)
+        {
+            if (!condition) throw new Exception("Expected: " + what);
         }
     }
 }
