@@ -9,11 +9,6 @@ namespace Game.Tests
 {
     public class BootAndLaunchTests : GameTest
     {
-        private static bool Loaded(string scene)
-        {
-            return SceneManager.GetSceneByName(scene).isLoaded;
-        }
-
         [Fact]
         public void BootShowsLoadingProgressThenLaunchesWithEveryServiceUp()
         {
@@ -43,7 +38,7 @@ namespace Game.Tests
             Engine.Run(0.5f);
             Assert.False(Loaded(GameSceneConstants.LaunchSceneName));
             Assert.True(Loaded(GameSceneConstants.GameSceneName));
-            Assert.Equal(FendaVex.GameModels.TutorialUniverse.Worlds[0], ApplicationGraph.GetGameSceneBundle().GetWorldToLoad());
+            Assert.Equal(FendaVex.GameModels.TutorialUniverse.Worlds[0], FendaVex.GameController.Instance.getCurrentWorld());
             Restart(nameof(SecondLaunch));
         }
 
