@@ -51,7 +51,8 @@ public static class Program
                 return true;
             case "tap":
                 Input.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
-                if (GameObject.Find("TouchArea") != null) Click("TouchArea");
+                Transform area = UnityEngine.Object.FindObjectsOfType<Transform>().LastOrDefault(t => t.name == "TouchArea" && t.gameObject.activeInHierarchy);
+                if (area != null) Press(area.gameObject);
                 Engine.Frame();
                 return true;
             case "click":
@@ -76,23 +77,34 @@ public static class Program
         return false;
     }
 
-    /// <summary>
-    /// Presses the active object of that name: pointer down, up and click, as a finger on it. A tap
-    /// lands on the scene's full-screen touch area (TouchArea) where it is shown.
-    /// </summary>
+    /// <summary>Presses the active object of that name.</summary>
     public static void Click(string name)
     {
         GameObject target = GameObject.Find(name);
-        if (target == null)
-        {
-            Console.WriteLine("No active object " + name);
-            return;
-        }
+        if (target == null) Console.WriteLine("No active object " + name);
+        else Press(target);
+    }
+
+    /// <summary>
+    /// A finger on the object: pointer down, up and click, each going to the nearest object from
+    /// it up its parents that handles it, as Unity's event system does.
+    /// </summary>
+    private static void Press(GameObject target)
+    {
         var data = new PointerEventData(EventSystem.current) { position = new Vector2(Screen.width / 2f, Screen.height / 2f), pointerPress = target };
-        Component[] components = target.GetComponents<Component>();
-        foreach (IPointerDownHandler handler in components.OfType<IPointerDownHandler>()) Engine.Guard(() => handler.OnPointerDown(data));
-        foreach (IPointerUpHandler handler in components.OfType<IPointerUpHandler>()) Engine.Guard(() => handler.OnPointerUp(data));
-        foreach (IPointerClickHandler handler in components.OfType<IPointerClickHandler>()) Engine.Guard(() => handler.OnPointerClick(data));
+        foreach (IPointerDownHandler handler in Handlers<IPointerDownHandler>(target)) Engine.Guard(() => handler.OnPointerDown(data));
+        foreach (IPointerUpHandler handler in Handlers<IPointerUpHandler>(target)) Engine.Guard(() => handler.OnPointerUp(data));
+        foreach (IPointerClickHandler handler in Handlers<IPointerClickHandler>(target)) Engine.Guard(() => handler.OnPointerClick(data));
+    }
+
+    private static T[] Handlers<T>(GameObject target)
+    {
+        for (Transform t = target.transform; t != null; t = t.parent)
+        {
+            T[] handlers = t.GetComponents<Component>().OfType<T>().ToArray();
+            if (handlers.Length > 0) return handlers;
+        }
+        return new T[0];
     }
 
     public static void Show()

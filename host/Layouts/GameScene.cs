@@ -178,18 +178,21 @@ namespace Layouts
             Layout.Button("CloseSlidesButton", slides.transform, slides.CloseTuto);
         }
 
-        /// <summary>The in-game canvas: the score bar and the touch area, which also holds the tutorial hand.</summary>
+        /// <summary>
+        /// The in-game canvas: the score bar and the full-screen touch area; above it, while the
+        /// tutorial shows a step, the tutorial's own touch area with the hand.
+        /// </summary>
         private static void IngameCanvas(GameController game)
         {
             Canvas canvas = Layout.Canvas("IngameUICanvas", null, false);
             game.IngameUICanvas = canvas.gameObject;
             game.ScoreTopBarGameUi = MakeScoreTopBar("GameScoreTopBar", canvas.transform);
             game.InGameDeathCounter = Layout.Text<TranslatedUIText>("InGameDeathCounter", canvas.transform, "");
-            game.GameTutoManager = Layout.Add<GameTutoManager>("TouchArea", canvas.transform);
-            game.GameTutoManager.gameObject.AddComponent<Image>();
-            game.GameTutoManager.Content = Layout.Object("TutoContent", game.GameTutoManager.transform, false);
+            Layout.Button("TouchArea", canvas.transform, game.OnGlobalButtonClicked);
+            game.GameTutoManager = Layout.Add<GameTutoManager>("GameTuto", canvas.transform);
+            game.GameTutoManager.Content = Layout.Add<Image>("TouchArea", game.GameTutoManager.transform, false).gameObject;
             game.GameTutoManager.HandElements = new[] { Layout.Add<Image>("Hand", game.GameTutoManager.Content.transform, false).gameObject };
-            game.NextWorldAnnouncementText = Layout.Text<TranslatedUIText>("NextWorldAnnouncement", canvas.transform, "");
+            game.NextWorldAnnouncementText = Layout.Text<TranslatedUIText>("NextWorldAnnouncement", canvas.transform, "ingame_next_world");
             game.NextWorldNameText = Layout.Text<TranslatedUIText>("NextWorldName", canvas.transform, "");
             game.CongratulationText = Layout.Text<Text>("CongratulationText", canvas.transform, "", false).gameObject;
         }

@@ -72,11 +72,11 @@ namespace Game.Tests
             return SceneManager.GetSceneByName(scene).isLoaded;
         }
 
-        /// <summary>Starts the host and runs it to the launch scene.</summary>
+        /// <summary>Starts the host and runs it until the launch scene has loaded the next one.</summary>
         protected static void Boot()
         {
             Program.Start();
-            Expect(Engine.RunUntil(() => Loaded(GameSceneConstants.LaunchSceneName), 10), "the launch scene loads");
+            Expect(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName) || Loaded(GameSceneConstants.UniverseSelectionSceneName), 10), "the launch loads the next scene");
         }
 
         /// <summary>Opens the game scene on a level, as the home scene's level buttons do.</summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using FendaVex;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,11 +9,113 @@ namespace Game.Tests
 {
     public class PlayingTests : GameTest
     {
+        // Read after the boot, once the texts that GameModels translates are loaded.
+        private static World FirstClassicalWorld { get { return GameModels.ClassicalMusicUniverse.Worlds[0]; } }
+
+        private static GameController StartLevel(World world, int levelIndex)
+        {
+            GameController game = OpenLevel(world, levelIndex);
+            Program.Command("click StartButton");
+            Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Playing, 2));
+            return game;
+        }
+
+        private static string Text(string name)
+        {
+            return GameObject.Find(name).GetComponent<Text>().text;
+        }
+
+        [Fact]
+        public void TapsInTimeCarryThePlayerToTheCheckpointWhichUnlocksAndSavesTheLevel()
+        {
+            if (Isolated()) return;
+            Boot();
+            StartLevel(FirstClassicalWorld, 0);
+
+            Assert.True(PlayInTime(() => Text("PointsEarned") == "100", 20));
+            Assert.Equal(1f, GameObject.Find("Star3").GetComponent<Image>().fillAmount);
+            Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[1]), 5));
+            Assert.Equal(100f, UserManager.GetInstance().GetPointsEarned(FirstClassicalWorld.Levels[0]));
+            Assert.Equal(GameUtils.State.Playing, GameController.Instance.GetCurrentGameState());
+            Assert.Empty(Engine.Exceptions);
+            Restart(nameof(LevelStaysUnlockedAfterARestart));
+        }
+
+        private void LevelStaysUnlockedAfterARestart()
+        {
+            if (Isolated()) return;
+            Boot();
+            Assert.True(UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[1]));
+            Assert.Equal(100f, UserManager.GetInstance().GetPointsEarned(FirstClassicalWorld.Levels[0]));
+        }
+
+        [Fact]
+        public void LateTapsStillTurnButEarnLessThanTheirShare()
+        {
+            if (Isolated()) return;
+            Boot();
+            StartLevel(FirstClassicalWorld, 0);
+
+            // 0.06 s late is 0.02 s past the perfect window: 82% of each tap's share.
+            Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[1]), 20, 0.06f));
+            float points = UserManager.GetInstance().GetPointsEarned(FirstClassicalWorld.Levels[0]);
+            Assert.InRange(points, 80f, 84f);
+        }
+
+        [Fact]
+        public void MissedTapLosesThenStartContinuesFromTheLastCheckpoint()
+        {
+            if (Isolated()) return;
+            Boot();
+            GameController game = StartLevel(FirstClassicalWorld, 0);
+
+            Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 5));
+            Assert.False(game.HasWin);
+            Assert.InRange(game.LastScore, 0f, 1f);
+            Engine.Run(1.5f);
+            Assert.True(game.MenuUICanvas.activeSelf);
+            Assert.False(game.IngameUICanvas.activeSelf);
+            Assert.Equal(1, game.EndGamePopupManager.GetCurrentDeathCount());
+
+            Program.Command("click StartButton");
+            Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Playing, 2));
+            Assert.InRange(game.Unicorn.transform.position.z, -1f, 1f);
+            Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[1]), 20));
+        }
+
+        [Fact]
+        public void EndOfAWorldChainsIntoTheNextWorld()
+        {
+            if (Isolated()) return;
+            Boot();
+            World world = FirstClassicalWorld;
+            GameController game = StartLevel(world, world.Levels.Length - 1);
+
+            Assert.True(PlayInTime(() => game.getCurrentWorld() != world, 20));
+            Assert.Equal(world.NextWorld, game.getCurrentWorld());
+            Assert.Equal(world.NextWorld.DisplayName, Text("NextWorldName"));
+            Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(world.NextWorld.Levels[0]) && game.GetCurrentGameState() == GameUtils.State.Playing, 10));
+        }
+
+        [Fact]
+        public void EndOfTheLastWorldWinsTheUniverse()
+        {
+            if (Isolated()) return;
+            Boot();
+            World last = GameModels.ClassicalMusicUniverse.Worlds.Single(w => w.NextWorld == null);
+            GameController game = StartLevel(last, last.Levels.Length - 1);
+
+            Assert.True(PlayInTime(() => game.HasWin, 20));
+            Assert.Equal("You finished this universe!", Text("CongratulationText"));
+            Assert.True(Engine.RunUntil(() => game.MenuUICanvas.activeSelf, 6));
+            Assert.Equal(GameModels.GetLevelIndexWithinUniverse(last.Levels.Last()) + 1, game.LastScore);
+        }
+
         [Fact]
         public void TutorialPlaysThroughItsHandAndFreezesThenOpensTheUniverseSelection()
         {
             if (Isolated()) return;
-            Boot();
+            Program.Start();
             Assert.True(Engine.RunUntil(() => GameObject.Find("SkipButton") != null, 10));
             Program.Command("click SkipButton");
             Engine.Run(0.5f);
