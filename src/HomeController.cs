@@ -71,6 +71,23 @@ public class HomeController : MonoBehaviour {
     }
 
 
+    /// <summary>
+    /// Each level button shows whether its level is open, its stars, and the player on the level
+    /// to play next.
+    /// </summary>
+    private void UpdateLevelButtons() {
+        UserManager user = UserManager.GetInstance();
+        Level currentLevel = user.GetLastAvailableLevel(ApplicationGraph.GetUniverseManager().GetCurrentUniverseId());
+        foreach (LevelSelectionButton levelButton in FindObjectsOfType<LevelSelectionButton>()) {
+            Level level = GameModels.GetWorldById(levelButton.worldId).Levels[levelButton.levelIndex];
+            float points = user.GetPointsEarned(level);
+            levelButton.updateEnableWithSkin(user.IsLevelAvailable(level), points,
+                level == currentLevel ? CurrentLevelIndicator.DisplayMode.MainUserOnly : CurrentLevelIndicator.DisplayMode.Disabled,
+                ApplicationGraph.GetWorldSkinManager().WorldSkinForWorldId(levelButton.worldId));
+            levelButton.updateWithNbStars(GameUtils.ConvertPointsEarnedToStars(points));
+        }
+    }
+
     private void Init() {
         ApplicationGraph.GetCheckPointController().ResetPool();
         ApplicationGraph.GetPlatformController().ResetPool();
@@ -82,6 +99,7 @@ public class HomeController : MonoBehaviour {
     void Start() {
         facebookIncitement.PerformIncitementIfNeeded();
         _gameSceneBundle = ApplicationGraph.GetGameSceneBundle();
+        UpdateLevelButtons();
 
         bool displayAd = !UserManager.GetInstance().HasNoAds();
 

@@ -113,7 +113,8 @@ namespace Layouts
 
             Layout.Button("SkinChooserButton", menu, buttons.OnOpenSkinChooserClicked).gameObject.AddComponent<ShowSkinChooserBtn>().SkinPreviewImage =
                 Layout.Add<Image>("SkinPreview", menu);
-            Layout.Button("HomeButton", menu, buttons.GoBackHome);
+            var home = Layout.Button("HomeButton", menu, buttons.GoBackHome);
+            Layout.Add<NewUniverseIndicator>("NewArea", home.transform).NewUniverseAreaId = NewUniverseIndicator.NewUniverseArea.Level;
             Layout.Button("LeaderboardButton", menu, buttons.Leaderboard);
             Layout.Button("ShareButton", menu, buttons.ShareScore);
             Layout.Button("InviteButton", menu, buttons.InviteFriends);
@@ -250,13 +251,7 @@ namespace Layouts
             Layout.Button("UniverseUnlockCloseButton", universe.uiCanvas.transform, universe.OnClosePopupButtonPressed);
             popups.UniverseUnlockPopup = universe;
 
-            var snail = Layout.Add<PopUpWinSnailBonus>("PopUpWinSnailBonus", null, false);
-            snail.TitleText = Layout.Text<TranslatedUIText>("SnailTitle", snail.transform, "");
-            snail.DescriptionText = Layout.Text<TranslatedUIText>("SnailDescription", snail.transform, "");
-            snail.CountText = Layout.Text<TranslatedUIText>("SnailCount", snail.transform, "");
-            snail.DoubleBonusButton = Layout.Button("DoubleBonusButton", snail.transform, snail.OnDoubleBonusVideoRewardButtonClicked);
-            Layout.Button("SnailContinueButton", snail.transform, snail.OnContinueButtonClicked);
-            game.PopUpWinSnailBonus = snail;
+            game.PopUpWinSnailBonus = SnailBonusPopup(null);
 
             var preview = Layout.Add<NewSkinUnlockedPreview>("NewSkinUnlockedPreview");
             preview.SkinPreview = preview.gameObject.AddComponent<Image>();
@@ -265,7 +260,18 @@ namespace Layouts
             game.NewSkinUnlockedPreview = preview;
         }
 
-        private static PopupGenericReward Reward(string name, Transform parent)
+        public static PopUpWinSnailBonus SnailBonusPopup(Transform parent)
+        {
+            var snail = Layout.Add<PopUpWinSnailBonus>("PopUpWinSnailBonus", parent, false);
+            snail.TitleText = Layout.Text<TranslatedUIText>("SnailTitle", snail.transform, "");
+            snail.DescriptionText = Layout.Text<TranslatedUIText>("SnailDescription", snail.transform, "");
+            snail.CountText = Layout.Text<TranslatedUIText>("SnailCount", snail.transform, "");
+            snail.DoubleBonusButton = Layout.Button("DoubleBonusButton", snail.transform, snail.OnDoubleBonusVideoRewardButtonClicked);
+            Layout.Button("SnailContinueButton", snail.transform, snail.OnContinueButtonClicked);
+            return snail;
+        }
+
+        public static PopupGenericReward Reward(string name, Transform parent)
         {
             var popup = Layout.Add<PopupGenericReward>(name, parent, false);
             popup.DelayInteractionEnablingAfterFirstAppear = true;
