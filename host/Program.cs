@@ -77,10 +77,14 @@ public static class Program
         return false;
     }
 
-    /// <summary>Presses the active object of that name.</summary>
+    /// <summary>Presses the active object of that name, or the Nth of them ("NAME N").</summary>
     public static void Click(string name)
     {
-        GameObject target = GameObject.Find(name);
+        int n = 1;
+        int space = name.LastIndexOf(' ');
+        if (space > 0 && int.TryParse(name.Substring(space + 1), out n)) name = name.Substring(0, space);
+        else n = 1;
+        GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(n - 1).FirstOrDefault();
         if (target == null) Console.WriteLine("No active object " + name);
         else Press(target);
     }

@@ -64,7 +64,63 @@ namespace Layouts
             TutorialMenuCanvas(game, buttons);
             IngameCanvas(game);
             Popups(game, start);
-            game.SkinChooser = Layout.Canvas("SkinChooser", null, false).gameObject;
+            game.SkinChooser = SkinChooser(game, buttons);
+        }
+
+        /// <summary>
+        /// The skin chooser: the scroll view of skin tiles (built from the tile prefabs when first
+        /// drawn), the 3D preview with its lock, the buy button, the Facebook and video offers.
+        /// </summary>
+        private static GameObject SkinChooser(GameController game, IngameButtonController buttons)
+        {
+            Canvas canvas = Layout.Canvas("SkinChooser", null, false);
+            canvas.gameObject.AddComponent<SkinChooserBackground>();
+            Layout.Button("CloseSkinChooserButton", canvas.transform, buttons.OnCloseSkinChooserClicked);
+            var scroll = Layout.Add<SkinChooserScrollView>("SkinScrollView", canvas.transform);
+            scroll.RectTransform = scroll.gameObject.AddComponent<RectTransform>() as RectTransform;
+            scroll.RectTransform.sizeDelta = new Vector2(1080, 300);
+            scroll.ScrollViewContent = Layout.Object("Content", scroll.transform);
+            scroll.ContentRectTransform = scroll.ScrollViewContent.AddComponent<RectTransform>() as RectTransform;
+            scroll.GetComponent<ScrollRect>().content = scroll.ContentRectTransform;
+            scroll.XSpacing = 20;
+            scroll.ItemWidth = 200;
+            scroll.SkinChooserTitle = Layout.Text<TranslatedUIText>("SkinChooserTitle", canvas.transform, "");
+            scroll.SkinChooserUnlockLevel = Layout.Text<TranslatedUIText>("SkinChooserUnlockLevel", canvas.transform, "");
+            scroll.SkinChooser3DPreview = Layout.Add<SkinChooser3DPreview>("SkinPreview3D", canvas.transform);
+            scroll.SkinChooser3DPreview.Skybox = Layout.Add<Skybox>("PreviewSky", scroll.SkinChooser3DPreview.transform);
+            scroll.SkinChooserLock = Layout.Add<SkinChooserLock>("SkinLock", canvas.transform, false);
+            scroll.RandomPreview = Layout.Object("RandomPreview", canvas.transform, false);
+            scroll.BuyButton = Layout.Add<SkinChooserBuyButton>("Buy", canvas.transform);
+            scroll.BuyButton.Content = Layout.Button("BuyButton", scroll.BuyButton.transform, scroll.BuyButton.OnBuyClicked).gameObject;
+            scroll.BuyButton.LoadingScreen = game.LoadingScreen;
+            scroll.SkinChooserItemPrefab = Engine.Prefab(() =>
+            {
+                var item = Layout.Add<SkinChooserItem>("SkinTile");
+                item.gameObject.AddComponent<RectTransform>();
+                item.Image = item.gameObject.AddComponent<Image>();
+                item.Title = Layout.Text<TranslatedUIText>("SkinTileTitle", item.transform, "");
+                item.SelectedImage = Layout.Add<Image>("Selected", item.transform, false);
+                item.Lock = Layout.Object("Lock", item.transform, false);
+                return item.gameObject;
+            });
+            scroll.RandomChooserItemPrefab = Engine.Prefab(() =>
+            {
+                var item = Layout.Add<RandomChooserItem>("RandomTile");
+                item.gameObject.AddComponent<RectTransform>();
+                item.Image = item.gameObject.AddComponent<Image>();
+                item.SelectedImage = Layout.Add<Image>("Selected", item.transform, false);
+                return item.gameObject;
+            });
+
+            var offers = Layout.Add<SkinChooserController>("SkinChooserController", canvas.transform);
+            offers.FacebookConnectContainer = Layout.Object("FacebookConnectOffer", offers.transform, false);
+            Layout.Button("SkinFacebookConnectButton", offers.FacebookConnectContainer.transform, offers.OnFbConnect);
+            offers.VideoRewardContainer = Layout.Object("VideoRewardOffer", offers.transform, false);
+            Layout.Button("SkinVideoButton", offers.VideoRewardContainer.transform, offers.OnRewardedVideo);
+            offers.UnlockUnicornPopup = game.unicornUnlock.gameObject;
+            offers.LoadingScreen = game.LoadingScreen;
+            offers.EndTutoRewardSkin = ApplicationGraph.GetSkinSelector().GetSkinById(SkinConstants.EndTutoRewardSkinId);
+            return canvas.gameObject;
         }
 
         /// <summary>The player: a box whose bottom is 2.5 below its pivot, so it runs at y = 2.5.</summary>
@@ -111,8 +167,9 @@ namespace Layouts
             game.SnailRewardButton.gameObject.AddComponent<SnailBonusRewardButton>().buttonBonusMultiplicatorText =
                 Layout.Text<TranslatedUIText>("SnailRewardLabel", game.SnailRewardButton.transform, "");
 
-            Layout.Button("SkinChooserButton", menu, buttons.OnOpenSkinChooserClicked).gameObject.AddComponent<ShowSkinChooserBtn>().SkinPreviewImage =
-                Layout.Add<Image>("SkinPreview", menu);
+            var skinButton = Layout.Button("SkinChooserButton", menu, buttons.OnOpenSkinChooserClicked);
+            skinButton.gameObject.AddComponent<ShowSkinChooserBtn>().SkinPreviewImage = Layout.Add<Image>("SkinPreview", skinButton.transform);
+            Layout.Object("NewSkinBadge", skinButton.transform).AddComponent<NewSkinBadge>();
             var home = Layout.Button("HomeButton", menu, buttons.GoBackHome);
             Layout.Add<NewUniverseIndicator>("NewArea", home.transform).NewUniverseAreaId = NewUniverseIndicator.NewUniverseArea.Level;
             Layout.Button("LeaderboardButton", menu, buttons.Leaderboard);

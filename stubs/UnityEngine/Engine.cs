@@ -219,6 +219,7 @@ namespace UnityEngine
             RunCoroutines(false);
             foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) Call(mb, "LateUpdate", null);
             RunCoroutines(true);
+            foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) Call(mb, "OnGUI", null);
             Input.EndFrame();
             ProcessDestroys();
         }

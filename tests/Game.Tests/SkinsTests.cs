@@ -1,0 +1,98 @@
+using System.Linq;
+using FendaVex;
+using Skins;
+using UnityEngine;
+using UnityEngine.UI;
+using User;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SkinsTests : GameTest
+    {
+        private static string Text(string name)
+        {
+            return GameObject.Find(name).GetComponent<Text>().text;
+        }
+
+        [Fact]
+        public void SkinChooserShowsLocksRefusesUnpaidPurchaseAndKeepsTheChoice()
+        {
+            if (Isolated()) return;
+            Boot();
+            OpenLevel(GameModels.ClassicalMusicUniverse.Worlds[0], 0);
+            Program.Command("click SkinChooserButton");
+            Engine.Run(0.2f);
+            SkinSelector selector = ApplicationGraph.GetSkinSelector();
+            Assert.Equal(selector.GetBaseSkins().Length, Object.FindObjectsOfType<SkinChooserItem>().Length);
+
+            Program.Command("click SkinTile(Clone) 3");
+            Assert.Equal("Dragon", Text("SkinChooserTitle"));
+            Assert.NotNull(GameObject.Find("SkinLock"));
+            Program.Command("click BuyButton");
+            Engine.Run(0.5f);
+            Assert.Equal("Purchase failed", MNPopup.Current.title);
+            Assert.False(UserManager.GetInstance().IsSkinAvailable(selector.GetSkinById("skin_3")));
+
+            Program.Command("click RandomTile(Clone)");
+            Assert.Equal(SkinSelector.SelectionMode.Random, selector.GetSelectionMode());
+            Assert.Null(GameObject.Find("SkinLock"));
+            Program.Command("click SkinTile(Clone) 1");
+            Assert.Equal(SkinSelector.SelectionMode.SinglePick, selector.GetSelectionMode());
+            Assert.Equal("skin_1", selector.GetSelectedSkin().Id);
+            Assert.Equal("skin_1InGame(Clone)", GameController.Instance.Unicorn.GetComponentInChildren<SkinnedPlayer>().name);
+            Program.Command("click CloseSkinChooserButton");
+            Assert.Null(GameObject.Find("SkinScrollView"));
+            Restart(nameof(ChoiceIsKept));
+        }
+
+        private void ChoiceIsKept()
+        {
+            if (Isolated()) return;
+            Boot();
+            Assert.Equal(SkinSelector.SelectionMode.SinglePick, ApplicationGraph.GetSkinSelector().GetSelectionMode());
+        }
+
+        [Fact]
+        public void ReachingTheEvolveScoreOffersTheEvolvedSkinForAVideo()
+        {
+            if (Isolated()) return;
+            Boot();
+            World world = GameModels.ClassicalMusicUniverse.Worlds[0];
+            int evolveLevel = (int)GameModels.EvolveUnicorn.MandatoryMinimumScore;
+            OpenLevel(world, evolveLevel - 1);
+            Program.Command("click StartButton");
+            Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(world.Levels[evolveLevel]), 20));
+            Assert.True(Engine.RunUntil(() => GameObject.Find("EvolveVideoButton") != null, 10));
+            Assert.False(UserManager.GetInstance().IsSkinAvailable(ApplicationGraph.GetSkinSelector().GetSkinById(GameModels.EvolveUnicorn.EvolvedSkinId)));
+
+            Program.Command("click EvolveVideoButton");
+            Assert.True(Engine.RunUntil(() => UserManager.GetInstance().IsSkinAvailable(ApplicationGraph.GetSkinSelector().GetSkinById(GameModels.EvolveUnicorn.EvolvedSkinId)), 5));
+        }
+
+        [Fact]
+        public void KeyOnItsWorldUnlocksTheUniverseAndMarksTheNewAreas()
+        {
+            if (Isolated()) return;
+            Boot();
+            Universe nebulane = GameModels.GetUniverseById(GameModels.NebulaneUniverseId);
+            Level level = GameModels.ClassicalMusicUniverse.Worlds.SelectMany(w => w.Levels).ElementAt(nebulane.ProgressNeededToUnlock.levelIndex);
+            OpenLevel(GameModels.GetWorldById(level.WorldId), level.Index);
+            Program.Command("click StartButton");
+
+            var storage = ApplicationGraph.GetInGameCollectibleController().UniverseUnlockInGameStorage;
+            Assert.True(Engine.RunUntil(() => storage.GetUnlockedUniverseId() == nebulane.Id, 2));
+            Assert.True(Engine.RunUntil(() => GameObject.Find("GiftText") != null, 10));
+            Assert.Equal("You found a key! A new universe is unlocked.", Text("GiftText"));
+            Assert.NotNull(GameObject.Find("NewArea"));
+            Program.Command("click UniverseUnlockCloseButton");
+            Program.Command("click HomeButton");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.HomeSceneName), 2));
+            Program.Command("click BackButton");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.UniverseSelectionSceneName), 2));
+            Engine.Frame();
+            Assert.NotNull(GameObject.Find("NewUniverse2"));
+            Assert.Null(GameObject.Find("NewUniverse3"));
+        }
+    }
+}
