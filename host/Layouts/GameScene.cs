@@ -50,7 +50,6 @@ namespace Layouts
             game.screenRecorder.cameras = new[] { game.GameCamera.GetComponent<Camera>() };
             game.screenRecorder.captureWidth = 720;
             game.screenRecorder.captureHeight = 1280;
-            game.screenRecorder.folder = "screenshots";
             buttons.screenRecorder = game.screenRecorder;
 
             game.MenuUiCamera = Layout.Add<Camera>("MenuUiCamera").gameObject;
@@ -189,8 +188,24 @@ namespace Layouts
             var banner = Layout.Add<FacebookBanner>("FacebookBanner", menu);
             banner.facebookConnectUI = Layout.Object("FacebookConnect", banner.transform, false);
             banner.facebookConnectingUI = Layout.Object("FacebookConnecting", banner.transform, false);
-            banner.facebookLeaderbordUI = Layout.Add<FacebookLeaderBoardBar>("FacebookLeaderboard", banner.transform, false).gameObject;
-            banner.facebookLeaderbordUI.GetComponent<FacebookLeaderBoardBar>().friendPrefab = Layout.Object("FriendMarker", banner.transform, false);
+            var leaderboard = Layout.Add<FacebookLeaderBoardBar>("FacebookLeaderboard", banner.transform, false);
+            leaderboard.minPosX = 0;
+            leaderboard.maxPosX = 1015;
+            leaderboard.size = 100;
+            leaderboard.minMargin = 10;
+            leaderboard.friendPrefab = Engine.Prefab(() =>
+            {
+                var friend = Layout.Add<PlayerImageScript>("LeaderboardPlayer");
+                friend.gameObject.AddComponent<RectTransform>();
+                friend.gameObject.AddComponent<Image>();
+                friend.topText = Layout.Text<TranslatedUIText>("LeaderboardScore", friend.transform, "", false);
+                friend.topText.forceDisableTranslation = true;
+                friend.bottomText = Layout.Text<TranslatedUIText>("LeaderboardRank", friend.transform, "");
+                friend.bottomText.forceDisableTranslation = true;
+                friend.backgroundBottom = Layout.Add<Image>("RankBackground", friend.transform, false);
+                return friend.gameObject;
+            });
+            banner.facebookLeaderbordUI = leaderboard.gameObject;
             banner.facebookReloadUI = Layout.Object("FacebookReload", banner.transform, false);
             banner.NotifactionAskRegistrationPopupScript = LaunchScene.NotificationPopup(banner.transform);
             banner.unicornUnlock = game.unicornUnlock;

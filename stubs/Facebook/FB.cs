@@ -64,9 +64,17 @@ namespace Facebook.Unity
             get { return JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Facebook", "test-user.json"))); }
         }
 
+        /// <summary>The session is kept on the device, as the SDK does, and comes back at the next start.</summary>
+        private static string SessionFile { get { return Path.Combine(Application.persistentDataPath, "facebook-session"); } }
+
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
-            Engine.Later(() => { IsInitialized = true; if (onInitComplete != null) onInitComplete(); });
+            Engine.Later(() =>
+            {
+                IsInitialized = true;
+                if (File.Exists(SessionFile)) AccessToken.CurrentAccessToken = new AccessToken { TokenString = "test-token-" + File.ReadAllText(SessionFile), UserId = File.ReadAllText(SessionFile) };
+                if (onInitComplete != null) onInitComplete();
+            });
         }
         public static void ActivateApp() { }
 
@@ -78,6 +86,7 @@ namespace Facebook.Unity
                 if (LoginOutcome == LoginOutcome.Success)
                 {
                     AccessToken.CurrentAccessToken = new AccessToken { TokenString = "test-token-" + (string)Data["me"]["id"], UserId = (string)Data["me"]["id"], Permissions = permissions };
+                    File.WriteAllText(SessionFile, AccessToken.CurrentAccessToken.UserId);
                     result.AccessToken = AccessToken.CurrentAccessToken;
                 }
                 else if (LoginOutcome == LoginOutcome.Cancel) result.Cancelled = true;
@@ -87,7 +96,7 @@ namespace Facebook.Unity
             });
         }
 
-        public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+        public static void LogOut() { AccessToken.CurrentAccessToken = null; File.Delete(SessionFile); }
 
         /// <summary>Answers /me and /me/friends (with ?fields=...) from the test user's data.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)

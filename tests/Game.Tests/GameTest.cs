@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
@@ -55,7 +56,11 @@ namespace Game.Tests
             try
             {
                 Type type = context.LoadFromAssemblyName(new AssemblyName("Game.Tests")).GetType(GetType().FullName);
-                type.GetMethod(test, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Activator.CreateInstance(type), null);
+                // BinaryFormatter finds the game's types by name: they must come from this load.
+                using (context.EnterContextualReflection())
+                {
+                    type.GetMethod(test, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Activator.CreateInstance(type), null);
+                }
             }
             catch (TargetInvocationException ex)
             {
@@ -76,7 +81,7 @@ namespace Game.Tests
         protected static void Boot()
         {
             Program.Start();
-            Expect(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName) || Loaded(GameSceneConstants.UniverseSelectionSceneName), 10), "the launch loads the next scene");
+            Expect(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName) || Loaded(GameSceneConstants.UniverseSelectionSceneName), 10), "the launch loads the next scene" + string.Concat(Engine.Exceptions.Select(e => "; " + e)));
         }
 
         /// <summary>Opens the game scene on a level, as the home scene's level buttons do.</summary>

@@ -1,0 +1,159 @@
+using System.Linq;
+using Android;
+using Facebook.Unity;
+using FendaVex;
+using Newtonsoft.Json.Linq;
+using Servers;
+using UnityEngine;
+using UnityEngine.UI;
+using User;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SocialAndServicesTests : GameTest
+    {
+        private static World FirstClassicalWorld { get { return GameModels.ClassicalMusicUniverse.Worlds[0]; } }
+
+        /// <summary>A friend who already plays, halfway through the first classical level.</summary>
+        private static void FriendOnTheBackend()
+        {
+            WebServers.Users["1000002"] = new JObject
+            {
+                { "id", "1000002" }, { "user_name", "Ada Friend" }, { "friend_ids", new JArray("1000001") },
+                { "universes", new JObject { { GameModels.ClassicalMusicUniverseId, new JObject { { "universe_id", GameModels.ClassicalMusicUniverseId }, { "progress", 0.5 } } } } }
+            };
+        }
+
+        [Fact]
+        public void FacebookConnectFromTheBannerSyncsTheUserAndShowsFriendsOnTheTrack()
+        {
+            if (Isolated()) return;
+            FriendOnTheBackend();
+            Boot();
+            GameController game = OpenLevel(FirstClassicalWorld, 0);
+            Program.Command("click FacebookBanner");
+            Engine.Run(1f);
+
+            UserSocialModule social = UserManager.GetInstance().SocialModule;
+            Assert.Equal(UserSocialModule.ConnectionStatus.connected, social.connectionStatus);
+            Assert.Equal(2, social.FacebookFriends.Count);
+            Assert.NotNull(social.userSprite);
+            Assert.Contains(WebServers.Received["api.game-backend.example"], r => r.StartsWith("POST /v1/user/1000001 ") && r.Contains("\"1000002\""));
+            Assert.Contains(WebServers.Received["demographics.example"], r => r.Contains("\"fid\":\"1000001\""));
+            Assert.Contains("Fconnect", FB.LoggedEvents);
+            Assert.Equal("New skin unlocked: Blue Unicorn", GameObject.Find("Title").GetComponent<Text>().text);
+            Program.Command("click CloseButton");
+            Assert.NotNull(GameObject.Find("FacebookLeaderboard"));
+            Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.name == "LeaderboardRank" && t.text == "#1");
+
+            // The friend's marker is set on the track where the friend stands.
+            Program.Command("click StartButton");
+            Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<InGameFriendProgressIndicator>().Any(i => i.gameObject.activeInHierarchy), 5));
+        }
+
+        [Fact]
+        public void FailedOrOfflineFacebookConnectLeavesThePlayerDisconnected()
+        {
+            if (Isolated()) return;
+            Boot();
+            OpenLevel(FirstClassicalWorld, 0);
+            FB.LoginOutcome = LoginOutcome.Fail;
+            Program.Command("click FacebookBanner");
+            Engine.Run(0.5f);
+            Assert.Equal(UserSocialModule.ConnectionStatus.notConnected, UserManager.GetInstance().SocialModule.connectionStatus);
+            Assert.NotNull(GameObject.Find("FacebookConnect"));
+
+            Application.NetworkAvailable = false;
+            Program.Command("click FacebookBanner");
+            Assert.Equal("no_internet_popup_title".translate(), MNPopup.Current.title);
+            Assert.Equal(UserSocialModule.ConnectionStatus.notConnected, UserManager.GetInstance().SocialModule.connectionStatus);
+        }
+
+        [Fact]
+        public void ScoresGoToTheBackendAndJoinedFriendsBringASnailGift()
+        {
+            if (Isolated()) return;
+            FriendOnTheBackend();
+            Boot();
+            UserManager.GetInstance().MarkTutorialAsDiscovered();
+            UserManager.GetInstance().MarkReadyForAdventureScreenAsSeen();
+            GameController game = OpenLevel(FirstClassicalWorld, 0);
+            Program.Command("click FacebookBanner");
+            Engine.Run(1f);
+            Program.Command("click CloseButton");
+            Program.Command("click StartButton");
+            Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 5));
+            Engine.Run(1f);
+            Assert.Contains(WebServers.Received["api.game-backend.example"], r => r.StartsWith("POST /v1/user/score/1000001"));
+            JObject report = JObject.Parse(WebServers.Received["ltv.example"].Select(r => JObject.Parse(r.Substring(r.IndexOf('{')))).Last(e => (string)e["event"] == "game_report")["params"]["report"].ToString());
+            Assert.Equal(FirstClassicalWorld.Levels[0].UniqueKey, (string)report["start_lvl"]);
+            Assert.Equal(GameModels.ClassicalMusicUniverseId, (string)report["universe_id"]);
+            Restart(nameof(NextLaunchGetsTheGift));
+        }
+
+        private void NextLaunchGetsTheGift()
+        {
+            if (Isolated()) return;
+            FriendOnTheBackend();
+            // The backend still knows the player and the friends synced at the last start.
+            WebServers.Users["1000001"] = new JObject { { "id", "1000001" }, { "friend_ids", new JArray("1000002") }, { "universes", new JObject() } };
+            Boot();
+            Assert.True(Engine.RunUntil(() => !Loaded(GameSceneConstants.LaunchSceneName), 10));
+            Assert.Contains(WebServers.Received["api.game-backend.example"], r => r.Contains("/v1/gift/1000001"));
+
+            Engine.Frame();
+            Assert.NotNull(GameObject.Find("NewFriendsConnectedPopup"));
+            Assert.Equal("+1", GameObject.Find("NewFriendsConnectedPopup").transform.Find("Count").GetComponent<Text>().text);
+            Assert.Equal(1, ApplicationGraph.GetConsumablesManager().GetOrCreateConsumable<Consumables.SnailBonus>().CurrentAmount);
+        }
+
+        [Fact]
+        public void EndInstallationIsCreatedOnceThenUpdated()
+        {
+            if (Isolated()) return;
+            Boot();
+            Engine.Run(1f);
+            Assert.Single(WebServers.Received["end-sdk.example"], r => r.Contains("/_Installation/create"));
+            Assert.Single(WebServers.Installations);
+            Restart(nameof(NextLaunchUpdatesTheInstallation));
+        }
+
+        private void NextLaunchUpdatesTheInstallation()
+        {
+            if (Isolated()) return;
+            Boot();
+            Engine.Run(1f);
+            Assert.DoesNotContain(WebServers.Received["end-sdk.example"], r => r.Contains("/_Installation/create"));
+            Assert.Contains(WebServers.Received["end-sdk.example"], r => r.StartsWith("POST /0.4/object/_Installation/"));
+        }
+
+        [Fact]
+        public void DeviceServicesAnswerTheBackKeyVolumeShareAndNotifications()
+        {
+            if (Isolated()) return;
+            Boot();
+            Assert.Contains(AndroidDevice.Requests, r => r.StartsWith("notification daily-reward"));
+            GameController game = OpenLevel(FirstClassicalWorld, 0);
+
+            Program.Command("click VolumeSwitch");
+            Assert.True(MusicController.GetInstance().IsMute());
+            Program.Command("click VolumeSwitch");
+            Assert.False(MusicController.GetInstance().IsMute());
+
+            Program.Command("click StartButton");
+            Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 5));
+            Engine.Run(1.5f);
+            Program.Command("click ShareButton");
+            Engine.Run(0.5f);
+            Assert.Contains(AndroidDevice.Requests, r => r.StartsWith("share") && r.Contains(".png"));
+
+            Program.Command("click LeaderboardButton");
+            Program.Command("back");
+            Engine.Run(0.3f);
+            Assert.Equal("FenroVio Music", MNPopup.Current.title);
+            Program.Command("popup " + "popup_quit_app_positive_action".translate());
+            Assert.True(Application.QuitRequested);
+        }
+    }
+}
