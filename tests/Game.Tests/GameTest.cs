@@ -19,7 +19,8 @@ namespace Game.Tests
     public abstract class GameTest
     {
         private const string RestartData = "GAME_TEST_RESTART_DATA";
-        private static readonly string[] GameAssemblies = { "Game", "Stubs", "Host", "Game.Tests" };
+        // The BinaryFormatter keeps a cache of the types it has read: each load needs its own.
+        private static readonly string[] GameAssemblies = { "Game", "Stubs", "Host", "Game.Tests", "System.Runtime.Serialization.Formatters" };
 
         private class TestContext : AssemblyLoadContext
         {
@@ -72,6 +73,14 @@ namespace Game.Tests
             }
         }
     
+        /// <summary>Read after the boot, once the texts that GameModels translates are loaded.</summary>
+        protected static World FirstClassicalWorld { get { return GameModels.ClassicalMusicUniverse.Worlds[0]; } }
+
+        protected static string Text(string name)
+        {
+            return GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+        }
+
         protected static bool Loaded(string scene)
         {
             return SceneManager.GetSceneByName(scene).isLoaded;

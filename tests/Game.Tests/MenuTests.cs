@@ -59,7 +59,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SettingsMenuSavesTheQualityAndReplaysTheTutorial()
+        public void SettingsMenuSavesTheQualityAndReplaysTheTutorialWhichCanBeSkipped()
         {
             if (Isolated()) return;
             AfterTutorial(nameof(SettingsFromTheUniverseSelection));
@@ -88,7 +88,9 @@ namespace Game.Tests
             Program.Command("click TutorialButton");
             Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName), 2));
             Assert.Equal(GameModels.TutorialUniverse.Worlds[0], GameController.Instance.getCurrentWorld());
-            Assert.NotNull(GameObject.Find("SkipTutoButton"));
+            Program.Command("click SkipTutoButton");
+            Program.Command("popup Skip");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.UniverseSelectionSceneName), 2));
             Restart(nameof(QualityIsKept));
         }
 

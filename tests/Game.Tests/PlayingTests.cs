@@ -9,20 +9,12 @@ namespace Game.Tests
 {
     public class PlayingTests : GameTest
     {
-        // Read after the boot, once the texts that GameModels translates are loaded.
-        private static World FirstClassicalWorld { get { return GameModels.ClassicalMusicUniverse.Worlds[0]; } }
-
         private static GameController StartLevel(World world, int levelIndex)
         {
             GameController game = OpenLevel(world, levelIndex);
             Program.Command("click StartButton");
             Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Playing, 2));
             return game;
-        }
-
-        private static string Text(string name)
-        {
-            return GameObject.Find(name).GetComponent<Text>().text;
         }
 
         [Fact]

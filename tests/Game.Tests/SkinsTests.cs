@@ -10,11 +10,6 @@ namespace Game.Tests
 {
     public class SkinsTests : GameTest
     {
-        private static string Text(string name)
-        {
-            return GameObject.Find(name).GetComponent<Text>().text;
-        }
-
         [Fact]
         public void SkinChooserShowsLocksRefusesUnpaidPurchaseAndKeepsTheChoice()
         {

@@ -14,8 +14,6 @@ namespace Game.Tests
 {
     public class SnailSkipPurchaseAdsTests : GameTest
     {
-        private static World FirstClassicalWorld { get { return GameModels.ClassicalMusicUniverse.Worlds[0]; } }
-
         private static T Consumable<T>() where T : global::Consumable, new()
         {
             return ApplicationGraph.GetConsumablesManager().GetOrCreateConsumable<T>();

@@ -13,8 +13,6 @@ namespace Game.Tests
 {
     public class SocialAndServicesTests : GameTest
     {
-        private static World FirstClassicalWorld { get { return GameModels.ClassicalMusicUniverse.Worlds[0]; } }
-
         /// <summary>A friend who already plays, halfway through the first classical level.</summary>
         private static void FriendOnTheBackend()
         {
