@@ -114,7 +114,7 @@ public static class Program
     public static void Show()
     {
         for (int i = 0; i < SceneManager.sceneCount; i++) Console.WriteLine("scene " + SceneManager.GetSceneAt(i).name);
-        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text))) Console.WriteLine("text " + text.name + ": " + text.text);
+        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.isActiveAndEnabled && t.color.a > 0 && !string.IsNullOrEmpty(t.text))) Console.WriteLine("text " + text.name + ": " + text.text);
         foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.isActiveAndEnabled)) Console.WriteLine("button " + button.name + (button.interactable ? "" : " (disabled)"));
         if (MNPopup.Current != null) Console.WriteLine("popup " + MNPopup.Current.title + ": " + MNPopup.Current.message + " [" + string.Join(" | ", MNPopup.Current.actions.Select(a => a.Key)) + "]");
     }

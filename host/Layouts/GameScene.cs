@@ -267,6 +267,8 @@ namespace Layouts
             game.GameTutoManager.HandElements = new[] { Layout.Add<Image>("Hand", game.GameTutoManager.Content.transform, false).gameObject };
             game.NextWorldAnnouncementText = Layout.Text<TranslatedUIText>("NextWorldAnnouncement", canvas.transform, "ingame_next_world");
             game.NextWorldNameText = Layout.Text<TranslatedUIText>("NextWorldName", canvas.transform, "");
+            // Both are clear until a world transition fades them in.
+            game.NextWorldAnnouncementText.color = game.NextWorldNameText.color = Color.clear;
             game.CongratulationText = Layout.Text<Text>("CongratulationText", canvas.transform, "", false).gameObject;
         }
 
