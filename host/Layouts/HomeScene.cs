@@ -13,9 +13,7 @@ namespace Layouts
         public static void Build()
         {
             Layout.Add<Camera>("HomeCamera");
-            var canvas = Layout.Canvas("HomeCanvas");
-            var banner = canvas.gameObject.AddComponent<BannerUIManager>();
-            banner.ContentAboveBanner = canvas.gameObject.AddComponent<RectTransform>() as RectTransform;
+            var canvas = Layout.BannerCanvas("HomeCanvas");
             var home = Layout.Add<HomeController>("HomeController");
             var buttons = home.gameObject.AddComponent<ButtonController>();
             home.unicornUnlock = LaunchScene.UnicornUnlockPopup(null);

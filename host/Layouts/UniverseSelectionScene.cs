@@ -12,9 +12,7 @@ namespace Layouts
         public static void Build()
         {
             Layout.Add<Camera>("UniverseSelectionCamera");
-            var canvas = Layout.Canvas("UniverseSelectionCanvas");
-            var banner = canvas.gameObject.AddComponent<BannerUIManager>();
-            banner.ContentAboveBanner = canvas.gameObject.AddComponent<RectTransform>() as RectTransform;
+            var canvas = Layout.BannerCanvas("UniverseSelectionCanvas");
             foreach (NewUniverseIndicator.NewUniverseId universe in new[] { NewUniverseIndicator.NewUniverseId.Universe2, NewUniverseIndicator.NewUniverseId.Universe3 })
             {
                 var marker = Layout.Add<NewUniverseIndicator>("New" + universe, canvas.transform);
