@@ -38,7 +38,8 @@ namespace Servers
             Register("ads-backend.example", r => Json(CrossPromoAds));
             Register("demographics.example", r => Json(new JObject { { "ok", true } }));
             Register("ltv.example", r => Json(new JObject { { "ok", true } }));
-            Register("images.example", r => new WebResponse { Body = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==") });
+            // Pictures are a blank pixel; videos a blank file of a video's size (256 KB).
+            Register("images.example", r => new WebResponse { Body = r.Path.EndsWith(".mp4") ? new byte[256 * 1024] : Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==") });
         }
 
         private static void Register(string host, Func<WebRequest, WebResponse> server)

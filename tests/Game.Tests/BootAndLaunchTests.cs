@@ -1,4 +1,6 @@
 using MainAssetBundle;
+using Newtonsoft.Json.Linq;
+using Servers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -48,6 +50,30 @@ namespace Game.Tests
             Program.Start();
             Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName) && !Loaded(GameSceneConstants.LaunchSceneName), 15));
             Assert.Equal(2, LaunchPersistence.GetInstance().getNumberOfApplicationLaunch());
+        }
+
+        [Fact]
+        public void LaterLaunchShowsTheCrossPromoVideoUntilClosed()
+        {
+            if (Isolated()) return;
+            Boot();
+            Restart(nameof(LaunchWithACrossPromo));
+        }
+
+        private void LaunchWithACrossPromo()
+        {
+            if (Isolated()) return;
+            WebServers.CrossPromoAds = new JObject { { "ads", new JArray(new JObject {
+                { "id", "promo-1" }, { "link", "https://images.example/promo-1.mp4" },
+                { "redirect_link", "https://store.example/promo-1" }, { "image_link", "https://images.example/promo-1.png" } }) } };
+            Program.Start();
+            Assert.True(Engine.RunUntil(() => GameObject.Find("VideoContainer") != null, 10));
+            Assert.True(Loaded(GameSceneConstants.LaunchSceneName));
+            Engine.Run(RemoteSettingsWrapper.launchInterstitialLoadingTimeOutInSec + 1);
+            Assert.True(Loaded(GameSceneConstants.LaunchSceneName));
+
+            Program.Command("click CloseInterstitialButton");
+            Assert.True(Engine.RunUntil(() => !Loaded(GameSceneConstants.LaunchSceneName), 2));
         }
 
         [Fact]
