@@ -49,6 +49,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReachingALevelThatGivesASkinUnlocksItAndShowsItAfterTheGame()
+        {
+            if (Isolated()) return;
+            Boot();
+            Level level = FirstClassicalWorld.Levels.First(l => l.IdOfSkinToUnlock != null);
+            GameController game = OpenLevel(FirstClassicalWorld, level.Index - 1);
+            Program.Command("click StartButton");
+            Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(level), 20));
+            Skin skin = ApplicationGraph.GetSkinSelector().GetSkinById(level.IdOfSkinToUnlock);
+            Assert.True(UserManager.GetInstance().IsSkinAvailable(skin));
+            Assert.True(UserManager.GetInstance().HasNewSkins());
+
+            Assert.True(Engine.RunUntil(() => GameObject.Find("Title") != null, 10));
+            Assert.Equal("New skin unlocked: " + skin.Name, Text("Title"));
+            Program.Command("click CloseButton");
+            Assert.Null(GameObject.Find("UnicornCanvas"));
+        }
+
+        [Fact]
         public void ReachingTheEvolveScoreOffersTheEvolvedSkinForAVideo()
         {
             if (Isolated()) return;
