@@ -22,7 +22,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void UniverseSelectionShowsTheCongratulationsOnceThenTheDailySnailBonus()
+        public void UniverseSelectionShowsTheCongratulationsOnceThenTheDailySnailBonusWithTheBirthdayBonus()
         {
             if (Isolated()) return;
             AfterTutorial(nameof(FirstVisitShowsCongratulations));
@@ -39,21 +39,22 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("CongratulationsText"));
             Assert.True(UserManager.GetInstance().HasSeenReadyForAdventureScreen());
 
-            // The daily bonus was last collected 13 hours ago.
+            // The daily bonus was last collected 13 hours ago, and today is the player's birthday.
+            UserManager.GetInstance().SetUserBirthday(DateTime.Now.Month, DateTime.Now.Day);
             using (FileStream file = File.Create(Application.persistentDataPath + "/last-snail-bonus-collected-time.dat"))
             {
                 new BinaryFormatter().Serialize(file, DateTime.UtcNow.AddHours(-13));
             }
-            Restart(nameof(NextVisitCollectsTheDailySnailBonus));
+            Restart(nameof(NextVisitCollectsTheBirthdaySnailBonus));
         }
 
-        private void NextVisitCollectsTheDailySnailBonus()
+        private void NextVisitCollectsTheBirthdaySnailBonus()
         {
             if (Isolated()) return;
             Boot();
             Assert.Null(GameObject.Find("CongratulationsText"));
             Assert.NotNull(GameObject.Find("PopUpWinSnailBonus"));
-            Assert.Equal(1, ApplicationGraph.GetConsumablesManager().GetOrCreateConsumable<Consumables.SnailBonus>().CurrentAmount);
+            Assert.Equal(Consumables.SnailBonusCollector.NumberOfSnailBonusWonOnBirthday, ApplicationGraph.GetConsumablesManager().GetOrCreateConsumable<Consumables.SnailBonus>().CurrentAmount);
             Program.Command("click SnailContinueButton");
             Assert.Null(GameObject.Find("PopUpWinSnailBonus"));
         }
