@@ -85,13 +85,11 @@ namespace Layouts
             skin.checkpointPrefab = Engine.Prefab(CheckpointPrefab);
             skin.endPrefab = Engine.Prefab(StartEndPrefab);
             skin.skyboxMaterial = Layout.Material(universeId + "Sky");
-            skin.playerPrefab = Engine.Prefab(() => Layout.Object(universeId + "Player"));
             skin.ParticlesPrefab = Engine.Prefab(() => Layout.Add<ParticleSystem>(universeId + "Particles").gameObject);
             skin.StartPlatformSprite = Layout.Sprite("StartPlatform");
             skin.EndPlatformSprite = Layout.Sprite("EndPlatform");
             skin.StartPlatformTexture = new Texture2D(4, 4);
             skin.EndPlatformTexture = new Texture2D(4, 4);
-            skin.SelectionBackground = Layout.Sprite(universeId + "Background");
             return skin;
         }
 
@@ -99,12 +97,10 @@ namespace Layouts
         {
             var skin = Layout.Add<WorldSkinManager>(worldId, parent);
             skin.worldId = worldId;
-            skin.titleIconSprite = Layout.Sprite("TitleIcon");
             skin.availableBackgroundSprite = Layout.Sprite("AvailableBackground");
             skin.lockedBackgroundSprite = Layout.Sprite("LockedBackground");
             skin.padlockSprite = Layout.Sprite("Padlock");
             skin.platformMaterial = Layout.Material("Platform");
-            skin.PlatformMaterialAndroid = Layout.Material("PlatformAndroid");
             return skin;
         }
 

@@ -19,7 +19,6 @@ namespace Layouts
             // Awake runs in this order: GameController's reads the banner space's instance and the
             // player's mover, and the camera's reads GameController's instance.
             var bannerSpace = Layout.Add<BannerUIManager>("BannerSpace");
-            bannerSpace.BannerHeight = 150;
             PlayerBehaviour player = Player();
             var game = Layout.Add<GameController>("GameController");
             game.Unicorn = player;
@@ -29,7 +28,6 @@ namespace Layouts
             skin.PlayerBehaviour = player;
             skin.GameController = game;
             game.SnailTimeFactor = 0.7f;
-            game.PlayerJumpForce = 10f;
             game.gameObject.AddComponent<GameSceneController>();
             var buttons = game.gameObject.AddComponent<IngameButtonController>();
 
@@ -118,7 +116,6 @@ namespace Layouts
             Layout.Button("SkinVideoButton", offers.VideoRewardContainer.transform, offers.OnRewardedVideo);
             offers.UnlockUnicornPopup = game.unicornUnlock.gameObject;
             offers.LoadingScreen = game.LoadingScreen;
-            offers.EndTutoRewardSkin = ApplicationGraph.GetSkinSelector().GetSkinById(SkinConstants.EndTutoRewardSkinId);
             return canvas.gameObject;
         }
 

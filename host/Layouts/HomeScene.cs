@@ -66,9 +66,6 @@ namespace Layouts
             button.lockIndex.forceDisableTranslation = true;
             button.padlockImage = Layout.Add<Image>("Padlock", button.transform, false);
             button.scoreMaxBorderImage = Layout.Add<Image>("ScoreMaxBorder", button.transform, false);
-            button.completedImage = Layout.Add<Image>("Crown", button.transform);
-            button.UncompletedCrown = Layout.Sprite("UncompletedCrown");
-            button.CompletedCrown = Layout.Sprite("CompletedCrown");
             button.firstStarImage = Star("Star1", button.transform);
             button.secStarImage = Star("Star2", button.transform);
             button.thirdStarImage = Star("Star3", button.transform);
