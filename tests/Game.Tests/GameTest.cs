@@ -81,6 +81,12 @@ namespace Game.Tests
             return GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;
         }
 
+        /// <summary>The installation as the End SDK keeps it on the device.</summary>
+        protected static Newtonsoft.Json.Linq.JObject Installation()
+        {
+            return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Application.persistentDataPath + "/end-sdk-installation"));
+        }
+
         protected static bool Loaded(string scene)
         {
             return SceneManager.GetSceneByName(scene).isLoaded;

@@ -137,6 +137,7 @@ namespace Game.Tests
             Program.Command("click NoAdsButton");
             Engine.Run(0.5f);
             Assert.True(UserManager.GetInstance().HasNoAds());
+            Assert.Contains("no-ads", Installation()["Channels"].Select(c => (string)c));
             Assert.False(BannerUIManager.instance.BannerShown);
             Assert.Null(GameObject.Find("NoAdsButton"));
             DieAgain(game);

@@ -40,6 +40,7 @@ namespace Game.Tests
             Assert.Contains(WebServers.Received["api.game-backend.example"], r => r.StartsWith("POST /v1/user/1000001 ") && r.Contains("\"1000002\""));
             Assert.Contains(WebServers.Received["demographics.example"], r => r.Contains("\"fid\":\"1000001\""));
             Assert.Contains("Fconnect", FB.LoggedEvents);
+            Assert.Contains("fconnect", Installation()["Channels"].Select(c => (string)c));
             Assert.Equal("New skin unlocked: Blue Unicorn", GameObject.Find("Title").GetComponent<Text>().text);
             Program.Command("click CloseButton");
             Assert.NotNull(GameObject.Find("FacebookLeaderboard"));
@@ -114,6 +115,7 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.Single(WebServers.Received["end-sdk.example"], r => r.Contains("/_Installation/create"));
             Assert.Single(WebServers.Installations);
+            Assert.False(string.IsNullOrEmpty((string)Installation()["DeviceToken"]));
             Restart(nameof(NextLaunchUpdatesTheInstallation));
         }
 
