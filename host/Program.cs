@@ -1,6 +1,7 @@
 // The start: does the Unity player's part for the game in src/. It registers the scenes and
 // prefabs of host/Layouts, loads the first scene and runs frames as the typed commands ask.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -51,8 +52,8 @@ public static class Program
                 return true;
             case "tap":
                 Input.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
-                Transform area = UnityEngine.Object.FindObjectsOfType<Transform>().LastOrDefault(t => t.name == "TouchArea" && t.gameObject.activeInHierarchy);
-                if (area != null) Press(area.gameObject);
+                GameObject area = ActiveObjects("TouchArea").LastOrDefault();
+                if (area != null) Press(area);
                 Engine.Frame();
                 return true;
             case "click":
@@ -84,9 +85,15 @@ public static class Program
         int space = name.LastIndexOf(' ');
         if (space > 0 && int.TryParse(name.Substring(space + 1), out n)) name = name.Substring(0, space);
         else n = 1;
-        GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject).Skip(n - 1).FirstOrDefault();
+        GameObject target = ActiveObjects(name).Skip(n - 1).FirstOrDefault();
         if (target == null) Console.WriteLine("No active object " + name);
         else Press(target);
+    }
+
+    /// <summary>The active objects of that name, in the order they were made: later ones are drawn on top.</summary>
+    private static IEnumerable<GameObject> ActiveObjects(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.gameObject);
     }
 
     /// <summary>

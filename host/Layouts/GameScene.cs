@@ -143,10 +143,7 @@ namespace Layouts
             game.ScoreTopBarMenuUi = MakeScoreTopBar("MenuScoreTopBar", menu);
             game.MenuDeathCounter = Layout.Text<TranslatedUIText>("MenuDeathCounter", menu, "");
 
-            var start = Layout.Add<ButtonDown>("StartButton", menu);
-            start.rectTransform = start.gameObject.AddComponent<RectTransform>() as RectTransform;
-            start.downEvent = new UnityEngine.Events.UnityEvent();
-            start.downEvent.AddListener(buttons.ClickedStart);
+            ButtonDown start = StartButton("StartButton", menu, buttons);
             Layout.Text<TranslatedUIText>("Label", start.transform, "ingame_start_button");
 
             var snail = Layout.Add<StartWithSnailModeButton>("StartWithSnailButton", menu);
@@ -210,15 +207,22 @@ namespace Layouts
             return start;
         }
 
+        /// <summary>A start button: it starts the game when pressed down.</summary>
+        private static ButtonDown StartButton(string name, Transform parent, IngameButtonController buttons)
+        {
+            var start = Layout.Add<ButtonDown>(name, parent);
+            start.rectTransform = start.gameObject.AddComponent<RectTransform>() as RectTransform;
+            start.downEvent = new UnityEngine.Events.UnityEvent();
+            start.downEvent.AddListener(buttons.ClickedStart);
+            return start;
+        }
+
         private static void TutorialMenuCanvas(GameController game, IngameButtonController buttons)
         {
             Canvas canvas = Layout.Canvas("MenuTutoUICanvas", null, false);
             game.MenuTutoUICanvas = canvas.gameObject;
             game.MenuTutoUICanvasAnimator = canvas.gameObject.AddComponent<Animator>();
-            var start = Layout.Add<ButtonDown>("TutoStartButton", canvas.transform);
-            start.rectTransform = start.gameObject.AddComponent<RectTransform>() as RectTransform;
-            start.downEvent = new UnityEngine.Events.UnityEvent();
-            start.downEvent.AddListener(buttons.ClickedStart);
+            StartButton("TutoStartButton", canvas.transform, buttons);
             Button skipTuto = Layout.Button("SkipTutoButton", canvas.transform, null);
             skipTuto.onClick.AddListener(skipTuto.gameObject.AddComponent<SkipTutoButton>().OnSkipTutoButtonClicked);
 

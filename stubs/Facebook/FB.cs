@@ -72,7 +72,11 @@ namespace Facebook.Unity
             Engine.Later(() =>
             {
                 IsInitialized = true;
-                if (File.Exists(SessionFile)) AccessToken.CurrentAccessToken = new AccessToken { TokenString = "test-token-" + File.ReadAllText(SessionFile), UserId = File.ReadAllText(SessionFile) };
+                if (File.Exists(SessionFile))
+                {
+                    string userId = File.ReadAllText(SessionFile);
+                    AccessToken.CurrentAccessToken = new AccessToken { TokenString = "test-token-" + userId, UserId = userId };
+                }
                 if (onInitComplete != null) onInitComplete();
             });
         }

@@ -127,9 +127,10 @@ namespace UnityEngine
             float best = maxDistance;
             foreach (Collider c in Colliders())
             {
-                if (c.isTrigger || c.bounds.Contains(origin)) continue;
+                if (c.isTrigger) continue;
+                Bounds box = c.bounds;
                 float t;
-                if (RayBox(origin, d, c.bounds, out t) && t <= best) { best = t; hit = new RaycastHit { collider = c, distance = t, point = origin + d * t, normal = -d }; }
+                if (!box.Contains(origin) && RayBox(origin, d, box, out t) && t <= best) { best = t; hit = new RaycastHit { collider = c, distance = t, point = origin + d * t, normal = -d }; }
             }
             return hit.collider != null;
         }
@@ -150,14 +151,14 @@ namespace UnityEngine
         }
 
         /// <summary>A falling body stops on the top of the solid box it comes down on.</summary>
-        private static void Land(Rigidbody rb)
+        private static void Land(Rigidbody rb, Collider[] colliders)
         {
             if (rb.velocity.y > 0) return;
             foreach (Collider own in rb.GetComponentsInChildren<Collider>())
             {
                 if (own.isTrigger || !own.enabled) continue;
                 Bounds body = own.bounds;
-                foreach (Collider c in Colliders())
+                foreach (Collider c in colliders)
                 {
                     if (c.isTrigger || c.transform.root == rb.transform.root) continue;
                     Bounds box = c.bounds;
@@ -172,6 +173,8 @@ namespace UnityEngine
         /// <summary>One fixed step: bodies move, then meeting boxes raise OnTriggerEnter.</summary>
         internal static void Simulate(float dt)
         {
+            // Moving bodies adds or removes no collider: one list serves the whole step.
+            Collider[] all = Colliders();
             foreach (GameObject go in Engine.SceneObjects())
             {
                 if (!go.activeInHierarchy) continue;
@@ -186,10 +189,9 @@ namespace UnityEngine
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
                     rb.position += v * dt;
-                    Land(rb);
+                    Land(rb, all);
                 }
             }
-            Collider[] all = Colliders();
             // Each collider's body, root and box are read once a step, not once a pair.
             bool[] hasBody = all.Select(c => c.attachedRigidbody != null).ToArray();
             Transform[] roots = all.Select(c => c.transform.root).ToArray();

@@ -123,21 +123,20 @@ namespace Game.Tests
             {
                 if (done()) return true;
                 GameController game = GameController.Instance;
-                if (game && game.GetCurrentGameState() == GameUtils.State.Frozen)
-                {
-                    Program.Command("tap");
-                }
-                else if (game && game.GetCurrentGameState() == GameUtils.State.Playing)
+                bool tap = game && game.GetCurrentGameState() == GameUtils.State.Frozen;
+                if (game && game.GetCurrentGameState() == GameUtils.State.Playing)
                 {
                     var queue = (System.Collections.IList)actions.GetValue(game);
                     if (queue.Count > 0)
                     {
                         object next = queue[0];
                         float due = ((GameSegment)next.GetType().GetField("GameSegment").GetValue(next)).EndTime + offset;
-                        if (due - (float)playTime.GetValue(game) < Engine.FrameTime * 0.51f) Program.Command("tap");
+                        tap = due - (float)playTime.GetValue(game) < Engine.FrameTime * 0.51f;
                     }
                 }
-                Engine.Frame();
+                // The tap command runs its own frame.
+                if (tap) Program.Command("tap");
+                else Engine.Frame();
             }
             return done();
         }

@@ -107,7 +107,7 @@ namespace Game.Tests
         {
             if (Isolated()) return;
             Boot();
-            World world = GameModels.ClassicalMusicUniverse.Worlds[0];
+            World world = FirstClassicalWorld;
             UserManager.GetInstance().UnlockLevel(world.Levels[1]);
             UserManager.GetInstance().SetPointsEarned(world.Levels[0], 100f);
             OpenLevel(world, 0);

@@ -15,7 +15,7 @@ namespace Game.Tests
         {
             if (Isolated()) return;
             Boot();
-            OpenLevel(GameModels.ClassicalMusicUniverse.Worlds[0], 0);
+            OpenLevel(FirstClassicalWorld, 0);
             Program.Command("click SkinChooserButton");
             Engine.Run(0.2f);
             SkinSelector selector = ApplicationGraph.GetSkinSelector();
@@ -72,7 +72,7 @@ namespace Game.Tests
         {
             if (Isolated()) return;
             Boot();
-            World world = GameModels.ClassicalMusicUniverse.Worlds[0];
+            World world = FirstClassicalWorld;
             int evolveLevel = (int)GameModels.EvolveUnicorn.MandatoryMinimumScore;
             OpenLevel(world, evolveLevel - 1);
             Program.Command("click StartButton");
