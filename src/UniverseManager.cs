@@ -25,6 +25,13 @@ public class UniverseManager : MonoBehaviour
         return _currentUniverseId ?? GameModels.GetFirstUniverseId();
     }
 
+    /// <summary>The universe chosen in the universe list, in place of any world left to load.</summary>
+    public void SetCurrentUniverseId(string universeId)
+    {
+        ApplicationGraph.GetGameSceneBundle().ConsumeWorldToLoad();
+        _currentUniverseId = universeId;
+    }
+
     public UniverseSkinManager GetCurrentUniverseSkin()
     {
         return UniverseAllSkinManager.GetUniverseSkinForUniverseId(GetCurrentUniverseId());

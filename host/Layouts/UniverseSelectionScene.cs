@@ -1,5 +1,6 @@
 // UniverseSelectionScene: the universe list's popups (congratulations, daily snail bonus, friends
-// who joined, notification prompts), the new-universe markers and the settings button.
+// who joined, notification prompts), the universe list with its new-universe markers and the
+// settings button.
 using Consumables;
 using FendaVex;
 using UniversesSelectionScene;
@@ -13,11 +14,19 @@ namespace Layouts
         {
             Layout.Add<Camera>("UniverseSelectionCamera");
             var canvas = Layout.BannerCanvas("UniverseSelectionCanvas");
-            foreach (NewUniverseIndicator.NewUniverseId universe in new[] { NewUniverseIndicator.NewUniverseId.Universe2, NewUniverseIndicator.NewUniverseId.Universe3 })
+            foreach (Universe universe in GameModels.GetAllUniverses())
             {
-                var marker = Layout.Add<NewUniverseIndicator>("New" + universe, canvas.transform);
-                marker.NewUniverseAreaId = NewUniverseIndicator.NewUniverseArea.UniverseSelection;
-                marker.UniverseId = universe;
+                var button = Layout.Button(universe.Id + "Button", canvas.transform, null);
+                var universeButton = button.gameObject.AddComponent<UniverseButton>();
+                universeButton.UniverseId = universe.Id;
+                button.onClick.AddListener(universeButton.OnUniverseButtonClicked);
+                Layout.Text<TranslatedUIText>("Title", button.transform, universe.Title).forceDisableTranslation = true;
+                NewUniverseIndicator.NewUniverseId marker = universe == GameModels.Nebulane ? NewUniverseIndicator.NewUniverseId.Universe2
+                    : universe == GameModels.CosmosUniverse ? NewUniverseIndicator.NewUniverseId.Universe3 : NewUniverseIndicator.NewUniverseId.Unknown;
+                if (marker == NewUniverseIndicator.NewUniverseId.Unknown) continue;
+                var indicator = Layout.Add<NewUniverseIndicator>("New" + marker, button.transform);
+                indicator.NewUniverseAreaId = NewUniverseIndicator.NewUniverseArea.UniverseSelection;
+                indicator.UniverseId = marker;
             }
             var settings = Layout.Button("SettingsButton", canvas.transform, null);
             settings.onClick.AddListener(settings.gameObject.AddComponent<SettingsButton>().OnSettingsButtonClicked);

@@ -104,7 +104,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TutorialPlaysThroughItsHandAndFreezesThenOpensTheUniverseSelection()
+        public void TutorialPlaysThroughItsHandAndFreezesThenTheUniverseListOpensTheFirstUniverse()
         {
             if (Isolated()) return;
             Program.Start();
@@ -119,6 +119,16 @@ namespace Game.Tests
 
             Assert.True(PlayInTime(() => Loaded(GameSceneConstants.UniverseSelectionSceneName), 60));
             Assert.True(UserManager.GetInstance().HasDiscoveredTutorial());
+
+            Program.Command("click " + GameModels.ClassicalMusicUniverseId + "Button");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.HomeSceneName), 2));
+            Engine.Run(0.2f);
+            Assert.True(GameObject.Find("Level1").GetComponent<Button>().enabled);
+            Assert.Equal(GameModels.GetUniverseById(GameModels.ClassicalMusicUniverseId).Worlds.Sum(w => w.Levels.Length), UnityEngine.Object.FindObjectsOfType<LevelSelectionButton>().Length);
+            Program.Command("click PlayButton");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName), 2));
+            Engine.Run(0.2f);
+            Assert.Equal(FirstClassicalWorld, GameController.Instance.getCurrentWorld());
             Assert.Empty(Engine.Exceptions);
         }
     }

@@ -85,7 +85,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void KeyOnItsWorldUnlocksTheUniverseAndMarksTheNewAreas()
+        public void KeyOnItsWorldUnlocksTheUniverseWhoseButtonOpensItAndClearsTheNewAreas()
         {
             if (Isolated()) return;
             Boot();
@@ -107,6 +107,17 @@ namespace Game.Tests
             Engine.Frame();
             Assert.NotNull(GameObject.Find("NewUniverse2"));
             Assert.Null(GameObject.Find("NewUniverse3"));
+
+            Program.Command("click " + GameModels.CosmosUniverseId + "Button");
+            Engine.Run(0.5f);
+            Assert.True(Loaded(GameSceneConstants.UniverseSelectionSceneName));
+            Program.Command("click " + nebulane.Id + "Button");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.HomeSceneName), 2));
+            Assert.Equal(nebulane.Worlds[0].Id, Object.FindObjectsOfType<LevelSelectionButton>().First().worldId);
+            Program.Command("click BackButton");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.UniverseSelectionSceneName), 2));
+            Engine.Frame();
+            Assert.Null(GameObject.Find("NewUniverse2"));
         }
     }
 }
