@@ -294,12 +294,12 @@ namespace Layouts
             popups.startButton = start;
             popups.LoadingScreen = game.LoadingScreen;
             popups.unicornUnlock = game.unicornUnlock;
-            popups.useSnailPopup = Reward("UseSnailPopup", popups.transform);
-            popups.inviteFriendsForSnailPopup = Reward("InviteFriendsForSnailPopup", popups.transform);
-            popups.watchVideoForSnailPopup = Reward("WatchVideoForSnailPopup", popups.transform);
-            popups.useSnailPopupAfterVideo = Reward("UseSnailAfterVideoPopup", popups.transform);
-            popups.giftSnailPopup = Reward("GiftSnailPopup", popups.transform);
-            popups.giftSkipLevelPopup = Reward("GiftSkipLevelPopup", popups.transform);
+            popups.useSnailPopup = Reward("UseSnailPopup", popups.transform, "use_snail_popup_question");
+            popups.inviteFriendsForSnailPopup = Reward("InviteFriendsForSnailPopup", popups.transform, "invite_friends_for_snail_popup_question");
+            popups.watchVideoForSnailPopup = Reward("WatchVideoForSnailPopup", popups.transform, "watch_video_for_snail_popup_question");
+            popups.useSnailPopupAfterVideo = Reward("UseSnailAfterVideoPopup", popups.transform, "use_snail_after_video_popup_question");
+            popups.giftSnailPopup = Reward("GiftSnailPopup", popups.transform, "gift_snail_popup_question");
+            popups.giftSkipLevelPopup = Reward("GiftSkipLevelPopup", popups.transform, "gift_skip_level_popup_question");
 
             var evolve = Layout.Add<EvolvePopupController>("EvolvePopup", popups.transform, false);
             evolve.StartSkinContainer = Layout.Object("StartSkin", evolve.transform);
@@ -346,13 +346,15 @@ namespace Layouts
             return snail;
         }
 
-        public static PopupGenericReward Reward(string name, Transform parent)
+        /// <summary>A yes/no reward popup, its question and answers held as English keys.</summary>
+        public static PopupGenericReward Reward(string name, Transform parent, string question)
         {
             var popup = Layout.Add<PopupGenericReward>(name, parent, false);
             popup.DelayInteractionEnablingAfterFirstAppear = true;
             popup.Count = Layout.Text<TranslatedUIText>("Count", popup.transform, "");
-            popup.Description = Layout.Text<TranslatedUIText>("Description", popup.transform, "");
-            popup.PositiveAnswerText = Layout.Text<TranslatedUIText>("PositiveAnswer", popup.transform, "");
+            popup.Description = Layout.Text<TranslatedUIText>("Description", popup.transform, question);
+            popup.PositiveAnswerText = Layout.Text<TranslatedUIText>("PositiveAnswer", popup.transform, "popup_yes");
+            Layout.Text<TranslatedUIText>("NegativeAnswer", popup.transform, "popup_no");
             Layout.Button(name + "Yes", popup.transform, popup.OnPositiveAnswerClicked);
             Layout.Button(name + "No", popup.transform, popup.OnNegativeAnswerClicked);
             return popup;

@@ -41,11 +41,11 @@ namespace Layouts
                 var connect = Layout.Add<FacebookConnectIncitement>("FacebookConnectIncitement" + (i + 1), home.facebookIncitement.transform, false);
                 connect.unicornUnlock = home.unicornUnlock;
                 connect.NotifactionAskRegistrationPopupScript = LaunchScene.NotificationPopup(connect.transform);
-                connect.PopupFBIncitement = GameScene.Reward("FacebookConnectPopup", connect.transform);
+                connect.PopupFBIncitement = GameScene.Reward("FacebookConnectPopup", connect.transform, "facebook_connect_popup_question");
                 home.facebookIncitement.fbConnectPopups[i] = connect;
             }
             var invite = Layout.Add<FacebookInviteFriendsIncitement>("FacebookInviteIncitement", home.facebookIncitement.transform, false);
-            invite.PopupFBInviteFriends = GameScene.Reward("FacebookInvitePopup", invite.transform);
+            invite.PopupFBInviteFriends = GameScene.Reward("FacebookInvitePopup", invite.transform, "facebook_invite_popup_question");
             home.facebookIncitement.inviteFriendsPopup = invite;
         }
 

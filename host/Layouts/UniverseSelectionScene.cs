@@ -41,7 +41,8 @@ namespace Layouts
             flow.AskPushRegistrationPopup = LaunchScene.NotificationPopup(flow.transform);
             flow.SnailBonusCollector = Layout.Add<SnailBonusCollector>("SnailBonusCollector", flow.transform);
             flow.SnailBonusCollector.PopUpWinSnailBonus = GameScene.SnailBonusPopup(flow.transform);
-            flow.NewFriendsConnectedPopup = GameScene.Reward("NewFriendsConnectedPopup", flow.transform);
+            flow.NewFriendsConnectedPopup = GameScene.Reward("NewFriendsConnectedPopup", flow.transform, "");
+            Layout.Text<TranslatedUIText>("Title", flow.NewFriendsConnectedPopup.transform, "friends_joined_popup_title");
         }
     }
 }

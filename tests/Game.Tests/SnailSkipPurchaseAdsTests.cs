@@ -111,6 +111,8 @@ namespace Game.Tests
             DieAgain(game);
             Assert.NotNull(GameObject.Find("GiftSkipLevelPopup"));
             Engine.Run(PopupGenericReward.InteractionEnablingDelay);
+            Assert.Equal("A gift for you: skip this level?", GameObject.Find("GiftSkipLevelPopup").transform.Find("Description").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("Skip to level 01", GameObject.Find("GiftSkipLevelPopup").transform.Find("PositiveAnswer").GetComponent<UnityEngine.UI.Text>().text);
             Program.Command("click GiftSkipLevelPopupYes");
             Assert.True(UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[1]));
         }

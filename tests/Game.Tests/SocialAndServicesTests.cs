@@ -65,7 +65,7 @@ namespace Game.Tests
 
             Application.NetworkAvailable = false;
             Program.Command("click FacebookBanner");
-            Assert.Equal("no_internet_popup_title".translate(), MNPopup.Current.title);
+            Assert.Equal("No internet connection", MNPopup.Current.title);
             Assert.Equal(UserSocialModule.ConnectionStatus.notConnected, UserManager.GetInstance().SocialModule.connectionStatus);
         }
 
@@ -104,6 +104,9 @@ namespace Game.Tests
             Engine.Frame();
             Assert.NotNull(GameObject.Find("NewFriendsConnectedPopup"));
             Assert.Equal("+1", GameObject.Find("NewFriendsConnectedPopup").transform.Find("Count").GetComponent<Text>().text);
+            Engine.Frame();
+            Assert.Equal("Your friends are here!", GameObject.Find("NewFriendsConnectedPopup").transform.Find("Title").GetComponent<Text>().text);
+            Assert.Equal("Ada Friend joined the game: 1 snail for you!", GameObject.Find("NewFriendsConnectedPopup").transform.Find("Description").GetComponent<Text>().text);
             Assert.Equal(1, ApplicationGraph.GetConsumablesManager().GetOrCreateConsumable<Consumables.SnailBonus>().CurrentAmount);
         }
 
@@ -146,7 +149,7 @@ namespace Game.Tests
             Engine.Run(1.5f);
             Program.Command("click ShareButton");
             Engine.Run(0.5f);
-            Assert.Contains(AndroidDevice.Requests, r => r.StartsWith("share") && r.Contains(".png"));
+            Assert.Contains(AndroidDevice.Requests, r => r.StartsWith("share \"I reached level 1 of this music runner! Can you beat my score? #classical") && r.Contains(".png"));
 
             Program.Command("click LeaderboardButton");
             Program.Command("back");
