@@ -43,9 +43,12 @@ public class Coroutiner
         return new CoroutineStruct(coroutinerInstance.ProcessWork(iterationResult), coroutinerInstance);
     }
 
+    /// <summary>
+    /// Stops the work with the wrapper that waits on it: the holder runs nothing else.
+    /// </summary>
     public static void StopCoroutine(CoroutineStruct coroutineStruct)
     {
-        coroutineStruct.coroutineHolder.StopCoroutine(coroutineStruct.coroutine);
+        coroutineStruct.coroutineHolder.StopAllCoroutines();
     }
 }
 

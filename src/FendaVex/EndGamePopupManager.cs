@@ -564,7 +564,7 @@ namespace FendaVex
 
         void OnWatchVideoForSnailPositiveAnswer()
         {
-            ApplicationGraph.GetLtvEventSender().SendPopupDisplayEvent(PopupPlacementName.winSnailRewardVideoAfterFailPopup);
+            ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.winSnailRewardVideoAfterFailPopup);
             LoadingScreen.SetActive(true);
             ApplicationGraph.GetMediationManager().displayRewardVideoAd(FenroVioAds.AdsConstant.snailAfterMultipleFails, OnVideoForSnailWatched, OnVideoForSnailWatchedFailed, OnVideoForSnailDisplayed);
         }

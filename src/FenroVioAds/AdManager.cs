@@ -6,8 +6,10 @@ namespace FenroVioAds
 {
     /// <summary>
     /// The default ad network behind the mediation: MoPub serves the banner and the interstitials,
-    /// and rewarded videos go to the providers in order (MoPub, AppLovin, Unity Ads, Vungle) until
-    /// one of them plays the video. It also keeps the game time that paces the death interstitial.
+    /// and rewarded videos go to the providers in order (MoPub, AppLovin, Unity Ads) until one of
+    /// them plays the video. Vungle is not among them: the mediation's Vungle adapter answers every
+    /// end of a Vungle placement's video, so a second player of those placements would report each
+    /// outcome twice. It also keeps the game time that paces the death interstitial.
     /// </summary>
     public class AdManager : MonoBehaviour
     {
@@ -74,7 +76,7 @@ namespace FenroVioAds
             };
             MoPubAdsManager.bannerDisplayed += placement => MoPubAdsManager.onBannerDisplayed(MoPubAdsManager.adServiceName());
 
-            _rewardProviders = new List<AdProvider> {MoPubAdsManager, AppLovinAdManager, UnityAdsManager, VungleAdsManager};
+            _rewardProviders = new List<AdProvider> {MoPubAdsManager, AppLovinAdManager, UnityAdsManager};
             foreach (AdProvider provider in _rewardProviders)
             {
                 AdProvider rewardProvider = provider;

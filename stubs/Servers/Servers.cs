@@ -1,9 +1,11 @@
 // Stand-ins for the web servers the game calls, in process: the game backend (users, scores, friends'
 // scores, gifts), the mediation config and events, the End installations (bodies kept as sent, never
 // decoded), the cross-promo ad list, demographics, the LTV analytics events and an image host. Each
-// keeps what it is sent in memory and answers from it.
+// keeps what it is sent and answers from it; the users, gifts and installations outlive the app in
+// one file of the data folder, as a real server's would.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -28,8 +30,17 @@ namespace Servers
         public static JObject CrossPromoAds = new JObject { { "ads", new JArray() } };
         private static readonly Dictionary<string, HashSet<string>> giftedFriends = new Dictionary<string, HashSet<string>>();
 
+        private static string StateFile { get { return Application.persistentDataPath + "/servers.json"; } }
+
         internal static void RegisterAll()
         {
+            if (File.Exists(StateFile))
+            {
+                JObject state = JObject.Parse(File.ReadAllText(StateFile));
+                foreach (var user in (JObject)state["users"]) Users[user.Key] = (JObject)user.Value;
+                foreach (var installation in (JObject)state["installations"]) Installations[installation.Key] = (string)installation.Value;
+                foreach (var gifted in (JObject)state["gifted"]) giftedFriends[gifted.Key] = new HashSet<string>(gifted.Value.Values<string>());
+            }
             Register("api.game-backend.example", Backend);
             Register("api.mediation-config.example", r => Json(MediationConfig));
             Register("ev.mediation-config.example", r => Json(new JObject { { "ok", true } }));
@@ -49,7 +60,9 @@ namespace Servers
                 List<string> list;
                 if (!Received.TryGetValue(host, out list)) Received[host] = list = new List<string>();
                 list.Add(r.Method + " " + r.Path + " " + r.BodyText);
-                return server(r);
+                WebResponse response = server(r);
+                File.WriteAllText(StateFile, new JObject { { "users", JObject.FromObject(Users) }, { "installations", JObject.FromObject(Installations) }, { "gifted", JObject.FromObject(giftedFriends) } }.ToString());
+                return response;
             });
         }
 

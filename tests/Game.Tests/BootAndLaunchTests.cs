@@ -91,6 +91,18 @@ namespace Game.Tests
             Program.Command("click CloseButton");
             Engine.Run(0.5f);
             Assert.False(Loaded(GameSceneConstants.LaunchSceneName));
+            UserManager.GetInstance().MarkTutorialAsDiscovered();
+            Restart(nameof(LoggedInRelaunchSyncsOnce));
+        }
+
+        private void LoggedInRelaunchSyncsOnce()
+        {
+            if (Isolated()) return;
+            int launches = LaunchPersistence.GetInstance().getNumberOfApplicationLaunch();
+            Boot();
+            Engine.Run(3f);
+            Assert.Equal(launches + 1, LaunchPersistence.GetInstance().getNumberOfApplicationLaunch());
+            Assert.Single(WebServers.Received["api.game-backend.example"], r => r.StartsWith("POST /v1/user/1000001 "));
         }
     }
 }

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using User;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -87,6 +88,20 @@ namespace Game.Tests
             Assert.Equal("02", GameObject.Find("LevelProgress").GetComponent<Text>().text);
             Program.Command("click StartButton");
             Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Playing, 2));
+        }
+
+        [Fact]
+        public void VideoForSnailAfterDeathsReportsTheYesAsThePopupsAction()
+        {
+            if (Isolated()) return;
+            Boot();
+            GameController game = OpenLevel(FirstClassicalWorld, 0);
+            while (GameObject.Find("WatchVideoForSnailPopupYes") == null) DieAgain(game);
+            Engine.Run(PopupGenericReward.InteractionEnablingDelay);
+            Program.Command("click WatchVideoForSnailPopupYes");
+            Engine.Run(0.2f);
+            var events = WebServers.Received["ltv.example"].Select(r => JObject.Parse(r.Substring(r.IndexOf('{')))).Where(e => (string)e["params"]["placement"] == Ltv.PopupPlacementName.winSnailRewardVideoAfterFailPopup).Select(e => (string)e["event"]);
+            Assert.Equal(new[] { "popup_display", "popup_action" }, events);
         }
 
         [Fact]

@@ -46,9 +46,16 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("FacebookLeaderboard"));
             Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.name == "LeaderboardRank" && t.text == "#1");
 
-            // The friend's marker is set on the track where the friend stands.
+            // In the next game scene, the friend's marker is set on the track where the friend stands.
+            Program.Command("click HomeButton");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.HomeSceneName), 2));
+            Program.Command("click PlayButton");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName), 2));
+            Engine.Run(0.5f);
             Program.Command("click StartButton");
-            Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<InGameFriendProgressIndicator>().Any(i => i.gameObject.activeInHierarchy), 5));
+            var progresses = (System.Collections.Generic.List<Score.InGameFriendProgress>)typeof(GameController).GetField("_inGameFriendProgresses", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameController.Instance);
+            Vector3 point = progresses.Single().Point;
+            Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<InGameFriendProgressIndicator>().Any(i => Mathf.Abs(i.transform.position.x - point.x) < 0.01f && Mathf.Abs(i.transform.position.z - point.z) < 0.01f), 5));
         }
 
         [Fact]
@@ -94,9 +101,7 @@ namespace Game.Tests
         private void NextLaunchGetsTheGift()
         {
             if (Isolated()) return;
-            FriendOnTheBackend();
             // The backend still knows the player and the friends synced at the last start.
-            WebServers.Users["1000001"] = new JObject { { "id", "1000001" }, { "friend_ids", new JArray("1000002") }, { "universes", new JObject() } };
             Boot();
             Assert.True(Engine.RunUntil(() => !Loaded(GameSceneConstants.LaunchSceneName), 10));
             Assert.Contains(WebServers.Received["api.game-backend.example"], r => r.Contains("/v1/gift/1000001"));
@@ -128,7 +133,9 @@ namespace Game.Tests
             Boot();
             Engine.Run(1f);
             Assert.DoesNotContain(WebServers.Received["end-sdk.example"], r => r.Contains("/_Installation/create"));
-            Assert.Contains(WebServers.Received["end-sdk.example"], r => r.StartsWith("POST /0.4/object/_Installation/"));
+            string update = WebServers.Received["end-sdk.example"].Last(r => r.StartsWith("POST /0.4/object/_Installation/"));
+            // The server kept the installation across the restart and took the update.
+            Assert.EndsWith(" " + WebServers.Installations.Single().Value, update);
         }
 
         [Fact]

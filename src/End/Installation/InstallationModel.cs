@@ -136,7 +136,7 @@ namespace End.Installation
 
             var advertisingProvider = ApplicationGraph.GetAdvertisingIdProvider();
             installationModel.AdvertisingID = advertisingProvider.GetAdvertisingId();
-            installationModel.LimitAdTracking = advertisingProvider.IsTrackingEnabled();
+            installationModel.LimitAdTracking = !advertisingProvider.IsTrackingEnabled();
 
             installationModel.AppName = Application.productName;
 			installationModel.AppVersion = Application.version;
