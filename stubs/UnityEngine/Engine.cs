@@ -12,7 +12,8 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public const float FrameTime = 1f / 30f;
+        /// <summary>A frame's time: the game's Application.targetFrameRate, or 30 a second (a phone's default).</summary>
+        public static float FrameTime { get { return 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30); } }
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly Dictionary<string, Action> layouts = new Dictionary<string, Action>();
         private static readonly Dictionary<string, Func<Object>> assetBuilders = new Dictionary<string, Func<Object>>();

@@ -111,11 +111,12 @@ namespace Game.Tests
 
         /// <summary>
         /// Runs frames while the game plays and taps (the host's `tap`) on the frame nearest the
-        /// time of each action of the track, offset by the given seconds, and wherever the tutorial
-        /// waits for a tap, until done() holds.
+        /// time of each action of the track, offset by the given seconds, and where the tutorial
+        /// waits for a tap, after it has waited the given frames, until done() holds.
         /// </summary>
-        protected static bool PlayInTime(Func<bool> done, float maxSeconds, float offset = 0)
+        protected static bool PlayInTime(Func<bool> done, float maxSeconds, float offset = 0, int frozenFrames = 1)
         {
+            int frozen = 0;
             var flags = BindingFlags.Instance | BindingFlags.NonPublic;
             FieldInfo actions = typeof(GameController).GetField("_actionsToExecute", flags);
             FieldInfo playTime = typeof(GameController).GetField("_currentPlayTime", flags);
@@ -123,7 +124,8 @@ namespace Game.Tests
             {
                 if (done()) return true;
                 GameController game = GameController.Instance;
-                bool tap = game && game.GetCurrentGameState() == GameUtils.State.Frozen;
+                frozen = game && game.GetCurrentGameState() == GameUtils.State.Frozen ? frozen + 1 : 0;
+                bool tap = frozen >= frozenFrames;
                 if (game && game.GetCurrentGameState() == GameUtils.State.Playing)
                 {
                     var queue = (System.Collections.IList)actions.GetValue(game);

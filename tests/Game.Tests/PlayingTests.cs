@@ -48,10 +48,11 @@ namespace Game.Tests
             Boot();
             StartLevel(FirstClassicalWorld, 0);
 
-            // 0.06 s late is 0.02 s past the perfect window: 82% of each tap's share.
+            // Taps on the frames 0.05 to 0.06 s late are 0.01 to 0.02 s past the perfect window: 82%
+            // to 91% of each tap's share.
             Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[1]), 20, 0.06f));
             float points = UserManager.GetInstance().GetPointsEarned(FirstClassicalWorld.Levels[0]);
-            Assert.InRange(points, 80f, 84f);
+            Assert.InRange(points, 81f, 91f);
         }
 
         [Fact]
@@ -76,17 +77,55 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EndOfAWorldChainsIntoTheNextWorld()
+        public void EndOfAWorldChainsIntoTheNextWorldOfAnotherStartDirectionAndPlayGoesOn()
         {
             if (Isolated()) return;
             Boot();
-            World world = FirstClassicalWorld;
+            World world = GameModels.ClassicalMusicUniverse.Worlds.First(w => w.NextWorld != null && w.NextWorld.StartDirection != w.StartDirection);
             GameController game = StartLevel(world, world.Levels.Length - 1);
 
             Assert.True(PlayInTime(() => game.getCurrentWorld() != world, 20));
             Assert.Equal(world.NextWorld, game.getCurrentWorld());
             Assert.Equal(world.NextWorld.DisplayName, Text("NextWorldName"));
-            Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(world.NextWorld.Levels[0]) && game.GetCurrentGameState() == GameUtils.State.Playing, 10));
+            Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(world.NextWorld.Levels[1]), 20));
+            Assert.Equal(GameUtils.State.Playing, game.GetCurrentGameState());
+        }
+
+        [Fact]
+        public void TutorialReachesItsEndWithItsFreezesHeldTwoThenThreeFrames()
+        {
+            if (Isolated()) return;
+            Program.Start();
+            Assert.True(Engine.RunUntil(() => GameObject.Find("SkipButton") != null, 10));
+            Program.Command("click SkipButton");
+            foreach (int frames in new[] { 2, 3 })
+            {
+                Engine.Run(0.5f);
+                Program.Command("click CloseSlidesButton");
+                Program.Command("click TutoStartButton");
+                Assert.True(PlayInTime(() => Loaded(GameSceneConstants.UniverseSelectionSceneName), 60, 0, frames));
+                // The settings replay the tutorial.
+                Program.Command("click SettingsButton");
+                Program.Command("click TutorialButton");
+                Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName), 2));
+            }
+        }
+
+        [Fact]
+        public void PerfectTapsReachTheCheckpointFromEachStartFrame()
+        {
+            if (Isolated()) return;
+            Boot();
+            // Fixed steps of 0.02 s meet 30 frames a second in a pattern of three frames.
+            for (int startFrame = 0; startFrame < 3; startFrame++)
+            {
+                GameController game = OpenLevel(FirstClassicalWorld, 0);
+                for (int frame = 0; frame < startFrame; frame++) Engine.Frame();
+                Program.Command("click StartButton");
+                Assert.True(PlayInTime(() => game.GetCurrentGameState() == GameUtils.State.Ended || UserManager.GetInstance().GetPointsEarned(FirstClassicalWorld.Levels[0]) > 0, 15));
+                Assert.Equal(100f, UserManager.GetInstance().GetPointsEarned(FirstClassicalWorld.Levels[0]));
+                UserManager.GetInstance().SetPointsEarned(FirstClassicalWorld.Levels[0], 0);
+            }
         }
 
         [Fact]
