@@ -104,20 +104,15 @@ namespace Layouts
             return skin;
         }
 
-        /// <summary>A platform's mesh and box at scale one: one unit high, five wide and five long.</summary>
-        private static readonly Vector3 PlatformSize = new Vector3(5, 1, 5);
-
         /// <summary>
-        /// A platform the player runs on, scaled along the track: PlatformController lengthens it by
-        /// its mesh's length, so it reaches 2.5 past each corner and is 5 wide, and a turn taken a
-        /// perfect tap early or late still lands on it.
+        /// A platform the player runs on: one unit high and long at scale one, scaled along the
+        /// track; its box is five units wide, so a tap a little early or late still lands on it.
         /// </summary>
         private static GameObject Platform(string name, Transform parent = null)
         {
             var platform = Layout.Add<PlatformScript>(name, parent);
             platform.MeshRenderer = platform.gameObject.AddComponent<MeshRenderer>();
-            platform.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, PlatformSize) };
-            platform.gameObject.AddComponent<BoxCollider>().size = PlatformSize;
+            platform.gameObject.AddComponent<BoxCollider>().size = new Vector3(5, 1, 1);
             return platform.gameObject;
         }
 
@@ -150,7 +145,7 @@ namespace Layouts
         {
             var container = Layout.Add<StartEndPlatformScript>("StartEndPlatform");
             var trigger = Layout.Add<StartEndPointTrigger>("Platform", container.transform);
-            Floor(trigger.gameObject).AddComponent<BoxCollider>().size = PlatformSize;
+            Floor(trigger.gameObject).AddComponent<BoxCollider>().size = new Vector3(5, 1, 1);
             var middle = trigger.gameObject.AddComponent<BoxCollider>();
             middle.isTrigger = true;
             middle.center = new Vector3(0, 3, 0);
@@ -172,7 +167,7 @@ namespace Layouts
         private static GameObject Floor(GameObject floor)
         {
             floor.transform.localPosition = new Vector3(0, -0.5f, 0);
-            floor.transform.localScale = new Vector3(1, 1, 22 / PlatformSize.z);
+            floor.transform.localScale = new Vector3(1, 1, 22);
             return floor;
         }
 

@@ -116,7 +116,8 @@ namespace Game.Tests
         {
             if (Isolated()) return;
             Boot();
-            // Fixed steps of 0.02 s meet 30 frames a second in a pattern of three frames.
+            // Fixed steps of 0.02 s would fall in a pattern of three frames at 30 frames a second;
+            // the game asks for 50, one step a frame.
             for (int startFrame = 0; startFrame < 3; startFrame++)
             {
                 GameController game = OpenLevel(FirstClassicalWorld, 0);
