@@ -91,6 +91,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithoutAdsTheSnailVideoSaysSoOnce()
+        {
+            if (Isolated()) return;
+            AdsSetting.Available = false;
+            Boot();
+            OpenLevel(FirstClassicalWorld, 0);
+            int shown = 0;
+            Debug.logged += (text, stack, type) => shown += text.StartsWith("[popup] " + "snail_error_title".translate()) ? 1 : 0;
+            Program.Command("click SnailRewardButton");
+            Engine.Run(10f);
+            Assert.Equal(1, shown);
+            Assert.Equal(0, Consumable<SnailBonus>().CurrentAmount);
+        }
+
+        [Fact]
         public void VideoForSnailAfterDeathsReportsTheYesAsThePopupsAction()
         {
             if (Isolated()) return;
