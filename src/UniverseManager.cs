@@ -2,8 +2,8 @@ using FendaVex;
 using UnityEngine;
 
 /// <summary>
-/// Knows the universe being played, from the world the game scene is asked to load, and hands out
-/// that universe's skin.
+/// Knows the universe being played, from the world the game scene is asked to load or the choice
+/// in the universe list, and hands out that universe's skin.
 /// </summary>
 public class UniverseManager : MonoBehaviour
 {
@@ -12,7 +12,7 @@ public class UniverseManager : MonoBehaviour
     private string _currentUniverseId;
 
     /// <summary>
-    /// The universe of the world to load; once that world is taken, the last one seen; before any,
+    /// The universe of the world to load; once that world is taken, the last one seen or chosen; before any,
     /// the first universe.
     /// </summary>
     public string GetCurrentUniverseId()
