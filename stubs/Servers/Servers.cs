@@ -41,11 +41,11 @@ namespace Servers
                 foreach (var installation in (JObject)state["installations"]) Installations[installation.Key] = (string)installation.Value;
                 foreach (var gifted in (JObject)state["gifted"]) giftedFriends[gifted.Key] = new HashSet<string>(gifted.Value.Values<string>());
             }
-            Register("api.game-backend.example", Backend);
+            Register("api.game-backend.example", r => Saved(Backend(r)));
             Register("api.mediation-config.example", r => Json(MediationConfig));
             Register("ev.mediation-config.example", r => Json(new JObject { { "ok", true } }));
-            Register("end-sdk.example", End);
-            Register("dev.end-sdk.example", End);
+            Register("end-sdk.example", r => Saved(End(r)));
+            Register("dev.end-sdk.example", r => Saved(End(r)));
             Register("ads-backend.example", r => Json(CrossPromoAds));
             Register("demographics.example", r => Json(new JObject { { "ok", true } }));
             Register("ltv.example", r => Json(new JObject { { "ok", true } }));
@@ -60,10 +60,15 @@ namespace Servers
                 List<string> list;
                 if (!Received.TryGetValue(host, out list)) Received[host] = list = new List<string>();
                 list.Add(r.Method + " " + r.Path + " " + r.BodyText);
-                WebResponse response = server(r);
-                File.WriteAllText(StateFile, new JObject { { "users", JObject.FromObject(Users) }, { "installations", JObject.FromObject(Installations) }, { "gifted", JObject.FromObject(giftedFriends) } }.ToString());
-                return response;
+                return server(r);
             });
+        }
+
+        /// <summary>Writes the state that outlives the app, after a request to a server that keeps some.</summary>
+        private static WebResponse Saved(WebResponse response)
+        {
+            File.WriteAllText(StateFile, new JObject { { "users", JObject.FromObject(Users) }, { "installations", JObject.FromObject(Installations) }, { "gifted", JObject.FromObject(giftedFriends) } }.ToString());
+            return response;
         }
 
         private static WebResponse Json(JToken body) { return body == null ? WebResponse.Text("", 404) : WebResponse.Text(body.ToString(Formatting.None)); }

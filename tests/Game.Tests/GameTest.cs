@@ -87,6 +87,12 @@ namespace Game.Tests
             return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Application.persistentDataPath + "/end-sdk-installation"));
         }
 
+        /// <summary>The LTV events the analytics server received, in order.</summary>
+        protected static System.Collections.Generic.IEnumerable<Newtonsoft.Json.Linq.JObject> LtvEvents()
+        {
+            return Servers.WebServers.Received["ltv.example"].Select(r => Newtonsoft.Json.Linq.JObject.Parse(r.Substring(r.IndexOf('{'))));
+        }
+
         protected static bool Loaded(string scene)
         {
             return SceneManager.GetSceneByName(scene).isLoaded;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Servers;
 using UnityEngine;
 using Xunit;
 
@@ -47,9 +46,7 @@ namespace Game.Tests
             sender.SendInAppPurchasedEvent("no_ads");
             Engine.Run(0.1f);
 
-            var sent = WebServers.Received["ltv.example"];
-            Assert.Single(sent);
-            JObject ltvEvent = JObject.Parse(sent[0].Substring(sent[0].IndexOf('{')));
+            JObject ltvEvent = Assert.Single(LtvEvents());
             Assert.Equal("popup_display", (string)ltvEvent["event"]);
             Assert.Equal(sender._ltvInstallationIdProvider.GetInstallationId(), (string)ltvEvent["installation_id"]);
             Assert.Equal("use_snail_after_fail", (string)ltvEvent["params"]["placement"]);

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using User;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -115,7 +114,7 @@ namespace Game.Tests
             Engine.Run(PopupGenericReward.InteractionEnablingDelay);
             Program.Command("click WatchVideoForSnailPopupYes");
             Engine.Run(0.2f);
-            var events = WebServers.Received["ltv.example"].Select(r => JObject.Parse(r.Substring(r.IndexOf('{')))).Where(e => (string)e["params"]["placement"] == Ltv.PopupPlacementName.winSnailRewardVideoAfterFailPopup).Select(e => (string)e["event"]);
+            var events = LtvEvents().Where(e => (string)e["params"]["placement"] == Ltv.PopupPlacementName.winSnailRewardVideoAfterFailPopup).Select(e => (string)e["event"]);
             Assert.Equal(new[] { "popup_display", "popup_action" }, events);
         }
 
@@ -141,8 +140,9 @@ namespace Game.Tests
             DieAgain(game);
             Assert.NotNull(GameObject.Find("GiftSkipLevelPopup"));
             Engine.Run(PopupGenericReward.InteractionEnablingDelay);
-            Assert.Equal("A gift for you: skip this level?", GameObject.Find("GiftSkipLevelPopup").transform.Find("Description").GetComponent<UnityEngine.UI.Text>().text);
-            Assert.Equal("Skip to level 01", GameObject.Find("GiftSkipLevelPopup").transform.Find("PositiveAnswer").GetComponent<UnityEngine.UI.Text>().text);
+            Transform gift = GameObject.Find("GiftSkipLevelPopup").transform;
+            Assert.Equal("A gift for you: skip this level?", gift.Find("Description").GetComponent<Text>().text);
+            Assert.Equal("Skip to level 01", gift.Find("PositiveAnswer").GetComponent<Text>().text);
             Program.Command("click GiftSkipLevelPopupYes");
             Assert.True(UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[1]));
         }

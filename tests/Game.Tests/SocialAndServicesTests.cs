@@ -92,7 +92,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 5));
             Engine.Run(1f);
             Assert.Contains(WebServers.Received["api.game-backend.example"], r => r.StartsWith("POST /v1/user/score/1000001"));
-            JObject report = JObject.Parse(WebServers.Received["ltv.example"].Select(r => JObject.Parse(r.Substring(r.IndexOf('{')))).Last(e => (string)e["event"] == "game_report")["params"]["report"].ToString());
+            JObject report = JObject.Parse(LtvEvents().Last(e => (string)e["event"] == "game_report")["params"]["report"].ToString());
             Assert.Equal(FirstClassicalWorld.Levels[0].UniqueKey, (string)report["start_lvl"]);
             Assert.Equal(GameModels.ClassicalMusicUniverseId, (string)report["universe_id"]);
             Restart(nameof(NextLaunchGetsTheGift));
