@@ -100,25 +100,34 @@ namespace Layouts
             skin.availableBackgroundSprite = Layout.Sprite("AvailableBackground");
             skin.lockedBackgroundSprite = Layout.Sprite("LockedBackground");
             skin.padlockSprite = Layout.Sprite("Padlock");
+            skin.availableIndexColor = Color.white;
+            skin.lockedIndexColor = Color.grey;
             skin.platformMaterial = Layout.Material("Platform");
             return skin;
         }
 
+        /// <summary>A platform's mesh and box at scale one: one unit high, five wide and five long.</summary>
+        private static readonly Vector3 PlatformSize = new Vector3(5, 1, 5);
+
         /// <summary>
-        /// A platform the player runs on: one unit high and long at scale one, scaled along the
-        /// track; its box is five units wide, so a tap a little early or late still lands on it.
+        /// A platform the player runs on, scaled along the track: PlatformController lengthens it by
+        /// its mesh's length, so it reaches 2.5 past each corner and is 5 wide, and a turn taken a
+        /// perfect tap early or late still lands on it.
         /// </summary>
         private static GameObject Platform(string name, Transform parent = null)
         {
             var platform = Layout.Add<PlatformScript>(name, parent);
             platform.MeshRenderer = platform.gameObject.AddComponent<MeshRenderer>();
-            platform.gameObject.AddComponent<BoxCollider>().size = new Vector3(5, 1, 1);
+            platform.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, PlatformSize) };
+            platform.gameObject.AddComponent<BoxCollider>().size = PlatformSize;
             return platform.gameObject;
         }
 
         /// <summary>
         /// A checkpoint, turned along the track: its floor (22 long, as GameSegment's checkpoints)
-        /// and, across its middle, the trigger the player runs through.
+        /// and the trigger the player runs through, from where the player enters it to just past
+        /// its middle, where a restart puts the player: no fixed step at the fastest level's speed
+        /// (62 a second, 1.24 a step) passes it.
         /// </summary>
         private static GameObject CheckpointPrefab()
         {
@@ -126,8 +135,8 @@ namespace Layouts
             container.CheckpointPlatform = Floor(Platform("CheckpointPlatform", container.transform));
             var trigger = Layout.Add<CheckPointTrigger>("CheckpointPlain", container.transform);
             trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            trigger.transform.localPosition = new Vector3(0, 2.5f, 0);
-            trigger.transform.localScale = new Vector3(4, 5, 0.5f);
+            trigger.transform.localPosition = new Vector3(0, 2.5f, -5);
+            trigger.transform.localScale = new Vector3(4, 5, 12);
             trigger.CheckpointContainer = container.gameObject;
             trigger.offSprite = Layout.Sprite("CheckpointOff");
             trigger.onSprite = Layout.Sprite("CheckpointOn");
@@ -140,16 +149,17 @@ namespace Layouts
             return container.gameObject;
         }
 
-        /// <summary>The first and last checkpoint of a world: its floor carries the trigger, across its middle.</summary>
+        /// <summary>The first and last checkpoint of a world: its floor carries the trigger, placed as a checkpoint's (in the floor's scale).</summary>
         private static GameObject StartEndPrefab()
         {
             var container = Layout.Add<StartEndPlatformScript>("StartEndPlatform");
             var trigger = Layout.Add<StartEndPointTrigger>("Platform", container.transform);
-            Floor(trigger.gameObject).AddComponent<BoxCollider>().size = new Vector3(5, 1, 1);
+            Floor(trigger.gameObject).AddComponent<BoxCollider>().size = PlatformSize;
+            float length = trigger.transform.localScale.z;
             var middle = trigger.gameObject.AddComponent<BoxCollider>();
             middle.isTrigger = true;
-            middle.center = new Vector3(0, 3, 0);
-            middle.size = new Vector3(4, 5, 0.02f);
+            middle.center = new Vector3(0, 3, -5 / length);
+            middle.size = new Vector3(4, 5, 12 / length);
             trigger.StartPlatform = container.gameObject;
             trigger.MeshRenderer = trigger.gameObject.AddComponent<MeshRenderer>();
             container.Platform = trigger.gameObject;
@@ -167,7 +177,7 @@ namespace Layouts
         private static GameObject Floor(GameObject floor)
         {
             floor.transform.localPosition = new Vector3(0, -0.5f, 0);
-            floor.transform.localScale = new Vector3(1, 1, 22);
+            floor.transform.localScale = new Vector3(1, 1, 22 / PlatformSize.z);
             return floor;
         }
 
@@ -227,7 +237,13 @@ namespace Layouts
             selector.AllSkins = selector.BaseSkins.Concat(new[] { evolved }).ToArray();
             selector.OverboardSkin = Layout.Add<OverboardSkin>("OverboardSkin", selector.transform);
             selector.OverboardSkin.Animator = selector.OverboardSkin.gameObject.AddComponent<Animator>();
-            selector.OverboardSkin.SkinnedOverbordPrefab = Engine.Prefab(() => Layout.Object("Overboard"));
+            selector.OverboardSkin.SkinnedOverbordPrefab = Engine.Prefab(() =>
+            {
+                var board = Layout.Add<OverboardHandler>("Overboard");
+                board.gameObject.AddComponent<MeshRenderer>();
+                board.trail = board.gameObject.AddComponent<TrailRenderer>();
+                return board.gameObject;
+            });
         }
 
         private static Skin Skin(string id, string name, string productId, Transform parent)

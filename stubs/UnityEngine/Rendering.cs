@@ -105,7 +105,8 @@ namespace UnityEngine
         public Material[] materials { get { return _materials; } set { _materials = value; } }
         public Material[] sharedMaterials { get { return _materials; } set { _materials = value; } }
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+        /// <summary>The mesh's box (a unit cube without a mesh filter), scaled as the object is.</summary>
+        public Bounds bounds { get { MeshFilter filter = GetComponent<MeshFilter>(); return new Bounds(transform.position, Vector3.Scale(transform.lossyScale, filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds.size : Vector3.one)); } }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; }
         public bool receiveShadows { get; set; }

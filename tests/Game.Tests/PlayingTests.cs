@@ -112,20 +112,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PerfectTapsReachTheCheckpointFromEachStartFrame()
+        public void PerfectTapsFromALaterLevelCrossEachCheckpointWithoutADeathAtAnySpeed()
         {
             if (Isolated()) return;
             Boot();
-            // Fixed steps of 0.02 s would fall in a pattern of three frames at 30 frames a second;
-            // the game asks for 50, one step a frame.
-            for (int startFrame = 0; startFrame < 3; startFrame++)
+            // Each started at a checkpoint, as a restart is: levels at 32 to 36 a second, then at 59
+            // (1.18 a fixed step).
+            foreach (var (world, start) in new[] { (FirstClassicalWorld, 8), (GameModels.MozartSymphony40, 17) })
             {
-                GameController game = OpenLevel(FirstClassicalWorld, 0);
-                for (int frame = 0; frame < startFrame; frame++) Engine.Frame();
-                Program.Command("click StartButton");
-                Assert.True(PlayInTime(() => game.GetCurrentGameState() == GameUtils.State.Ended || UserManager.GetInstance().GetPointsEarned(FirstClassicalWorld.Levels[0]) > 0, 15));
-                Assert.Equal(100f, UserManager.GetInstance().GetPointsEarned(FirstClassicalWorld.Levels[0]));
-                UserManager.GetInstance().SetPointsEarned(FirstClassicalWorld.Levels[0], 0);
+                GameController game = StartLevel(world, start);
+                for (int level = start + 1; level <= start + 3; level++)
+                {
+                    Assert.True(PlayInTime(() => game.GetCurrentGameState() == GameUtils.State.Ended || UserManager.GetInstance().IsLevelAvailable(world.Levels[level]), 10));
+                    Assert.Equal(GameUtils.State.Playing, game.GetCurrentGameState());
+                    Assert.Equal(100f, UserManager.GetInstance().GetPointsEarned(world.Levels[level - 1]));
+                }
             }
         }
 
@@ -164,6 +165,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.HomeSceneName), 2));
             Engine.Run(0.2f);
             Assert.True(GameObject.Find("Level1").GetComponent<Button>().enabled);
+            Assert.Equal(1f, GameObject.Find("Level1").GetComponent<LevelSelectionButton>().availableIndex.color.a);
             Assert.Equal(GameModels.GetUniverseById(GameModels.ClassicalMusicUniverseId).Worlds.Sum(w => w.Levels.Length), UnityEngine.Object.FindObjectsOfType<LevelSelectionButton>().Length);
             Program.Command("click PlayButton");
             Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName), 2));

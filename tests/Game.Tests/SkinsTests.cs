@@ -85,6 +85,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CosmosLevelRidesTheHoverboardAndAfterAContinueReachesItsCheckpoint()
+        {
+            if (Isolated()) return;
+            Boot();
+            World world = GameModels.CosmosUniverse.Worlds[0];
+            ApplicationGraph.GetUniverseManager().SetCurrentUniverseId(world.UniverseId);
+            GameController game = OpenLevel(world, 0);
+            Assert.Equal("Overboard(Clone)", game.Unicorn.GetComponentInChildren<SkinnedPlayer>().transform.parent.name);
+
+            Program.Command("click StartButton");
+            Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 5));
+            Engine.Run(1.5f);
+            Program.Command("click StartButton");
+            Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(world.Levels[1]), 20));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void KeyOnItsWorldUnlocksTheUniverseWhoseButtonOpensItAndClearsTheNewAreas()
         {
             if (Isolated()) return;
