@@ -92,26 +92,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TutorialReachesItsEndWithItsFreezesHeldTwoThenThreeFrames()
-        {
-            if (Isolated()) return;
-            Program.Start();
-            Assert.True(Engine.RunUntil(() => GameObject.Find("SkipButton") != null, 10));
-            Program.Command("click SkipButton");
-            foreach (int frames in new[] { 2, 3 })
-            {
-                Engine.Run(0.5f);
-                Program.Command("click CloseSlidesButton");
-                Program.Command("click TutoStartButton");
-                Assert.True(PlayInTime(() => Loaded(GameSceneConstants.UniverseSelectionSceneName), 60, 0, frames));
-                // The settings replay the tutorial.
-                Program.Command("click SettingsButton");
-                Program.Command("click TutorialButton");
-                Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName), 2));
-            }
-        }
-
-        [Fact]
         public void PerfectTapsFromALaterLevelCrossEachCheckpointWithoutADeathAtAnySpeed()
         {
             if (Isolated()) return;
@@ -151,15 +131,23 @@ namespace Game.Tests
             Program.Start();
             Assert.True(Engine.RunUntil(() => GameObject.Find("SkipButton") != null, 10));
             Program.Command("click SkipButton");
-            Engine.Run(0.5f);
-            Assert.NotNull(GameObject.Find("TutoSlides"));
-            Program.Command("click CloseSlidesButton");
-            Program.Command("click TutoStartButton");
-            Assert.True(Engine.RunUntil(() => GameController.Instance.GetCurrentGameState() == GameUtils.State.Frozen, 10));
-            Assert.NotNull(GameObject.Find("Hand"));
+            // Its freezes held 1, 2 and 3 frames: the settings replay the tutorial.
+            for (int frames = 1; ; frames++)
+            {
+                Engine.Run(0.5f);
+                Assert.NotNull(GameObject.Find("TutoSlides"));
+                Program.Command("click CloseSlidesButton");
+                Program.Command("click TutoStartButton");
+                Assert.True(Engine.RunUntil(() => GameController.Instance.GetCurrentGameState() == GameUtils.State.Frozen, 10));
+                Assert.NotNull(GameObject.Find("Hand"));
 
-            Assert.True(PlayInTime(() => Loaded(GameSceneConstants.UniverseSelectionSceneName), 60));
-            Assert.True(UserManager.GetInstance().HasDiscoveredTutorial());
+                Assert.True(PlayInTime(() => Loaded(GameSceneConstants.UniverseSelectionSceneName), 60, 0, frames));
+                Assert.True(UserManager.GetInstance().HasDiscoveredTutorial());
+                if (frames == 3) break;
+                Program.Command("click SettingsButton");
+                Program.Command("click TutorialButton");
+                Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName), 2));
+            }
 
             Program.Command("click " + GameModels.ClassicalMusicUniverseId + "Button");
             Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.HomeSceneName), 2));

@@ -163,7 +163,7 @@ namespace Game.Tests
             Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[2]), 30));
             Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 10));
             Assert.True(Engine.RunUntil(() => AdManager.instance.TimeSpentInGame == 0f, 5));
-            Assert.Contains(WebServers.Received["ev.mediation-config.example"], r => r.Contains("deathInterstitial") || r.Contains("interstitial"));
+            Assert.Contains(WebServers.Received["ev.mediation-config.example"], r => r.Contains("\"ad_displayed\"") && r.Contains("death_interstitial"));
 
             Store.PayNextPurchase();
             Program.Command("click NoAdsButton");
@@ -188,7 +188,7 @@ namespace Game.Tests
             Program.Command("click SettingsButton");
             Program.Command("click RestoreButton");
             Assert.True(Engine.RunUntil(() => MNPopup.Current != null, 5));
-            Assert.Contains(MNPopup.Current.title, new[] { "Purchases restored", "Restore failed" });
+            Assert.Equal("Purchases restored", MNPopup.Current.title);
             Assert.Null(GameObject.Find("LoadingScreen"));
         }
     }

@@ -62,8 +62,11 @@ namespace Game.Tests
         public void FailedOrOfflineFacebookConnectLeavesThePlayerDisconnected()
         {
             if (Isolated()) return;
+            GooglePlayGames.PlayGamesPlatform.SignInSucceeds = false;
             Boot();
             OpenLevel(FirstClassicalWorld, 0);
+            Program.Command("click LeaderboardButton");
+            Assert.Equal("gamecenter_not_connected_error_title".translate(), MNPopup.Current.title);
             FB.LoginOutcome = LoginOutcome.Fail;
             Program.Command("click FacebookBanner");
             Engine.Run(0.5f);
@@ -159,6 +162,7 @@ namespace Game.Tests
             Assert.Contains(AndroidDevice.Requests, r => r.StartsWith("share \"I reached level 1 of this music runner! Can you beat my score? #classical") && r.Contains(".png"));
 
             Program.Command("click LeaderboardButton");
+            Assert.Equal(1, GooglePlayGames.PlayGamesPlatform.Instance.LeaderboardShown);
             Program.Command("back");
             Engine.Run(0.3f);
             Assert.Equal("FenroVio Music", MNPopup.Current.title);
