@@ -265,6 +265,7 @@ public class LaunchController : MonoBehaviour
 		if (!string.IsNullOrEmpty(providedId))
 		{
 			ApplicationGraph.GetLtvEventSender().SendAdvertisingId(providedId);
+			End.EndSdk.SetupAdvertisingId(providedId, !ApplicationGraph.GetAdvertisingIdProvider().IsTrackingEnabled());
 		}
 	}
 

@@ -51,6 +51,7 @@ public class PopUpWinSnailBonus : MonoBehaviour
                 TitleText.text = "won_1_snail".translate();
                 DescriptionText.gameObject.SetActive(false);
                 DoubleBonusButton.gameObject.SetActive(true);
+                CountText.text = "+1";
                 break;
 
             case DisplayMode.RewardedDoubleSnail:

@@ -54,6 +54,12 @@ namespace End
 			_installationManager.UnsubscribeFromChannel(channel);
 		}
 
+		public static void SetupAdvertisingId(string advertisingId, bool limitAdTracking)
+		{
+			EnsureInitialized();
+			_installationManager.SetupAdvertisingId(advertisingId, limitAdTracking);
+		}
+
         /* Remote Notification */
 		public static void RegisterToRemoteNotification()
 		{

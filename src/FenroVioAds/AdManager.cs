@@ -40,6 +40,7 @@ namespace FenroVioAds
         private IntersitialClosed _interstitialClosed;
         private IntersitialDisplayed _interstitialDisplayed;
         private string _shownBannerPlacement;
+        private bool _bannerOnScreen;
 
         void Awake()
         {
@@ -74,7 +75,11 @@ namespace FenroVioAds
                     _interstitialClosed(placement);
                 }
             };
-            MoPubAdsManager.bannerDisplayed += placement => MoPubAdsManager.onBannerDisplayed(MoPubAdsManager.adServiceName());
+            MoPubAdsManager.bannerDisplayed += placement =>
+            {
+                _bannerOnScreen = true;
+                MoPubAdsManager.onBannerDisplayed(MoPubAdsManager.adServiceName());
+            };
 
             _rewardProviders = new List<AdProvider> {MoPubAdsManager, AppLovinAdManager, UnityAdsManager};
             foreach (AdProvider provider in _rewardProviders)
@@ -95,16 +100,17 @@ namespace FenroVioAds
         public void hideBanner(string placement)
         {
             _shownBannerPlacement = null;
+            _bannerOnScreen = false;
             MoPubAdsManager.DisplayBanner(false, placement);
         }
 
         /// <summary>
-        /// Shows the banner again where one was on screen, so it is created anew after the game
-        /// scene was left.
+        /// Creates the banner anew where one is wanted but none came on screen (its load failed); a
+        /// banner on screen is left as it is.
         /// </summary>
         public void recreateBannerIfNeeded()
         {
-            if (_shownBannerPlacement != null)
+            if (_shownBannerPlacement != null && !_bannerOnScreen)
             {
                 MoPubAdsManager.DisplayBanner(true, _shownBannerPlacement);
             }

@@ -85,6 +85,7 @@ namespace FenroVioAds {
       };
 
       MoPubManager.onRewardedVideoFailedEvent += (string id) => {
+        _isRequestingRewardVideo = false;
         if (rewardFinishedWithFailureEvent != null && !_rewardVideoCanceled) {
           rewardFinishedWithFailureEvent(_selectedVideoRewardPlacement);
         }

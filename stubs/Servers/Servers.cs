@@ -1,8 +1,8 @@
-// Stand-ins for the web servers the game calls, in process: the game backend (users, scores, friends'
-// scores, gifts), the mediation config and events, the End installations (bodies kept as sent, never
-// decoded), the cross-promo ad list, demographics, the LTV analytics events and an image host. Each
-// keeps what it is sent and answers from it; the users, gifts and installations outlive the app in
-// one file of the data folder, as a real server's would.
+// Stand-ins for the web servers the game calls, in process: the game backend (users, their best
+// scores, friends' scores, gifts), the mediation config and events, the End installations (bodies
+// kept as sent, never decoded), the cross-promo ad list, demographics, the LTV analytics events and
+// an image host. Each keeps what it is sent and answers from it; the users, gifts and installations
+// outlive the app in one file of the data folder, as a real server's would.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,9 +98,11 @@ namespace Servers
             }
             if (parts.Length == 4 && parts[2] == "score" && r.Method == "POST")
             {
-                JObject input = JObject.Parse(r.BodyText);
-                ((JObject)UserOf(id)["universes"])[(string)input["universe_id"]] = input;
-                return Json(input);
+                // A player's best is kept: a score whose progress is not higher leaves the kept one.
+                JObject input = JObject.Parse(r.BodyText), universes = (JObject)UserOf(id)["universes"];
+                JToken kept = universes[(string)input["universe_id"]];
+                if (kept == null || (float)input["progress"] > (float)kept["progress"]) universes[(string)input["universe_id"]] = kept = input;
+                return Json(kept);
             }
             if (parts.Length == 4 && parts[2] == "friend_score")
             {

@@ -65,6 +65,11 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Consumable<SnailBonus>().CurrentAmount == 3, 5));
             Program.Command("click SnailContinueButton");
             Assert.Null(GameObject.Find("PopUpWinSnailBonus"));
+
+            // The next single reward says one again.
+            Program.Command("click SnailRewardButton");
+            Assert.True(Engine.RunUntil(() => GameObject.Find("PopUpWinSnailBonus") != null, 5));
+            Assert.Equal("+1", GameObject.Find("PopUpWinSnailBonus").GetComponent<PopUpWinSnailBonus>().CountText.text);
         }
 
         [Fact]
@@ -90,7 +95,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithoutAdsTheSnailVideoSaysSoOnce()
+        public void WithoutAdsEachSnailVideoSaysSoOnce()
         {
             if (Isolated()) return;
             AdsSetting.Available = false;
@@ -98,9 +103,12 @@ namespace Game.Tests
             OpenLevel(FirstClassicalWorld, 0);
             int shown = 0;
             Debug.logged += (text, stack, type) => shown += text.StartsWith("[popup] " + "snail_error_title".translate()) ? 1 : 0;
-            Program.Command("click SnailRewardButton");
-            Engine.Run(10f);
-            Assert.Equal(1, shown);
+            for (int offer = 1; offer <= 2; offer++)
+            {
+                Program.Command("click SnailRewardButton");
+                Engine.Run(10f);
+                Assert.Equal(offer, shown);
+            }
             Assert.Equal(0, Consumable<SnailBonus>().CurrentAmount);
         }
 
@@ -142,7 +150,7 @@ namespace Game.Tests
             Engine.Run(PopupGenericReward.InteractionEnablingDelay);
             Transform gift = GameObject.Find("GiftSkipLevelPopup").transform;
             Assert.Equal("A gift for you: skip this level?", gift.Find("Description").GetComponent<Text>().text);
-            Assert.Equal("Skip to level 01", gift.Find("PositiveAnswer").GetComponent<Text>().text);
+            Assert.Equal("Skip level 01", gift.Find("PositiveAnswer").GetComponent<Text>().text);
             Program.Command("click GiftSkipLevelPopupYes");
             Assert.True(UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[1]));
         }
@@ -163,6 +171,8 @@ namespace Game.Tests
             Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[2]), 30));
             Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 10));
             Assert.True(Engine.RunUntil(() => AdManager.instance.TimeSpentInGame == 0f, 5));
+            // One banner shown a death, one event.
+            Assert.Equal(2, LtvEvents().Count(e => (string)e["event"] == "banner_show"));
             Assert.Contains(WebServers.Received["ev.mediation-config.example"], r => r.Contains("\"ad_displayed\"") && r.Contains("death_interstitial"));
 
             Store.PayNextPurchase();

@@ -87,7 +87,7 @@ namespace Game.Tests
             Boot();
             UserManager.GetInstance().MarkTutorialAsDiscovered();
             UserManager.GetInstance().MarkReadyForAdventureScreenAsSeen();
-            GameController game = OpenLevel(FirstClassicalWorld, 0);
+            GameController game = OpenLevel(FirstClassicalWorld, 2);
             Program.Command("click FacebookBanner");
             Engine.Run(1f);
             Program.Command("click CloseButton");
@@ -96,8 +96,17 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.Contains(WebServers.Received["api.game-backend.example"], r => r.StartsWith("POST /v1/user/score/1000001"));
             JObject report = JObject.Parse(LtvEvents().Last(e => (string)e["event"] == "game_report")["params"]["report"].ToString());
-            Assert.Equal(FirstClassicalWorld.Levels[0].UniqueKey, (string)report["start_lvl"]);
+            Assert.Equal(FirstClassicalWorld.Levels[2].UniqueKey, (string)report["start_lvl"]);
             Assert.Equal(GameModels.ClassicalMusicUniverseId, (string)report["universe_id"]);
+
+            // A lower score after it leaves the universe's progress as it was.
+            float best = UserManager.GetInstance().GetScoreForUniverse(GameModels.ClassicalMusicUniverseId);
+            game = OpenLevel(FirstClassicalWorld, 0);
+            Program.Command("click StartButton");
+            Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 5));
+            Engine.Run(1f);
+            Assert.InRange(best, 2f, 3f);
+            Assert.Equal(best, UserManager.GetInstance().GetScoreForUniverse(GameModels.ClassicalMusicUniverseId));
             Restart(nameof(NextLaunchGetsTheGift));
         }
 
@@ -127,6 +136,9 @@ namespace Game.Tests
             Assert.Single(WebServers.Received["end-sdk.example"], r => r.Contains("/_Installation/create"));
             Assert.Single(WebServers.Installations);
             Assert.False(string.IsNullOrEmpty((string)Installation()["DeviceToken"]));
+            var device = ApplicationGraph.GetAdvertisingIdProvider();
+            Assert.Equal(device.GetAdvertisingId(), (string)Installation()["AdvertisingID"]);
+            Assert.Equal(!device.IsTrackingEnabled(), (bool)Installation()["LimitAdTracking"]);
             Restart(nameof(NextLaunchUpdatesTheInstallation));
         }
 
