@@ -149,7 +149,10 @@ namespace Layouts
             return container.gameObject;
         }
 
-        /// <summary>The first and last checkpoint of a world: its floor carries the trigger, placed as a checkpoint's (in the floor's scale).</summary>
+        /// <summary>
+        /// The first and last checkpoint of a world: its floor carries the trigger, placed as a
+        /// checkpoint's (in the floor's scale).
+        /// </summary>
         private static GameObject StartEndPrefab()
         {
             var container = Layout.Add<StartEndPlatformScript>("StartEndPlatform");
