@@ -12,15 +12,25 @@ public class UniverseManager : MonoBehaviour
     private string _currentUniverseId;
 
     /// <summary>
-    /// The universe of the world to load; once that world is taken, the last one seen or chosen; before any,
-    /// the first universe.
+    /// The universe of the world being played, else of a world set for the game scene and still to load; once
+    /// none is, the last one seen or chosen; before any, the first universe. The bundle's reset default (the
+    /// first universe's first world, left by Home) is no choice.
     /// </summary>
     public string GetCurrentUniverseId()
     {
-        World worldToLoad = ApplicationGraph.GetGameSceneBundle().GetWorldToLoad();
-        if (worldToLoad != null)
+        GameController game = GameController.Instance;
+        World world = game != null ? game.getCurrentWorld() : null;
+        if (world == null)
         {
-            _currentUniverseId = worldToLoad.UniverseId;
+            world = ApplicationGraph.GetGameSceneBundle().GetWorldToLoad();
+            if (world == GameModels.GetUniverseById(GameModels.GetFirstUniverseId()).Worlds[0])
+            {
+                world = null;
+            }
+        }
+        if (world != null)
+        {
+            _currentUniverseId = world.UniverseId;
         }
         return _currentUniverseId ?? GameModels.GetFirstUniverseId();
     }

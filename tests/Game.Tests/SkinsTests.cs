@@ -85,7 +85,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CosmosLevelRidesTheHoverboardAndAfterAContinueReachesItsCheckpoint()
+        public void CosmosLevelRidesTheHoverboardReachesItsCheckpointAfterAContinueAndHomeShowsItsLevels()
         {
             if (Isolated()) return;
             Boot();
@@ -99,6 +99,23 @@ namespace Game.Tests
             Engine.Run(1.5f);
             Program.Command("click StartButton");
             Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(world.Levels[1]), 20));
+
+            // Home after a death shows the Cosmos levels; the tutorial replayed from the settings is the tutorial universe.
+            Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 20));
+            Engine.Run(1.5f);
+            Program.Command("click HomeButton");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.HomeSceneName), 2));
+            Engine.Run(0.2f);
+            Assert.Equal(world.Id, Object.FindObjectsOfType<LevelSelectionButton>().First().worldId);
+            Assert.Equal("Play level 2", Text("PlayLabel"));
+            Program.Command("click BackButton");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.UniverseSelectionSceneName), 2));
+            Program.Command("click SettingsButton");
+            Program.Command("click TutorialButton");
+            Assert.True(Engine.RunUntil(() => Loaded(GameSceneConstants.GameSceneName), 2));
+            Engine.Run(0.5f);
+            Assert.Equal(GameModels.TutorialUniverseId, ApplicationGraph.GetUniverseManager().GetCurrentUniverseId());
+            Assert.NotEqual("Overboard(Clone)", GameController.Instance.Unicorn.GetComponentInChildren<SkinnedPlayer>().transform.parent.name);
             Assert.Empty(Engine.Exceptions);
         }
 
