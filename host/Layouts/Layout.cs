@@ -45,15 +45,15 @@ namespace Layouts
         }
 
         /// <summary>A scene's canvas, whose content the banner space raises while a banner is shown.</summary>
-    public static Canvas BannerCanvas(string name)
-    {
-        Canvas canvas = Canvas(name);
-        var banner = canvas.gameObject.AddComponent<BannerUIManager>();
-        banner.ContentAboveBanner = canvas.gameObject.AddComponent<RectTransform>() as RectTransform;
-        return canvas;
-    }
+        public static Canvas BannerCanvas(string name)
+        {
+            Canvas canvas = Canvas(name);
+            var banner = canvas.gameObject.AddComponent<BannerUIManager>();
+            banner.ContentAboveBanner = canvas.gameObject.AddComponent<RectTransform>() as RectTransform;
+            return canvas;
+        }
 
-    public static Sprite Sprite(string name)
+        public static Sprite Sprite(string name)
         {
             Sprite sprite = UnityEngine.Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
             sprite.name = name;
