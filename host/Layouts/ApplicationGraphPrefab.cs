@@ -266,7 +266,7 @@ namespace Layouts
         {
             var player = Layout.Add<SkinnedPlayer>(name);
             player.Animator = player.gameObject.AddComponent<Animator>();
-            player.Trail = player.gameObject.AddComponent<TrailRenderer>();
+            player.Trail = Layout.Add<TrailRenderer>("Trail", player.transform);
             return player.gameObject;
         }
     }

@@ -92,9 +92,13 @@ namespace Game.Tests
             World world = GameModels.CosmosUniverse.Worlds[0];
             ApplicationGraph.GetUniverseManager().SetCurrentUniverseId(world.UniverseId);
             GameController game = OpenLevel(world, 0);
-            Assert.Equal("Overboard(Clone)", game.Unicorn.GetComponentInChildren<SkinnedPlayer>().transform.parent.name);
+            SkinnedPlayer runner = game.Unicorn.GetComponentInChildren<SkinnedPlayer>();
+            Assert.Equal("Overboard(Clone)", runner.transform.parent.name);
 
             Program.Command("click StartButton");
+            Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Playing, 1));
+            Assert.True(runner.gameObject.activeInHierarchy);
+            Assert.False(runner.Trail.gameObject.activeSelf);
             Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 5));
             Engine.Run(1.5f);
             Program.Command("click StartButton");
