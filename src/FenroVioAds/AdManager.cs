@@ -40,7 +40,6 @@ namespace FenroVioAds
         private IntersitialClosed _interstitialClosed;
         private IntersitialDisplayed _interstitialDisplayed;
         private string _shownBannerPlacement;
-        private bool _bannerOnScreen;
 
         void Awake()
         {
@@ -75,11 +74,7 @@ namespace FenroVioAds
                     _interstitialClosed(placement);
                 }
             };
-            MoPubAdsManager.bannerDisplayed += placement =>
-            {
-                _bannerOnScreen = true;
-                MoPubAdsManager.onBannerDisplayed(MoPubAdsManager.adServiceName());
-            };
+            MoPubAdsManager.bannerDisplayed += placement => MoPubAdsManager.onBannerDisplayed(MoPubAdsManager.adServiceName());
 
             _rewardProviders = new List<AdProvider> {MoPubAdsManager, AppLovinAdManager, UnityAdsManager};
             foreach (AdProvider provider in _rewardProviders)
@@ -100,7 +95,6 @@ namespace FenroVioAds
         public void hideBanner(string placement)
         {
             _shownBannerPlacement = null;
-            _bannerOnScreen = false;
             MoPubAdsManager.DisplayBanner(false, placement);
         }
 
@@ -110,7 +104,7 @@ namespace FenroVioAds
         /// </summary>
         public void recreateBannerIfNeeded()
         {
-            if (_shownBannerPlacement != null && !_bannerOnScreen)
+            if (_shownBannerPlacement != null && !MoPubAdsManager.IsBannerCreated)
             {
                 MoPubAdsManager.DisplayBanner(true, _shownBannerPlacement);
             }

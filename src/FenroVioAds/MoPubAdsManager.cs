@@ -24,6 +24,7 @@ namespace FenroVioAds {
 
     // Banner ad stuff
     private bool _isBannerCreated;
+    public bool IsBannerCreated { get { return _isBannerCreated; } }
     private string _selectedBannerPlacement;
 
     //timer retry stuff
