@@ -59,6 +59,7 @@ public class SnailBonusRewarder
             case SnailBonusRewardMode.RewardSingle:
                 ApplicationGraph.GetStatsManager().LogRewardSnailBonusSingle();
                 persistenceFile.lastRewardSingleVideoWatchTime = DateTime.UtcNow;
+                persistenceFile.rewardMode = SnailBonusRewardMode.RewardDouble;
                 if (onSnailRewardModeChangedEvent != null)
                 {
                     onSnailRewardModeChangedEvent(SnailBonusRewardMode.RewardDouble);

@@ -103,8 +103,8 @@ namespace FendaVex
 
         void Awake()
         {
-            // The coroutine enumerator is created once and reused, so StopCoroutine in the ad
-            // callbacks can stop the exact instance that DisplayInterstitial started.
+            // The coroutine enumerator is kept, so StopCoroutine in the ad callbacks can stop the
+            // exact instance that DisplayInterstitial started; each display creates a new one.
             _deathInterstitialTimeoutRoutine = CreateDeathInterstitialTimeoutRoutine();
 
             if (_giftAsticornDeathTracker == null)
@@ -438,8 +438,8 @@ namespace FendaVex
                 startButton.enabled = false;
                 LoadingScreen.SetActive(true);
                 ObdeRexManager adManager = ApplicationGraph.GetMediationManager();
-                // If the ad system reports no display, the flow stops here and neither the loading
-                // screen nor the button stays locked. It does not move on to the later steps.
+                // If the ad system reports no display, the loading screen and the button are
+                // unlocked and the flow moves on to the later steps.
                 bool displayed = adManager.displayInterstitial(FenroVioAds.AdsConstant.deathInterstitialPlacement,
                     OnDeathInterstitialDismissed,
                     OnDeathInterstitialDisplayed);
@@ -448,12 +448,14 @@ namespace FendaVex
                     // Safety net: if neither the displayed nor the dismissed callback arrives
                     // within DeathInterstitialTimeout (4 s), the UI is unlocked and the flow goes
                     // on.
+                    _deathInterstitialTimeoutRoutine = CreateDeathInterstitialTimeoutRoutine();
                     StartCoroutine(_deathInterstitialTimeoutRoutine);
                 }
                 else
                 {
                     LoadingScreen.SetActive(false);
                     startButton.enabled = true;
+                    InternalPerformFlow();
                 }
             }
             else
@@ -535,6 +537,9 @@ namespace FendaVex
         void OnUseSnailPositiveAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.useSnailAfterFailPopup);
+
+            useSnailPopup.onPositiveAnswer -= OnUseSnailPositiveAnswer;
+            useSnailPopup.onNegativeAnswer -= OnUseSnailNegativeAnswer;
             // Using a snail hands control to onSnailUsed and ends this flow without calling
             // InternalPerformFlow.
             TriggerSnailUsed();
@@ -543,12 +548,18 @@ namespace FendaVex
         void OnUseSnailNegativeAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.useSnailAfterFailPopup);
+
+            useSnailPopup.onPositiveAnswer -= OnUseSnailPositiveAnswer;
+            useSnailPopup.onNegativeAnswer -= OnUseSnailNegativeAnswer;
             InternalPerformFlow();
         }
 
         void OnInviteFriendsForSnailPositiveAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.inviteFriendsAfterFailPopup);
+
+            inviteFriendsForSnailPopup.onPositiveAnswer -= OnInviteFriendsForSnailPositiveAnswer;
+            inviteFriendsForSnailPopup.onNegativeAnswer -= OnInviteFriendsForSnailNegativeAnswer;
             // The flow goes on whatever the invite callback's result is.
             UserManager.GetInstance().SocialModule.InviteFriends(should =>
             {
@@ -559,12 +570,18 @@ namespace FendaVex
         void OnInviteFriendsForSnailNegativeAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.inviteFriendsAfterFailPopup);
+
+            inviteFriendsForSnailPopup.onPositiveAnswer -= OnInviteFriendsForSnailPositiveAnswer;
+            inviteFriendsForSnailPopup.onNegativeAnswer -= OnInviteFriendsForSnailNegativeAnswer;
             InternalPerformFlow();
         }
 
         void OnWatchVideoForSnailPositiveAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.winSnailRewardVideoAfterFailPopup);
+
+            watchVideoForSnailPopup.onPositiveAnswer -= OnWatchVideoForSnailPositiveAnswer;
+            watchVideoForSnailPopup.onNegativeAnswer -= OnWatchVideoForSnailNegativeAnswer;
             LoadingScreen.SetActive(true);
             ApplicationGraph.GetMediationManager().displayRewardVideoAd(FenroVioAds.AdsConstant.snailAfterMultipleFails, OnVideoForSnailWatched, OnVideoForSnailWatchedFailed, OnVideoForSnailDisplayed);
         }
@@ -572,6 +589,9 @@ namespace FendaVex
         void OnWatchVideoForSnailNegativeAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.winSnailRewardVideoAfterFailPopup);
+
+            watchVideoForSnailPopup.onPositiveAnswer -= OnWatchVideoForSnailPositiveAnswer;
+            watchVideoForSnailPopup.onNegativeAnswer -= OnWatchVideoForSnailNegativeAnswer;
             InternalPerformFlow();
         }
 
@@ -601,12 +621,18 @@ namespace FendaVex
         void OnUseSnailPopupAfterVideoPositive()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.useSnailAfterVideoPopup);
+
+            useSnailPopupAfterVideo.onPositiveAnswer -= OnUseSnailPopupAfterVideoPositive;
+            useSnailPopupAfterVideo.onNegativeAnswer -= OnUseSnailPopupAfterVideoNegative;
             TriggerSnailUsed();
         }
 
         void OnUseSnailPopupAfterVideoNegative()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.useSnailAfterVideoPopup);
+
+            useSnailPopupAfterVideo.onPositiveAnswer -= OnUseSnailPopupAfterVideoPositive;
+            useSnailPopupAfterVideo.onNegativeAnswer -= OnUseSnailPopupAfterVideoNegative;
             InternalPerformFlow();
         }
 
@@ -639,12 +665,18 @@ namespace FendaVex
         void OnGiftSnailAccepted()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.giftSnailAfterFailPopup);
+
+            giftSnailPopup.onPositiveAnswer -= OnGiftSnailAccepted;
+            giftSnailPopup.onNegativeAnswer -= OnGiftSnailRefused;
             TriggerSnailUsed();
         }
 
         void OnGiftSnailRefused()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.giftSnailAfterFailPopup);
+
+            giftSnailPopup.onPositiveAnswer -= OnGiftSnailAccepted;
+            giftSnailPopup.onNegativeAnswer -= OnGiftSnailRefused;
             _GiftSkipLevelPopupState = PopupDisplayState.WontDisplay;
             InternalPerformFlow();
         }

@@ -61,6 +61,7 @@ namespace Game.Tests
             Program.Command("click SnailRewardButton");
             Assert.True(Engine.RunUntil(() => GameObject.Find("PopUpWinSnailBonus") != null, 5));
             Assert.Equal(1, Consumable<SnailBonus>().CurrentAmount);
+            Assert.Equal(2, SnailBonusRewarder.sharedInstance().numSnailBonusToReward());
             Program.Command("click DoubleBonusButton");
             Assert.True(Engine.RunUntil(() => Consumable<SnailBonus>().CurrentAmount == 3, 5));
             Program.Command("click SnailContinueButton");
@@ -118,18 +119,34 @@ namespace Game.Tests
             if (Isolated()) return;
             Boot();
             GameController game = OpenLevel(FirstClassicalWorld, 0);
-            while (GameObject.Find("WatchVideoForSnailPopupYes") == null) DieAgain(game);
-            Engine.Run(PopupGenericReward.InteractionEnablingDelay);
-            Program.Command("click WatchVideoForSnailPopupYes");
-            Engine.Run(0.2f);
-            var events = LtvEvents().Where(e => (string)e["params"]["placement"] == Ltv.PopupPlacementName.winSnailRewardVideoAfterFailPopup).Select(e => (string)e["event"]);
-            Assert.Equal(new[] { "popup_display", "popup_action" }, events);
+            // Offered again ten deaths after the next level is reached: each answer is reported once.
+            for (int offer = 1; offer <= 2; offer++)
+            {
+                while (GameObject.Find("WatchVideoForSnailPopupYes") == null) DieAgain(game);
+                Engine.Run(PopupGenericReward.InteractionEnablingDelay);
+                Program.Command("click WatchVideoForSnailPopupYes");
+                Assert.True(Engine.RunUntil(() => GameObject.Find("UseSnailAfterVideoPopupYes") != null, 10));
+                Engine.Run(PopupGenericReward.InteractionEnablingDelay);
+                Program.Command("click UseSnailAfterVideoPopupYes");
+                Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Playing, 2));
+                Assert.Equal(0, Consumable<SnailBonus>().CurrentAmount);
+                Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(FirstClassicalWorld.Levels[offer]), 30));
+                Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Ended, 10));
+                Engine.Run(1.5f);
+            }
+            foreach (string placement in new[] { Ltv.PopupPlacementName.winSnailRewardVideoAfterFailPopup, Ltv.PopupPlacementName.useSnailAfterVideoPopup })
+            {
+                var events = LtvEvents().Where(e => (string)e["params"]["placement"] == placement).Select(e => (string)e["event"]);
+                Assert.Equal(new[] { "popup_display", "popup_action", "popup_display", "popup_action" }, events);
+            }
         }
 
         [Fact]
         public void ThirtyDeathsOnALevelGiftASkip()
         {
             if (Isolated()) return;
+            // The death interstitial comes due but cannot show: the offers after it still come.
+            AdsSetting.Available = false;
             Boot();
             GameController game = OpenLevel(FirstClassicalWorld, 0);
             for (int death = 1; death < 30; death++)
