@@ -375,7 +375,7 @@ public class CameraControler : MonoBehaviour
 
                     break;
                 case GameUtils.Direction.Back:
-                    result = _currentRotationAngle > 0 ? -_currentRotationAngle : _currentRotationAngle;
+                    result = -_currentRotationAngle;
                     break;
                 case GameUtils.Direction.Left:
                     if (_isCameraReversed)

@@ -133,9 +133,10 @@ public class MusicPlayer : MonoBehaviour {
         if (!_initialized) 
             return;
         
-        // Stopping the coroutines cancels pending notes and releases; notes already sounding get
-        // no stopNote from here.
+        // Stopping the coroutines cancels pending notes and releases; fullStop silences the notes
+        // already sounding.
         StopAllCoroutines();
+        fullStop();
     }
 
     public void resetAudio()

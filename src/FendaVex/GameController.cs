@@ -443,7 +443,7 @@ namespace FendaVex
 
             CameraControler cameraControler = GameCamera.GetComponent<CameraControler>();
 
-            Level levelEntered = _currentWorld.Levels[levelIndexWithinWorld];
+            Level levelEntered = _currentWorld.Levels[Mathf.Min(levelIndexWithinWorld, _currentWorld.Levels.Length - 1)];
 
             cameraControler.UpdateZoomParameters(levelEntered.ZoomReference, levelEntered.ZoomStep);
 
@@ -1020,14 +1020,14 @@ namespace FendaVex
         }
 
         /// <summary>
-        /// This waits one frame, then marks PlayScheduled so Update does not schedule a second
-        /// start. It waits 0.18 s for the fade before starting.
+        /// This marks PlayScheduled at once, so Update does not schedule a second start, then waits
+        /// one frame and 0.18 s for the fade before starting.
         /// </summary>
         private IEnumerator ScheduleStartGameCoroutine()
         {
-            yield return null;
-
             _currentGameState = GameUtils.State.PlayScheduled;
+
+            yield return null;
 
             MenuUiCamera.SetActive(false);
             MenuUICanvas.SetActive(false);
@@ -1702,10 +1702,7 @@ namespace FendaVex
                         hasTriggerTuto = true;
                     }
 
-                    // This is elapsed time in the last phase, not divided by fadeDuration. With a
-                    // 0.5 s fade it reaches only 0.5 by the end, and the final assignment after
-                    // the loop completes the color.
-                    float alphaPercentage = timer - (duration - fadeDuration);
+                    float alphaPercentage = (timer - (duration - fadeDuration)) / fadeDuration;
                     cameraController.InitSkyboxColor(
                         Color.Lerp(ColorUtils.Black, nextWorldSkin.ingameGradientTopColor, alphaPercentage),
                         Color.Lerp(ColorUtils.Black, nextWorldSkin.ingameGradientBottomColor, alphaPercentage));

@@ -116,6 +116,8 @@ namespace FendaVex
                 _midiEvents = new List<MidiEvent>();
                 _gameSegments = new List<GameSegment>();
                 _indexOfCurrentMidiEvent = 0;
+                _indexOfCurrentLevel = 0;
+                _worldEndTime = 0;
                 _randomUserAction = new RandomUserAction(world.UserActionSeed, _world.StartDirection);
 
                 foreach (MidiEvent midiEvent in midiEvents)

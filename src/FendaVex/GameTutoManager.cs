@@ -108,12 +108,13 @@ namespace FendaVex
 
         public bool SyncWithEndOfWorld()
         {
-            // Always returns false, so callers never learn from the result that the step changed.
+            // Returns true when the fourth step starts here.
             if (_nextTutoStep == 4 && _isGameTutoEnabled)
             {
                 _currentTutoStep = FourthStep;
                 _nextTutoStep = InvalidStep;
                 GameController.Instance.BlockUserActions(false);
+                return true;
             }
 
             return false;

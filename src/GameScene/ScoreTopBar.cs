@@ -75,7 +75,10 @@ namespace GameScene
                 if (_lastPointsEarned < 200.0f / 3.0f)
                 {
                     // A jump past two thresholds in one call animates every star just completed.
-                    PlayFilledAnimation(ImageStar1.gameObject);
+                    if (_lastPointsEarned < 100.0f / 3.0f)
+                    {
+                        PlayFilledAnimation(ImageStar1.gameObject);
+                    }
                     PlayFilledAnimation(ImageStar2.gameObject);
                 }
             }
@@ -91,8 +94,14 @@ namespace GameScene
 
                 if (_lastPointsEarned < 100)
                 {
-                    PlayFilledAnimation(ImageStar1.gameObject);
-                    PlayFilledAnimation(ImageStar2.gameObject);
+                    if (_lastPointsEarned < 100.0f / 3.0f)
+                    {
+                        PlayFilledAnimation(ImageStar1.gameObject);
+                    }
+                    if (_lastPointsEarned < 200.0f / 3.0f)
+                    {
+                        PlayFilledAnimation(ImageStar2.gameObject);
+                    }
                     PlayFilledAnimation(ImageStar3.gameObject);
                 }
             }

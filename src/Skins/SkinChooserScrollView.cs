@@ -288,7 +288,7 @@ namespace Skins
         {
             foreach (SkinChooserItem skinChooserItem in this._skinChooserItems)
             {
-                bool isSameId = skinChooserItem.GetModel().Id.Equals(skin.Id);
+                bool isSameId = skinChooserItem.GetModel().Id.Equals(GetMaxEvolution(skin).Id);
                 skinChooserItem.SetSelected(isSameId);
                 if (isSameId)
                 {

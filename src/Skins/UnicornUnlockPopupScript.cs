@@ -65,6 +65,7 @@ namespace Skins
             unicornCamera.gameObject.SetActive(false);
             uiCamera.gameObject.SetActive(false);
             uiCanvas.gameObject.SetActive(false);
+            StopAllCoroutines();
             Destroy(unicornObject.gameObject);
 
             if (onPopupDidCloseEvent != null)

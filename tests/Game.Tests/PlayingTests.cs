@@ -55,6 +55,9 @@ namespace Game.Tests
             Assert.InRange(points, 81f, 91f);
         }
 
+        [System.Runtime.InteropServices.DllImport("synthesizer")]
+        private static extern int soundingNotes(int trackID);
+
         [Fact]
         public void MissedTapLosesThenStartContinuesFromTheLastCheckpoint()
         {
@@ -69,6 +72,7 @@ namespace Game.Tests
             Assert.True(game.MenuUICanvas.activeSelf);
             Assert.False(game.IngameUICanvas.activeSelf);
             Assert.Equal(1, game.EndGamePopupManager.GetCurrentDeathCount());
+            Assert.All(Enumerable.Range(0, 16), track => Assert.Equal(0, soundingNotes(track)));
 
             Program.Command("click StartButton");
             Assert.True(Engine.RunUntil(() => game.GetCurrentGameState() == GameUtils.State.Playing, 2));
@@ -87,6 +91,9 @@ namespace Game.Tests
             Assert.True(PlayInTime(() => game.getCurrentWorld() != world, 20));
             Assert.Equal(world.NextWorld, game.getCurrentWorld());
             Assert.Equal(world.NextWorld.DisplayName, Text("NextWorldName"));
+            // The last fade takes the world's name from white to clear.
+            Assert.True(PlayInTime(() => game.NextWorldNameText.GetComponent<Text>().color.a > 0.9f, 5));
+            Assert.True(PlayInTime(() => game.NextWorldNameText.GetComponent<Text>().color.a < 0.2f && game.NextWorldNameText.gameObject.activeSelf, 5));
             Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(world.NextWorld.Levels[1]), 20));
             Assert.Equal(GameUtils.State.Playing, game.GetCurrentGameState());
         }

@@ -197,8 +197,7 @@ namespace Music.Midi {
                     float time = float.Parse(musicPedalMidiEvent["time"].ToString());
                     float value = float.Parse(musicPedalMidiEvent["value"].ToString());
 
-                    // Pedal times are taken as they are, without startTimeOffset.
-                    var midiEvent = new MusicPedalMidiEvent(time, value > 0);
+                    var midiEvent = new MusicPedalMidiEvent(time + startTimeOffset, value > 0);
                     outMidiEvents.Add(midiEvent);
                 }
             }
