@@ -34,7 +34,10 @@ public class BRAROTIAScreenRecorder : MonoBehaviour
 	{
 		if (System.IO.Directory.Exists(folderPath()))
 		{
-			System.IO.Directory.Delete(folderPath(), true);
+			foreach (string screenshot in System.IO.Directory.GetFiles(folderPath(), "screen_*"))
+			{
+				System.IO.File.Delete(screenshot);
+			}
 		}
 	}
 		
@@ -166,7 +169,7 @@ public class BRAROTIAScreenRecorder : MonoBehaviour
 	
 	private string uniqueFilename(int width, int height)
 	{		
-		if (this.folder == null || this.folder.Length == 0)
+		if (this.counter == 0)
 		{
 			folderPath();
 			

@@ -49,6 +49,7 @@ public class Coroutiner
     public static void StopCoroutine(CoroutineStruct coroutineStruct)
     {
         coroutineStruct.coroutineHolder.StopAllCoroutines();
+        Object.Destroy(coroutineStruct.coroutineHolder.gameObject);
     }
 }
 
@@ -65,8 +66,8 @@ public class CoroutinerInstance : MonoBehaviour
     }
 
     /// <summary>
-    /// Destroys the host only after the wrapped work finishes. If the work is stopped early, the
-    /// host object is left in the scene.
+    /// Destroys the host after the wrapped work finishes; Coroutiner.StopCoroutine destroys it when
+    /// the work is stopped early.
     /// </summary>
     public IEnumerator DestroyWhenComplete(IEnumerator iterationResult)
     {

@@ -43,6 +43,7 @@ public class GameCenterManager : MonoBehaviour
         else
         {
             UnityEngine.Object.Destroy(this);
+            return;
         }
         UnityEngine.Object.DontDestroyOnLoad(this);
         this.Init();

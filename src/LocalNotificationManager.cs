@@ -21,5 +21,6 @@ public class LocalNotificationManager : MonoBehaviour
 		notifUtils.CallStatic("scheduleLocalMessageNotification", "daily-reward", dailyAsticornAlertBodyWithoutEmoji, dailyAsticornAlertBodyWithoutEmoji, 12*3600);
 		notifUtils.CallStatic("scheduleLocalMessageNotification", "alert-day-3", jPlus3AlertBodyWithoutEmoji, jPlus3AlertBodyWithoutEmoji, 3*24*3600);
 		notifUtils.CallStatic("scheduleLocalMessageNotification", "alert-day-6", jPlus6AlertBodyWithoutEmoji, jPlus6AlertBodyWithoutEmoji, 6*24*3600);
+		notifUtils.Dispose();
 	}
 }

@@ -51,7 +51,12 @@ public class ObdeRexQuery : MonoBehaviour
             rq.SetRequestHeader("X-Env", "prod");
         }, delegate(GamesQueryResult.Result result) {
             if (result.isSuccess) {
-                ObdeRexConfig config = JsonUtility.FromJson<ObdeRexConfig>(result.responseString);
+                ObdeRexConfig config;
+                try {
+                    config = JsonUtility.FromJson<ObdeRexConfig>(result.responseString);
+                } catch (Exception) {
+                    config = ObdeRexConfig.getDefaultConfig();
+                }
                 callback(config);
             } else {
                 callback(ObdeRexConfig.getDefaultConfig());

@@ -5,12 +5,12 @@ namespace ObdeRex
     public static class ObdeRexQueryExtensions
     {
         /// <summary>
-        /// Always returns the Android extension, including in the editor, where its
-        /// AndroidJavaClass calls are not available.
+        /// Returns the editor's placeholder extension in the editor, where AndroidJavaClass calls
+        /// are not available, and the Android extension elsewhere.
         /// </summary>
         public static IObdeRexQueryExtension CreateExtension()
         {
-		    return new ObdeRexQueryExtensionAndroid();
+		    return Application.isEditor ? (IObdeRexQueryExtension) new ObdeRexQueryExtensionEditor() : new ObdeRexQueryExtensionAndroid();
         }
     }
 }

@@ -44,6 +44,7 @@ namespace StartApplication
 
                 AndroidJavaObject progressJava = soundExtractorManager.Call<AndroidJavaObject>("getExtractFromAssetsProgress");
                 progress = progressJava.Call<float>("getProgressPercent");
+                progressJava.Dispose();
             }
             yield return null;
         }

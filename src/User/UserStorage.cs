@@ -31,6 +31,7 @@ namespace User
             $"{Application.persistentDataPath}/user-has-no-ads.dat";
         static readonly string PointsEarnedFilePath =
             $"{Application.persistentDataPath}/points-earned";
+        static readonly object PointsEarnedFileLock = new object();
         static readonly string TutorialFilePath =
             $"{Application.persistentDataPath}/tutorial";
         static readonly string ReadyForAdventureFilePath =
@@ -242,17 +243,18 @@ namespace User
 
         /// <summary>
         /// Written on a background thread and not joined: the method returns before the file is
-        /// written, and two quick saves can run at the same time on the same path. The dictionary
-        /// is serialised from the caller's instance, so changes made during the write race with it.
+        /// written. A copy of the dictionary is written, one save at a time.
         /// </summary>
         internal void SavePointsEarned(Dictionary<string, float> pointsEarned)
         {
+            var pointsEarnedCopy = new Dictionary<string, float>(pointsEarned);
             var saveThread = new Thread(delegate ()
             {
+                lock (PointsEarnedFileLock)
                 using (var file = File.Create(PointsEarnedFilePath))
                 {
                     var bf = new BinaryFormatter();
-                    bf.Serialize(file, pointsEarned);
+                    bf.Serialize(file, pointsEarnedCopy);
                 }
             });
             saveThread.Start();

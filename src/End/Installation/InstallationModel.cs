@@ -124,7 +124,11 @@ namespace End.Installation
             if (installationModel == null) {
                 throw new ArgumentException("Installation model cannot be null.");
             }
-            SyncWithAndroidDevices(installationModel);
+            if (Application.isEditor) {
+                SyncWithUnityEditorDevice(installationModel);
+            } else {
+                SyncWithAndroidDevices(installationModel);
+            }
         }
 
         /// <summary>
@@ -154,6 +158,7 @@ namespace End.Installation
 		    installationModel.Country = endUtils.CallStatic<string> ("getCountryCode");
 		    installationModel.Language = endUtils.CallStatic<string> ("getLanguageCode");
 		    installationModel.Timezone = endUtils.CallStatic<string> ("getTimezone");
+		    endUtils.Dispose();
 		    
 		    installationModel.ScreenWidth = Screen.width;
 		    installationModel.ScreenHeight = Screen.height;

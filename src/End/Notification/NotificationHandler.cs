@@ -33,9 +33,13 @@ namespace End.Notification
             if(!payload.Contains("k"))
                 return;
 
-            // k is parsed from ToString(), so a number or a numeric string both work. Non-numeric
-            // text throws FormatException, and values outside 0–4 are ignored.
-            switch (int.Parse(payload["k"].ToString()))
+            // k is parsed from ToString(), so a number or a numeric string both work. A null or
+            // non-numeric k returns quietly, and values outside 0–4 are ignored.
+            int kind;
+            if (payload["k"] == null || !int.TryParse(payload["k"].ToString(), out kind))
+                return;
+
+            switch (kind)
             {
                 case (int)PushKind.simple:
                 {
