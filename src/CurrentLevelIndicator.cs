@@ -25,6 +25,8 @@ public class CurrentLevelIndicator : MonoBehaviour
 	public Image MainUserAndFriendMaskImage;
 
 	public Material MaskCircleMaterialPrefab;
+
+	private Material _material;
 	public Sprite PlaceholderUserSprite;
 
     static readonly int MaterialTexture = Shader.PropertyToID("_Texture");
@@ -127,7 +129,8 @@ public class CurrentLevelIndicator : MonoBehaviour
 	private void SetSprite(Sprite sprite)
 	{
         // A new material instance per call keeps each indicator's texture separate; the shared
-        // prefab is never modified.
+        // prefab is never modified. The previous instance is destroyed.
+        Destroy(_material);
         Material material = Instantiate(MaskCircleMaterialPrefab);
 
 		if (sprite == null)
@@ -139,7 +142,7 @@ public class CurrentLevelIndicator : MonoBehaviour
 			material.SetTexture(MaterialTexture, sprite.texture);
 		}
 
-		UserImage.material = material;
+		UserImage.material = _material = material;
 	}
 
 	private void Disable()

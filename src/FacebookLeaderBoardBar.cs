@@ -44,6 +44,7 @@ public class FacebookLeaderBoardBar : MonoBehaviour
 
             if (child.GetComponent<PlayerImageScript>() != null)
             {
+                Destroy(child.GetComponent<Image>().material);
                 Destroy(child);
             }
         }
@@ -74,13 +75,16 @@ public class FacebookLeaderBoardBar : MonoBehaviour
             if (profileTexture == null)
             {
                 // The callback may run after this call returns, even after the object has been
-                // destroyed by a later rebuild.
+                // destroyed by a later rebuild; the texture is then only cached.
                 FacebookManager.sharedInstance().getUserPicture((result, pic) =>
                 {
                     if (pic != null)
                     {
                         profileTexture = pic.texture;
-                        playerObject.GetComponent<Image>().material.SetTexture("_PlayerPhoto", pic.texture);
+                        if (playerObject != null)
+                        {
+                            playerObject.GetComponent<Image>().material.SetTexture("_PlayerPhoto", pic.texture);
+                        }
                     }
                 });
             }
@@ -123,7 +127,10 @@ public class FacebookLeaderBoardBar : MonoBehaviour
                     if (pic != null)
                     {
                         profileTexture = pic.texture;
-                        playerObject.GetComponent<Image>().material.SetTexture("_PlayerPhoto", pic.texture);
+                        if (playerObject != null)
+                        {
+                            playerObject.GetComponent<Image>().material.SetTexture("_PlayerPhoto", pic.texture);
+                        }
                     }
                 });
             }
@@ -133,7 +140,10 @@ public class FacebookLeaderBoardBar : MonoBehaviour
             }
 
             otherObject.GetComponent<Image>().material = new Material(otherObject.GetComponent<Image>().material);
-            otherObject.GetComponent<Image>().material.SetTexture("_PlayerPhoto", orderedFriends.First().pictureSprite.texture);
+            if (orderedFriends.First().pictureSprite != null && orderedFriends.First().pictureSprite.texture != null)
+            {
+                otherObject.GetComponent<Image>().material.SetTexture("_PlayerPhoto", orderedFriends.First().pictureSprite.texture);
+            }
             otherObject.GetComponent<Image>().material.SetColor("_Color", otherColor);
 
             // A tie falls to the else branch, so the player wins it and is ranked #1.
@@ -261,7 +271,10 @@ public class FacebookLeaderBoardBar : MonoBehaviour
                     if (pic != null)
                     {
                         profileTexture = pic.texture;
-                        playerObject.GetComponent<Image>().material.SetTexture("_PlayerPhoto", pic.texture);
+                        if (playerObject != null)
+                        {
+                            playerObject.GetComponent<Image>().material.SetTexture("_PlayerPhoto", pic.texture);
+                        }
                     }
                 });
             }

@@ -27,6 +27,17 @@ public class InGameFriendProgressController : MonoBehaviour
     {
         Init();
     }
+
+    void OnDestroy()
+    {
+        foreach (InGameFriendProgressIndicator indicator in _scoreIndicatorPool)
+        {
+            if (indicator != null)
+            {
+                Destroy(indicator.gameObject);
+            }
+        }
+    }
 	
     void Init()
     {
@@ -40,7 +51,8 @@ public class InGameFriendProgressController : MonoBehaviour
         for (int i = 0; i < PoolSize; i++)
         {
             GameObject scoreIndicatorGameObject = Instantiate(ScoreIndicatorPrefab, SpawningPoint, QuaternionIdentity);
-            // Markers survive scene loads, so the pool is only built once per instance.
+            // Markers survive scene loads, so the pool is only built once per instance and
+            // destroyed with it.
             DontDestroyOnLoad(scoreIndicatorGameObject);
             _scoreIndicatorPool[i] = scoreIndicatorGameObject.GetComponent<InGameFriendProgressIndicator>();
         }

@@ -11,12 +11,15 @@ public class InGameFriendProgressIndicator : MonoBehaviour
 
     public Material MaskCircleMaterialPrefab;
 
+    private Material _material;
+
     /// <summary>
     /// A null sprite clears the material; otherwise a new material copy is made each call so
-    /// markers do not share a texture.
+    /// markers do not share a texture. The previous copy is destroyed.
     /// </summary>
     public void SetSprite(Sprite sprite)
     {
+        Destroy(_material);
         if (sprite == null)
         {
             ImageMeshRenderer.material = null;
@@ -24,7 +27,7 @@ public class InGameFriendProgressIndicator : MonoBehaviour
         }
         Material material = Instantiate(MaskCircleMaterialPrefab);
         material.SetTexture(MaterialTexture, sprite.texture);
-        ImageMeshRenderer.material = material;      
+        ImageMeshRenderer.material = _material = material;      
     }
 
     public void SetImageYRotation(float rotationY)
@@ -37,6 +40,7 @@ public class InGameFriendProgressIndicator : MonoBehaviour
     /// </summary>
     public void Reset()
     {
+        Destroy(_material);
         ImageMeshRenderer.material = null;
         SetImageYRotation(0);
     }

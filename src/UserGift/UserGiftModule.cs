@@ -48,12 +48,13 @@ namespace UserGift
                 throw new Exception("UserGiftModule: invalid Facebook identifier");
             }
 
-            // The timeout coroutine starts before the gameQuery check, so if that check throws,
-            // the timeout still runs later and calls the callback a second time.
+            // The timeout coroutine starts before the gameQuery check, so that check stops it
+            // before it throws: the callback is called once.
             var softTimeOutCallback = Coroutiner.StartCoroutine(SoftTimeOut(callback));
             
             if(User.UserManager.GetInstance().SocialModule.gameQuery == null)
             {
+                Coroutiner.StopCoroutine(softTimeOutCallback);
                 callback(false);
                 throw new Exception("UserGiftModule: gameQuery not ready");
             }
