@@ -35,6 +35,7 @@ public class BRAROTIAAppLovinAdsManager : BRAROTIAAdvertiserManager
     RewardAdFinishedWithSuccessDelegate rewardedSuccesDelegate;
     RewardAdFinishedWithFailureDelegate rewardedFailureDelegate;
     RewardAdStartDelegate rewardedStartDelegate;
+    bool rewardedVideoApproved;
 
 
     static string interstitialLoadSuccessEvent = "LOADEDINTER";
@@ -108,6 +109,7 @@ public class BRAROTIAAppLovinAdsManager : BRAROTIAAdvertiserManager
             }
 
             interstitialLoadingState = AppLovinPlacementLoadingState.Loading;
+            if (interstitialLoadingRoutine != null) StopCoroutine(interstitialLoadingRoutine);
             interstitialLoadingRoutine = StartCoroutine(interstitialTimeoutCheckRoutine(timeout));
             interstitialLoadingCompletionAction = completionAction;
             currentInterstitialPlacement = appLovinPlacement;
@@ -167,6 +169,8 @@ public class BRAROTIAAppLovinAdsManager : BRAROTIAAdvertiserManager
         rewardedSuccesDelegate = successDelegate;
         rewardedFailureDelegate = failureDelegate;
         rewardedStartDelegate = startDelegate;
+        rewardedVideoApproved = false;
+        if (rewardedVideoLoadingRoutine != null) StopCoroutine(rewardedVideoLoadingRoutine);
         rewardedVideoLoadingRoutine = StartCoroutine(rewardVideoTimeoutCheckRoutine(timeout));
         rewardedVideoDisplayCompletionAction = completionAction;
         currentRewardedPlacement = appLovinPlacement;
@@ -288,14 +292,20 @@ public class BRAROTIAAppLovinAdsManager : BRAROTIAAdvertiserManager
 
     void onRewardedVideoClosed()
     {
-        SendAdDisplayedEvent(currentRewardedPlacement);
+        SendAdDisplayedFromEventEvent(currentRewardedPlacement);
+        if (!rewardedVideoApproved && rewardedFailureDelegate != null)
+        {
+            rewardedFailureDelegate(currentRewardedPlacement);
+        }
     }
 
     /// <summary>
-    /// The reward is granted only on the approval event, not on close.
+    /// The reward is granted only on the approval event, not on close; a close without it is a
+    /// failure.
     /// </summary>
     void onRewardedApproved()
     {
+        rewardedVideoApproved = true;
         SendAdDisplayedFromEventCompletedEvent(currentRewardedPlacement);
         if (rewardedSuccesDelegate != null)
         {
@@ -307,9 +317,9 @@ public class BRAROTIAAppLovinAdsManager : BRAROTIAAdvertiserManager
     #region Advertiser mediation implementation
     public string applovinAdsPlacementForMediationPlacementId(string placementId)
     {
-        // Throws KeyNotFoundException for a placement missing from the map, so callers' null
-        // checks do not cover unknown ids.
-        return AdsConstant.AppLovinPlacement[placementId];
+        // A placement missing from the map gives null, which the callers check.
+        string appLovinPlacement;
+        return AdsConstant.AppLovinPlacement.TryGetValue(placementId, out appLovinPlacement) ? appLovinPlacement : null;
     }
 
     public override string mediationPlacementIdForPlacementId(string placementId)
@@ -332,7 +342,8 @@ public class BRAROTIAAppLovinAdsManager : BRAROTIAAdvertiserManager
         {
             if (ev.Contains(interstitialLoadFailEvent))
             {
-                onInterstitialPlacementLoadingFinish(PlacementFillStatus.fail);
+                // After a timeout the caller already got fail, and the back-off stays.
+                if (interstitialLoadingState == AppLovinPlacementLoadingState.Loading) onInterstitialPlacementLoadingFinish(PlacementFillStatus.fail);
                 return;
             }
             else if (ev.Contains(interstitialLoadSuccessEvent))
@@ -355,7 +366,7 @@ public class BRAROTIAAppLovinAdsManager : BRAROTIAAdvertiserManager
         {
             if (ev.Contains(rewardedVideoLoadFailEvent))
             {
-                onRewardVideoPlacementLoadingFinish(PlacementFillStatus.fail);
+                if (rewardedVideoLoadingState == AppLovinPlacementLoadingState.Loading) onRewardVideoPlacementLoadingFinish(PlacementFillStatus.fail);
                 return;
             }
             else if (ev.Contains(rewardedVideoLoadSuccessEvent))

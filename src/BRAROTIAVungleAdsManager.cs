@@ -89,6 +89,8 @@ public class BRAROTIAVungleAdsManager : BRAROTIAAdvertiserManager {
 		// twice.
 		if(placementLoadingState == VunglePlacementLoadingState.Loading ||
 			placementLoadingState == VunglePlacementLoadingState.Timeout) {
+			// A not-ready signal after the timeout changes nothing: the caller already got fail.
+			if (!isReady && placementLoadingState == VunglePlacementLoadingState.Timeout) return;
 			PlacementFillStatus status = PlacementFillStatus.fail;
 			if(isReady == true) {
 				// A fill that arrives after the timeout has already reported failure becomes
@@ -209,6 +211,7 @@ public class BRAROTIAVungleAdsManager : BRAROTIAAdvertiserManager {
 	public override void displayInterstitial(string mediationPlacementId, FenroVioAds.IntersitialClosed intersitialClosedDelegate = null, FenroVioAds.IntersitialDisplayed intersitialDisplayedDelegate = null) {
 
 		string vunglePlacementId = vunglePlacementForMopubPlacementId(mediationPlacementId);
+		if (vunglePlacementId == null) return;
 
 		// Readiness comes only from the network. If it is ready, the delegates are stored before
 		// playAd so the start and finish events can reach them.
@@ -383,8 +386,9 @@ public class BRAROTIAVungleAdsManager : BRAROTIAAdvertiserManager {
 		// callback moves the state away from Loading.
 		while (timer <= timeout && vunglePlacementsLoadingStates[vunglePlacementId] == VunglePlacementLoadingState.Loading) {
 			if (Vungle.isAdvertAvailable(vunglePlacementId)) {
-				// This always uses the interstitial handler, even for reward placements.
-				onInterstitialPlacementLoadingFinish(vunglePlacementId, PlacementFillStatus.forceSuccess);
+				// The handler of the placement's kind takes the fill, so a reward video is played.
+				if (vunglePlacementsKinds[vunglePlacementId] == VunglePlacementKind.RewardVideo) onRewardVideoPlacementLoadingFinish(vunglePlacementId, PlacementFillStatus.forceSuccess);
+				else onInterstitialPlacementLoadingFinish(vunglePlacementId, PlacementFillStatus.forceSuccess);
 				loadingFinishWithSuccess = true;
 				break;
 			} else {

@@ -22,8 +22,8 @@ namespace FenroVioAds
 		private bool _rewardVideoCanceled = false;
 
 		/// <summary>
-		/// -1 means no reward outcome yet for the current show, 0 means the SDK has reported an
-		/// outcome (approved or rejected).
+		/// -1 means no reward outcome yet for the current show, 0 means the SDK approved the reward,
+		/// 1 that it refused it and the failure was reported.
 		/// </summary>
 		private int _rewardVideoState = -1;
 
@@ -46,8 +46,10 @@ namespace FenroVioAds
 			string applovinPlacement = placementsDic [placement];
 
 			if (AppLovin.IsIncentInterstitialReady ()) {
-				// Clears any outcome left over from an earlier show before this one starts.
+				// Clears any outcome left over from an earlier show before this one starts, and a
+				// deferred show that this call completes.
 				_rewardVideoState = -1;
+				_showRewardVideoOnceLoaded = false;
 				AppLovin.ShowRewardedInterstitial(applovinPlacement);
 				if (rewardAdStartEvent != null) {
 					rewardAdStartEvent (placement);
@@ -84,7 +86,7 @@ namespace FenroVioAds
 				// Hidden with no approval or rejection recorded counts as a failure.
 				if (_rewardVideoState == 0) {
 					OnRewardVideoSuccess ();
-				} else {
+				} else if (_rewardVideoState == -1) {
 					OnRewardVideoFailed();
 				}
 			}
@@ -92,9 +94,8 @@ namespace FenroVioAds
 				eventType.Contains ("REWARDREJECTED") ||
 				eventType.Contains ("USERCLOSEDEARLY") ||
 				eventType.Contains ("REWARDTIMEOUT")) {
-				// Setting the state here means the later hidden event takes the success branch,
-				// after failure has already been reported.
-				_rewardVideoState = 0;
+				// The later hidden event reports nothing more.
+				_rewardVideoState = 1;
 				OnRewardVideoFailed ();
 			}
 		}

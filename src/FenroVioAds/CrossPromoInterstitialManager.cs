@@ -91,6 +91,7 @@ namespace FenroVioAds {
     /// completes, or a new fetch is started.
     /// </summary>
     public void DisplayInterstitial() {
+      _isCanceled = false;
       _shouldDisplayAfterLoad = true;
       if (_distantVideoListContainer != null) {
         GetFirstDistantVideo();
@@ -204,9 +205,9 @@ namespace FenroVioAds {
       string fileName = rnd.Next(99999) + fileUrl[fileUrl.Length - 1];
       string filePath = Application.persistentDataPath + "/" + fileName;
 
-      // The file is still written and played after this failure event fires.
       if (fileLoader.bytes.Length < 200000) {
         OnFailure(); // Means the file is probably compressed
+        yield break;
       }
 
       using (FileStream file = File.OpenWrite(filePath)) {
@@ -253,6 +254,8 @@ namespace FenroVioAds {
       _selectedCrossPromoVideoToDisplay = crossPromoObject;
       OnVideoDisplayed(_selectedCrossPromoVideoToDisplay.link);
       VideoContainer.gameObject.SetActive(true);
+      VideoPlayer.gameObject.SetActive(true);
+      EndImage.gameObject.SetActive(false);
 
       VideoClip clip = Resources.Load("cross_promo") as VideoClip;
       VideoPlayer.clip = clip;
@@ -268,6 +271,8 @@ namespace FenroVioAds {
       OnVideoDisplayed(_selectedCrossPromoVideoToDisplay.link);
 
       VideoContainer.gameObject.SetActive(true);
+      VideoPlayer.gameObject.SetActive(true);
+      EndImage.gameObject.SetActive(false);
       VideoPlayer.url = _selectedCrossPromoVideoToDisplay.local_url;
       // With no end image to switch to, the video loops instead of stopping on a blank frame.
       VideoPlayer.isLooping = string.IsNullOrEmpty(crossPromoObject.image_link);
@@ -290,15 +295,14 @@ namespace FenroVioAds {
 
       crossPromoObject.lastPlayedTimeStamp = timestamp;
 
-      // Eviction picks the entry with the highest stamp; with every stamp at zero or below,
-      // linkToRemove stays empty and the lookup below throws.
+      // Eviction picks the entry with the lowest stamp, the one played longest ago.
       if (_crossPromoDictionary.Count >= MAX_LOCAL_VIDEOS) {
         string linkToRemove = string.Empty;
-        int highestTimeStamp = 0;
+        int lowestTimeStamp = int.MaxValue;
         foreach (CrossPromoObject localVideo in _crossPromoDictionary.Values) {
-          if (localVideo.lastPlayedTimeStamp > highestTimeStamp) {
+          if (localVideo.lastPlayedTimeStamp < lowestTimeStamp) {
             linkToRemove = localVideo.link;
-            highestTimeStamp = localVideo.lastPlayedTimeStamp;
+            lowestTimeStamp = localVideo.lastPlayedTimeStamp;
           }
         }
         File.Delete(_crossPromoDictionary[linkToRemove].local_url);

@@ -117,9 +117,9 @@ namespace FenroVioAds {
       MoPubManager.onRewardedVideoLoadedEvent += (string id) => {
         _isRequestingRewardVideo = false;
 
-        // Covers a play request made while nothing was loaded.
+        // Covers a play request made while nothing was loaded, unless it was cancelled since.
         if (_showRewardVideoOnceLoaded) {
-          playRewardVideo(_selectedVideoRewardPlacement);
+          InternalPlayRewardVideo(_selectedVideoRewardPlacement);
         }
         ObdeRexManager.instance.sendMopubMediationEvent(ObdeRexConstants.Type_Ad_Filled, id + ObdeRexConstants.Value_Ad_Filled_Success, id);
       };

@@ -32,15 +32,14 @@ namespace FenroVioAds
 		}
 
 		/// <summary>
-		/// Fires for any placement and ignores the playable flag. A pending request plays the
-		/// current placement whenever any playability event comes in.
+		/// A pending request plays the current placement once that placement becomes playable,
+		/// and only once.
 		/// </summary>
 		void onAdPlayable(string placement, bool playable)
 		{
 			// If ad played and video asked by user
-			if (_showRewardVideoOnceLoaded && !_rewardVideoCanceled) {
-				// _currentPlacement is nulled in onAdFinished, so a late playable event with the
-				// flag still set would throw here.
+			if (_showRewardVideoOnceLoaded && !_rewardVideoCanceled && playable && placement == placementsDic [_currentPlacement]) {
+				_showRewardVideoOnceLoaded = false;
 				string vunglePlacement = placementsDic [_currentPlacement];
 				Vungle.playAd(vunglePlacement);
 				if (rewardAdStartEvent != null) {
