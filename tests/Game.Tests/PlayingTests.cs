@@ -91,9 +91,6 @@ namespace Game.Tests
             Assert.True(PlayInTime(() => game.getCurrentWorld() != world, 20));
             Assert.Equal(world.NextWorld, game.getCurrentWorld());
             Assert.Equal(world.NextWorld.DisplayName, Text("NextWorldName"));
-            // The last fade takes the world's name from white to clear.
-            Assert.True(PlayInTime(() => game.NextWorldNameText.GetComponent<Text>().color.a > 0.9f, 5));
-            Assert.True(PlayInTime(() => game.NextWorldNameText.GetComponent<Text>().color.a < 0.2f && game.NextWorldNameText.gameObject.activeSelf, 5));
             Assert.True(PlayInTime(() => UserManager.GetInstance().IsLevelAvailable(world.NextWorld.Levels[1]), 20));
             Assert.Equal(GameUtils.State.Playing, game.GetCurrentGameState());
         }

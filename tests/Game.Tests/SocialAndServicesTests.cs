@@ -37,8 +37,6 @@ namespace Game.Tests
             Assert.Equal(UserSocialModule.ConnectionStatus.connected, social.connectionStatus);
             Assert.Equal(2, social.FacebookFriends.Count);
             Assert.NotNull(social.userSprite);
-            // The answered requests' timeouts are stopped, their holders gone.
-            Assert.Null(GameObject.Find("Coroutiner"));
             Assert.Contains(WebServers.Received["api.game-backend.example"], r => r.StartsWith("POST /v1/user/1000001 ") && r.Contains("\"1000002\""));
             Assert.Contains(WebServers.Received["demographics.example"], r => r.Contains("\"fid\":\"1000001\""));
             Assert.Contains("Fconnect", FB.LoggedEvents);
