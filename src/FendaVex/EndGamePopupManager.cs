@@ -512,6 +512,8 @@ namespace FendaVex
             {
                 useSnailPopup.SetCount(snailCount.ToString());
                 useSnailPopup.gameObject.SetActive(true);
+                useSnailPopup.onPositiveAnswer -= OnUseSnailPositiveAnswer;
+                useSnailPopup.onNegativeAnswer -= OnUseSnailNegativeAnswer;
                 useSnailPopup.onPositiveAnswer += OnUseSnailPositiveAnswer;
                 useSnailPopup.onNegativeAnswer += OnUseSnailNegativeAnswer;
                 ApplicationGraph.GetLtvEventSender().SendPopupDisplayEvent(PopupPlacementName.useSnailAfterFailPopup);
@@ -520,6 +522,8 @@ namespace FendaVex
             {
                 inviteFriendsForSnailPopup.SetCount(snailCount.ToString());
                 inviteFriendsForSnailPopup.gameObject.SetActive(true);
+                inviteFriendsForSnailPopup.onPositiveAnswer -= OnInviteFriendsForSnailPositiveAnswer;
+                inviteFriendsForSnailPopup.onNegativeAnswer -= OnInviteFriendsForSnailNegativeAnswer;
                 inviteFriendsForSnailPopup.onPositiveAnswer += OnInviteFriendsForSnailPositiveAnswer;
                 inviteFriendsForSnailPopup.onNegativeAnswer += OnInviteFriendsForSnailNegativeAnswer;
                 ApplicationGraph.GetLtvEventSender().SendPopupDisplayEvent(PopupPlacementName.inviteFriendsAfterFailPopup);
@@ -528,6 +532,8 @@ namespace FendaVex
             {
                 watchVideoForSnailPopup.SetCount(snailCount.ToString());
                 watchVideoForSnailPopup.gameObject.SetActive(true);
+                watchVideoForSnailPopup.onPositiveAnswer -= OnWatchVideoForSnailPositiveAnswer;
+                watchVideoForSnailPopup.onNegativeAnswer -= OnWatchVideoForSnailNegativeAnswer;
                 watchVideoForSnailPopup.onPositiveAnswer += OnWatchVideoForSnailPositiveAnswer;
                 watchVideoForSnailPopup.onNegativeAnswer += OnWatchVideoForSnailNegativeAnswer;
                 ApplicationGraph.GetLtvEventSender().SendPopupDisplayEvent(PopupPlacementName.winSnailRewardVideoAfterFailPopup);
@@ -537,9 +543,6 @@ namespace FendaVex
         void OnUseSnailPositiveAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.useSnailAfterFailPopup);
-
-            useSnailPopup.onPositiveAnswer -= OnUseSnailPositiveAnswer;
-            useSnailPopup.onNegativeAnswer -= OnUseSnailNegativeAnswer;
             // Using a snail hands control to onSnailUsed and ends this flow without calling
             // InternalPerformFlow.
             TriggerSnailUsed();
@@ -548,18 +551,12 @@ namespace FendaVex
         void OnUseSnailNegativeAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.useSnailAfterFailPopup);
-
-            useSnailPopup.onPositiveAnswer -= OnUseSnailPositiveAnswer;
-            useSnailPopup.onNegativeAnswer -= OnUseSnailNegativeAnswer;
             InternalPerformFlow();
         }
 
         void OnInviteFriendsForSnailPositiveAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.inviteFriendsAfterFailPopup);
-
-            inviteFriendsForSnailPopup.onPositiveAnswer -= OnInviteFriendsForSnailPositiveAnswer;
-            inviteFriendsForSnailPopup.onNegativeAnswer -= OnInviteFriendsForSnailNegativeAnswer;
             // The flow goes on whatever the invite callback's result is.
             UserManager.GetInstance().SocialModule.InviteFriends(should =>
             {
@@ -570,18 +567,12 @@ namespace FendaVex
         void OnInviteFriendsForSnailNegativeAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.inviteFriendsAfterFailPopup);
-
-            inviteFriendsForSnailPopup.onPositiveAnswer -= OnInviteFriendsForSnailPositiveAnswer;
-            inviteFriendsForSnailPopup.onNegativeAnswer -= OnInviteFriendsForSnailNegativeAnswer;
             InternalPerformFlow();
         }
 
         void OnWatchVideoForSnailPositiveAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.winSnailRewardVideoAfterFailPopup);
-
-            watchVideoForSnailPopup.onPositiveAnswer -= OnWatchVideoForSnailPositiveAnswer;
-            watchVideoForSnailPopup.onNegativeAnswer -= OnWatchVideoForSnailNegativeAnswer;
             LoadingScreen.SetActive(true);
             ApplicationGraph.GetMediationManager().displayRewardVideoAd(FenroVioAds.AdsConstant.snailAfterMultipleFails, OnVideoForSnailWatched, OnVideoForSnailWatchedFailed, OnVideoForSnailDisplayed);
         }
@@ -589,9 +580,6 @@ namespace FendaVex
         void OnWatchVideoForSnailNegativeAnswer()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.winSnailRewardVideoAfterFailPopup);
-
-            watchVideoForSnailPopup.onPositiveAnswer -= OnWatchVideoForSnailPositiveAnswer;
-            watchVideoForSnailPopup.onNegativeAnswer -= OnWatchVideoForSnailNegativeAnswer;
             InternalPerformFlow();
         }
 
@@ -601,6 +589,8 @@ namespace FendaVex
             useSnailPopupAfterVideo.SetCount("+1");
             useSnailPopupAfterVideo.gameObject.SetActive(true);
             ApplicationGraph.GetLtvEventSender().SendPopupDisplayEvent(PopupPlacementName.useSnailAfterVideoPopup);
+            useSnailPopupAfterVideo.onPositiveAnswer -= OnUseSnailPopupAfterVideoPositive;
+            useSnailPopupAfterVideo.onNegativeAnswer -= OnUseSnailPopupAfterVideoNegative;
             useSnailPopupAfterVideo.onPositiveAnswer += OnUseSnailPopupAfterVideoPositive;
             useSnailPopupAfterVideo.onNegativeAnswer += OnUseSnailPopupAfterVideoNegative;
             LoadingScreen.SetActive(false);
@@ -621,18 +611,12 @@ namespace FendaVex
         void OnUseSnailPopupAfterVideoPositive()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.useSnailAfterVideoPopup);
-
-            useSnailPopupAfterVideo.onPositiveAnswer -= OnUseSnailPopupAfterVideoPositive;
-            useSnailPopupAfterVideo.onNegativeAnswer -= OnUseSnailPopupAfterVideoNegative;
             TriggerSnailUsed();
         }
 
         void OnUseSnailPopupAfterVideoNegative()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.useSnailAfterVideoPopup);
-
-            useSnailPopupAfterVideo.onPositiveAnswer -= OnUseSnailPopupAfterVideoPositive;
-            useSnailPopupAfterVideo.onNegativeAnswer -= OnUseSnailPopupAfterVideoNegative;
             InternalPerformFlow();
         }
 
@@ -649,6 +633,8 @@ namespace FendaVex
 
                 giftSnailPopup.gameObject.SetActive(true);
                 giftSnailPopup.SetCount("+1");
+                giftSnailPopup.onPositiveAnswer -= OnGiftSnailAccepted;
+                giftSnailPopup.onNegativeAnswer -= OnGiftSnailRefused;
                 giftSnailPopup.onPositiveAnswer += OnGiftSnailAccepted;
                 giftSnailPopup.onNegativeAnswer += OnGiftSnailRefused;
 
@@ -665,18 +651,12 @@ namespace FendaVex
         void OnGiftSnailAccepted()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupActionEvent(PopupPlacementName.giftSnailAfterFailPopup);
-
-            giftSnailPopup.onPositiveAnswer -= OnGiftSnailAccepted;
-            giftSnailPopup.onNegativeAnswer -= OnGiftSnailRefused;
             TriggerSnailUsed();
         }
 
         void OnGiftSnailRefused()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.giftSnailAfterFailPopup);
-
-            giftSnailPopup.onPositiveAnswer -= OnGiftSnailAccepted;
-            giftSnailPopup.onNegativeAnswer -= OnGiftSnailRefused;
             _GiftSkipLevelPopupState = PopupDisplayState.WontDisplay;
             InternalPerformFlow();
         }
