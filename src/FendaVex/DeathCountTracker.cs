@@ -211,28 +211,28 @@ namespace FendaVex {
             }
         }
 
-        private static string RestPersistentFilePath = Application.persistentDataPath + "/reset-game-death-tracking.dat";
+        private static string ResetPersistentFilePath = Application.persistentDataPath + "/reset-game-death-tracking.dat";
 
         /// <summary>
         /// Read, modify, write of the whole file: the entries of other universes are kept, and the
         /// entry of this universe is overwritten.
         /// </summary>
         internal static void SaveResetNumberOfDeathOfUniverse(int numberOfDeath, string universeId) {
-            Dictionary<string, int> drticionary = GetResetNumberOfDeathOfUniverses();
-            drticionary[universeId] = numberOfDeath;
+            Dictionary<string, int> resetDeathByUniverses = GetResetNumberOfDeathOfUniverses();
+            resetDeathByUniverses[universeId] = numberOfDeath;
 
-            File.WriteAllText(RestPersistentFilePath, JsonConvert.SerializeObject(drticionary));
+            File.WriteAllText(ResetPersistentFilePath, JsonConvert.SerializeObject(resetDeathByUniverses));
         }
 
         internal static Dictionary<string, int> GetResetNumberOfDeathOfUniverses() {
             // A missing file means nothing is saved yet. It gives an empty map, so no counts are
             // restored.
-            if (!File.Exists(RestPersistentFilePath)) {
+            if (!File.Exists(ResetPersistentFilePath)) {
                 return new Dictionary<string, int>();
             }
 
             try {
-                Dictionary<string, int> dictionary = JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(RestPersistentFilePath));
+                Dictionary<string, int> dictionary = JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(ResetPersistentFilePath));
                 // A file that holds JSON null deserializes to null, so it is replaced with an
                 // empty map.
                 return dictionary ?? new Dictionary<string, int>();

@@ -97,7 +97,7 @@ namespace FendaVex
 
         string _currentUniverseId;
 
-        string _DisplayUniverseUnlockId = string.Empty;
+        string _displayUniverseUnlockId = string.Empty;
 
         float _lastSavedScoreUniverse = -1f;
 
@@ -125,15 +125,15 @@ namespace FendaVex
 
         void Start()
         {
-            ApplicationGraph.GetAdManager().interstitialWillDisplay += onDisplayinterstitial;
+            ApplicationGraph.GetAdManager().interstitialWillDisplay += OnDisplayInterstitial;
         }
 
         void OnDestroy()
         {
-            ApplicationGraph.GetAdManager().interstitialWillDisplay -= onDisplayinterstitial;
+            ApplicationGraph.GetAdManager().interstitialWillDisplay -= OnDisplayInterstitial;
         }
 
-        public void onDisplayinterstitial()
+        public void OnDisplayInterstitial()
         {
             startButton.enabled = false;
         }
@@ -183,7 +183,7 @@ namespace FendaVex
 
         public void OnUniverseUnlocked(string universeId)
         {
-            _DisplayUniverseUnlockId = universeId;
+            _displayUniverseUnlockId = universeId;
         }
 
         public int GetCurrentDeathCount()
@@ -291,12 +291,12 @@ namespace FendaVex
 
         void DisplayUnlockUniversePopup()
         {
-            if (!string.IsNullOrEmpty(_DisplayUniverseUnlockId))
+            if (!string.IsNullOrEmpty(_displayUniverseUnlockId))
             {
                 UniverseUnlockPopup.onPopupDidCloseEvent += OnDisplayUnlockUniversePopupClose;
-                UniverseUnlockPopup.ShowPopup(_DisplayUniverseUnlockId);
+                UniverseUnlockPopup.ShowPopup(_displayUniverseUnlockId);
                 // The id is cleared after showing, so the same unlock is announced only once.
-                _DisplayUniverseUnlockId = null;
+                _displayUniverseUnlockId = null;
                 _newUniversePopupState = PopupDisplayState.DidDisplay;
             }
             else

@@ -148,7 +148,7 @@ namespace FendaVex
 
         private GameReportBuilder _gameReportBuilder;
 
-        private int _remaingUserActionsForCurrentLevel;
+        private int _remainingUserActionsForCurrentLevel;
 
         private bool _hasPerformedOnlyPerfectActionsForCurrentLevel;
 
@@ -406,7 +406,7 @@ namespace FendaVex
                 StartCoroutine(ScheduleStartGameCoroutine());
             }
 
-            if (GodMode && ShouldoGodModeClickOnGlobalButton())
+            if (GodMode && ShouldDoGodModeClickOnGlobalButton())
             {
                 OnGlobalButtonClicked();
             }
@@ -487,14 +487,14 @@ namespace FendaVex
                 GameSegment checkPointGameSegment = GetCheckPointGameSegment(_indexOfCurrentLevel);
                 FixPlayerPosition(checkPointGameSegment);
 
-                _remaingUserActionsForCurrentLevel = GetNumberOfActionsForLevel(_indexOfCurrentLevel);
+                _remainingUserActionsForCurrentLevel = GetNumberOfActionsForLevel(_indexOfCurrentLevel);
                 _hasPerformedOnlyPerfectActionsForCurrentLevel = true;
 
                 _numberOfPointsForCurrentLevel = 0;
                 // Each level is worth 100 points shared equally among its taps. For example, 8
                 // actions give 12.5 points each. A level with no actions makes this divide by zero
                 // and yields infinity.
-                _maxNumberOfPointsPerAction = 100f / _remaingUserActionsForCurrentLevel;
+                _maxNumberOfPointsPerAction = 100f / _remainingUserActionsForCurrentLevel;
 
                 // On the first checkpoint of a run, the score bars keep the values SetupLevel gave
                 // them.
@@ -742,7 +742,7 @@ namespace FendaVex
                 CAction action = _actionsToExecute[0];
                 _actionsToExecute.RemoveAt(0);
 
-                _remaingUserActionsForCurrentLevel--;
+                _remainingUserActionsForCurrentLevel--;
 
                 // A tap counts as perfect when it lands within 0.04 s of the end of the segment it
                 // belongs to, either side. A perfect tap earns the full per-action share.
@@ -753,7 +753,7 @@ namespace FendaVex
                     // The level is forced to exactly 100 when every tap was perfect. Without this,
                     // float rounding from adding 100/n several times could leave the total just
                     // under 100.
-                    if(_remaingUserActionsForCurrentLevel == 0 && _hasPerformedOnlyPerfectActionsForCurrentLevel)
+                    if(_remainingUserActionsForCurrentLevel == 0 && _hasPerformedOnlyPerfectActionsForCurrentLevel)
                     {
                         _numberOfPointsForCurrentLevel = 100f;
                     }
@@ -1763,7 +1763,7 @@ namespace FendaVex
             ScoreTopBarMenuUi.SetCurrentLevel(currentLevelIndex);
         }
 
-        private bool ShouldoGodModeClickOnGlobalButton()
+        private bool ShouldDoGodModeClickOnGlobalButton()
         {
             // God mode taps when the next action's end time is within 0.01 s or already past. That
             // lands inside the perfect window.

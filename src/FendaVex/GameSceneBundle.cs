@@ -73,7 +73,7 @@ namespace FendaVex
         {
             // The value -1 marks "no start level"; readers must check for it before using the
             // value as a level index.
-            _startLevelIndex = -1;
+            _startLevelIndex = Level.InvalidIndex;
         }
         
         /// <summary>

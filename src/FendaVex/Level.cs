@@ -24,11 +24,11 @@ namespace FendaVex
 		/// <summary>
 		/// Defaults: zoom reference 35, zoom step 10, small platforms at half relative width.
 		/// </summary>
-		public Level(int index, string wordlId, float playerSpeed, CameraMovementTypeEnum cameraMovementType, string idOfSkinToUnlock = null, bool defaultLevel = false, float zoomRef = 35f, float zoomStep = 10f, float smallPlatformRelativeWidth = .5f)
+		public Level(int index, string worldId, float playerSpeed, CameraMovementTypeEnum cameraMovementType, string idOfSkinToUnlock = null, bool defaultLevel = false, float zoomRef = 35f, float zoomStep = 10f, float smallPlatformRelativeWidth = .5f)
 		{
-			UniqueKey = MakeUniqueKey(wordlId, index);
+			UniqueKey = MakeUniqueKey(worldId, index);
 			Index = index;
-			WorldId = wordlId;
+			WorldId = worldId;
 			PlayerSpeed = playerSpeed;
 			CameraMovementType = cameraMovementType;
 			IdOfSkinToUnlock = idOfSkinToUnlock;

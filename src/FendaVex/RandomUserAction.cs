@@ -69,13 +69,13 @@ namespace FendaVex
 			{
 				// The jump weight is zeroed only for this draw and restored after, so the pool
 				// excludes jumps without losing its state.
-				int currentJumpWeigth = _jumpWeightedAction.GetWeigth();
+				int currentJumpWeight = _jumpWeightedAction.GetWeight();
 				_jumpWeightedAction.SetWeight(0);
 				
 				int weightedIndex = _random.Next(1, GetTotalWeight() + 1);
 				weightedAction = GetWeightedUserAction(weightedIndex);
 				
-				_jumpWeightedAction.SetWeight(currentJumpWeigth);
+				_jumpWeightedAction.SetWeight(currentJumpWeight);
 			}
 			
 			// Taking a turn blocks repeating it and re-enables the opposite turn and a jump, so
@@ -107,23 +107,23 @@ namespace FendaVex
 			int pos = 1;
 			foreach (WeightedUserAction weightedAction in _weightedActions)
 			{
-				if (pos <= weightedIndex && weightedIndex < pos + weightedAction.GetWeigth())
+				if (pos <= weightedIndex && weightedIndex < pos + weightedAction.GetWeight())
 				{
 					return weightedAction;
 				}
-				pos += weightedAction.GetWeigth();
+				pos += weightedAction.GetWeight();
 			}
 			throw new ArgumentException("No weighted action found for weight: " + weightedIndex);
 		}
 
 		private int GetTotalWeight()
 		{
-			int totalWeigth = 0;
+			int totalWeight = 0;
 			foreach (WeightedUserAction weightedAction in _weightedActions)
 			{
-				totalWeigth += weightedAction.GetWeigth();
+				totalWeight += weightedAction.GetWeight();
 			}
-			return totalWeigth;
+			return totalWeight;
 		}
 
 		private class WeightedUserAction
@@ -158,7 +158,7 @@ namespace FendaVex
 
 			}
 
-			public int GetWeigth()
+			public int GetWeight()
 			{
 				return _weigth;
 			}
