@@ -14,7 +14,7 @@ public class CameraControler : MonoBehaviour
     public const float DefaultCameraZoomStep = 10f;
 
     private GameObject player;
-    private bool _IsInit;
+    private bool _isInit;
     private bool _isCameraRotating;
     private bool _isCameraZooming;
     private bool _isCameraReversed;
@@ -66,7 +66,7 @@ public class CameraControler : MonoBehaviour
 
         _currentRotationAngle = 0;
 
-        _IsInit = true;
+        _isInit = true;
 
         // Applies a reverse that was requested before Init ran.
         if (_shouldReverseAtInit)
@@ -140,7 +140,7 @@ public class CameraControler : MonoBehaviour
 
         if (isInstant)
         {
-            if (!_IsInit)
+            if (!_isInit)
             {
                 // Before Init there is no player position to rotate around, so the reverse is
                 // deferred.
@@ -317,11 +317,11 @@ public class CameraControler : MonoBehaviour
     {
         // Shifts the camera by the horizontal move from the last player position to (0, 0),
         // keeping its height. lastPlayerPosition becomes (0, 2.5, 0).
-        var ls = new Vector3(0, 2.5f, 0);
+        var startPlayerPosition = new Vector3(0, 2.5f, 0);
         transform.position =
-            transform.position + new Vector3(ls.x, lastPlayerPosition.y, ls.z) -
+            transform.position + new Vector3(startPlayerPosition.x, lastPlayerPosition.y, startPlayerPosition.z) -
             lastPlayerPosition;
-        lastPlayerPosition = ls;
+        lastPlayerPosition = startPlayerPosition;
     }
 
     public void ResetCameraToPosition(Vector3 player)

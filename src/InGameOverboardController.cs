@@ -12,7 +12,7 @@ public class InGameOverboardController : MonoBehaviour
 {
     public HoverboardIndicator indicator;
     
-    private GameObject _GO;
+    private GameObject _indicatorObject;
 
     private Universe _unlockedUniverse;
     private World _overboardWorld;
@@ -46,7 +46,7 @@ public class InGameOverboardController : MonoBehaviour
         if(world.Id != _overboardWorld.Id) return;
         
         // Only one indicator exists at a time, so later segments are skipped until Reset.
-        if (_GO != null) return;
+        if (_indicatorObject != null) return;
         
         // Half-open range [StartTime, EndTime), so a time on a shared boundary matches only one
         // segment.
@@ -58,16 +58,16 @@ public class InGameOverboardController : MonoBehaviour
         // way along the segment.
         var position = Vector3.Lerp(gameSegment.StartPoint, gameSegment.EndPoint, (_overboardTimeWithinWorld - gameSegment.StartTime) / segmentLength);
 
-        _GO = Instantiate(indicator.gameObject, position,indicator.gameObject.transform.rotation);
+        _indicatorObject = Instantiate(indicator.gameObject, position,indicator.gameObject.transform.rotation);
         
         // Lifts the board so its mesh sits above y = 0, plus a 0.2 margin. The segment's own
         // height is dropped.
-        var positionVector = new Vector3(position.x,_GO.GetComponent<HoverboardIndicator>().hoverboard.GetComponent<MeshRenderer>().bounds.size.y*0.5f+0.2f,position.z);
+        var positionVector = new Vector3(position.x,_indicatorObject.GetComponent<HoverboardIndicator>().hoverboard.GetComponent<MeshRenderer>().bounds.size.y*0.5f+0.2f,position.z);
         
-        _GO.transform.position = positionVector; 
+        _indicatorObject.transform.position = positionVector; 
         /// Tweak the 0.2f for popyup indicator animation
         
-        _GO.GetComponent<HoverboardIndicator>().HasCatchedOverboard += InternalOnHasCatchedOverboard;
+        _indicatorObject.GetComponent<HoverboardIndicator>().HasCatchedOverboard += InternalOnHasCatchedOverboard;
     }
 
     /// <summary>
@@ -76,13 +76,13 @@ public class InGameOverboardController : MonoBehaviour
     /// </summary>
     public void Reset(World world = null)
     {
-        if (_GO != null)
+        if (_indicatorObject != null)
         { 
-            _GO.GetComponent<HoverboardIndicator>().HasCatchedOverboard -= InternalOnHasCatchedOverboard;
+            _indicatorObject.GetComponent<HoverboardIndicator>().HasCatchedOverboard -= InternalOnHasCatchedOverboard;
             
-            Destroy(_GO);
+            Destroy(_indicatorObject);
 
-            _GO = null;
+            _indicatorObject = null;
         }
     }
 
@@ -110,15 +110,15 @@ public class InGameOverboardController : MonoBehaviour
         // segment per level, in order.
         var gapBetweenLevels = levelIndex - firstLevelIndex;
         
-        var checkPointGs = GetCheckPointGameSegment(gameSegments, gapBetweenLevels);
+        var checkPointGameSegment = GetCheckPointGameSegment(gameSegments, gapBetweenLevels);
         
-        var lastgs = GetLastGameSegmentOfLevel(checkPointGs);
+        var lastGameSegment = GetLastGameSegmentOfLevel(checkPointGameSegment);
         
         // The level spans from the midpoint of its checkpoint segment to the midpoint of its last
         // segment. E.g. 20..24 and 50..54 give 22 to 52, so progress 0.5 maps to 37.
-        var startLevelTime = (checkPointGs.StartTime + checkPointGs.EndTime) / 2;
+        var startLevelTime = (checkPointGameSegment.StartTime + checkPointGameSegment.EndTime) / 2;
         
-        var endLevelTime = (lastgs.StartTime + lastgs.EndTime) / 2;
+        var endLevelTime = (lastGameSegment.StartTime + lastGameSegment.EndTime) / 2;
         
         var levelTimeLength = endLevelTime - startLevelTime;
 

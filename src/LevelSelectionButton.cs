@@ -87,9 +87,9 @@ public class LevelSelectionButton : MonoBehaviour
 	/// </summary>
 	public void updateWithNbStars(int nbStars)
 	{
-		firstStarImage.setHightlighted(nbStars > 0);
-		secStarImage.setHightlighted(nbStars > 1);
-		thirdStarImage.setHightlighted(nbStars > 2);
+		firstStarImage.setHighlighted(nbStars > 0);
+		secStarImage.setHighlighted(nbStars > 1);
+		thirdStarImage.setHighlighted(nbStars > 2);
 	}
 
 	public void HideStars()

@@ -30,7 +30,7 @@ public class MusicController {
     //-------------- Fields
     private bool _isMute;
 
-    public void SheduleMusicNoteMidiEvent(MusicNoteMidiEvent midiEvent, float currentTime) {
+    public void ScheduleMusicNoteMidiEvent(MusicNoteMidiEvent midiEvent, float currentTime) {
         if (_isMute) {
             return;
         }
@@ -38,7 +38,7 @@ public class MusicController {
         ScheduleMidiNote(midiEvent.MidiNote, midiEvent.TrackIndex, currentTime);
     }
 
-    public void SheduleMusicPedalMidiEvent(MusicPedalMidiEvent midiEvent, float currentTime) {
+    public void ScheduleMusicPedalMidiEvent(MusicPedalMidiEvent midiEvent, float currentTime) {
         if (_isMute) {
             return;
         }

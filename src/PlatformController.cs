@@ -12,7 +12,7 @@ public class PlatformController : MonoBehaviour
     private static readonly Quaternion QuaternionIdentity = Quaternion.identity;
 
     // Position and length and width
-    private const float PlaformWidth = 1f;
+    private const float PlatformWidth = 1f;
     private const float ZfightingEpsilon = 0f;
 
     // Default vector3
@@ -29,7 +29,7 @@ public class PlatformController : MonoBehaviour
     private Material _platformMaterial;
 
     public int PoolSize;
-    private GameObject[] _plaformPool;
+    private GameObject[] _platformPool;
     private int _platformPoolIndex;
 
     public Color bottomPlatformColor, topPlatformColor, borderPlatformColor;
@@ -48,9 +48,9 @@ public class PlatformController : MonoBehaviour
         for (var i = 0; i < PoolSize; i++)
         {
             // Unused platforms are parked far off-screen rather than deactivated.
-            _plaformPool[i].transform.position = SpawningPoint;
-            _plaformPool[i].transform.rotation = QuaternionIdentity;
-            _plaformPool[i].transform.localScale = Vector3One;
+            _platformPool[i].transform.position = SpawningPoint;
+            _platformPool[i].transform.rotation = QuaternionIdentity;
+            _platformPool[i].transform.localScale = Vector3One;
         }
     }
 
@@ -58,7 +58,7 @@ public class PlatformController : MonoBehaviour
     {
         if (gameSegment.SegmentType == FendaVex.GameSegment.Type.Platform || gameSegment.SegmentType == FendaVex.GameSegment.Type.SmallPlatform)
         {
-            var platformWidth = gameSegment.SegmentType == FendaVex.GameSegment.Type.SmallPlatform ? currentLevel.SmallPlatformRelativeWidth : PlaformWidth;
+            var platformWidth = gameSegment.SegmentType == FendaVex.GameSegment.Type.SmallPlatform ? currentLevel.SmallPlatformRelativeWidth : PlatformWidth;
             PutPlatform(gameSegment.StartPoint, gameSegment.EndPoint, platformWidth);
         }
     }
@@ -78,7 +78,7 @@ public class PlatformController : MonoBehaviour
 
     public void SetItemVisibility(bool visible)
     {
-        foreach (var platform in _plaformPool)
+        foreach (var platform in _platformPool)
         {
             platform.SetActive(visible);
         }
@@ -106,7 +106,7 @@ public class PlatformController : MonoBehaviour
         {
             // Destroy takes effect at the end of the frame, while the array is replaced right
             // away.
-            Destroy(_plaformPool[i]);
+            Destroy(_platformPool[i]);
         }
 
         // Recreate pool
@@ -119,18 +119,18 @@ public class PlatformController : MonoBehaviour
         _universeSkinUsedToCreatePool = ApplicationGraph.GetUniverseManager().GetCurrentUniverseSkin();
 
         var platformObject = ApplicationGraph.GetUniverseManager().GetCurrentUniverseSkin().platformPrefab;
-		_plaformPool = new GameObject[PoolSize];
+		_platformPool = new GameObject[PoolSize];
 		for (var i = 0; i < PoolSize; i++)
 		{
 			var platformInstance = Instantiate(platformObject, SpawningPoint, QuaternionIdentity, transform);
-            _plaformPool[i] = platformInstance;
+            _platformPool[i] = platformInstance;
 			platformInstance.SetActive(false);
 		}
 	}
 
     private GameObject GetNextPlatform()
     {
-        var platform = _plaformPool[_platformPoolIndex];
+        var platform = _platformPool[_platformPoolIndex];
         _platformPoolIndex++;
         // This wraps around, so once more than PoolSize platforms are placed, the earliest
         // platform is moved.
@@ -173,7 +173,7 @@ public class PlatformController : MonoBehaviour
         // overlap. For example, a distance of 10 and a depth of 1 with width 1 gives a z-scale of
         // 11.
         platform.transform.localScale =
-            new Vector3(platformWidth + epsilon, PlaformWidth + epsilon, distance / floorDepth + platformWidth + epsilon);
+            new Vector3(platformWidth + epsilon, PlatformWidth + epsilon, distance / floorDepth + platformWidth + epsilon);
 
         // A zero-length segment divides by zero here.
         var normalizedDir = dirToLook / distance;

@@ -14,7 +14,7 @@ public class StarImage : MonoBehaviour
 	public Color unhighlightedSpriteColor = ColorUtils.White;
 	public Image image;
 
-	public void setHightlighted(bool newValue)
+	public void setHighlighted(bool newValue)
 	{
 		image.color = newValue ? highlightedSpriteColor : unhighlightedSpriteColor;
 		image.sprite = newValue ? highlightedSprite : unhighlightedSprite;

@@ -1364,7 +1364,7 @@ namespace FendaVex
             while (ShouldScheduleNote(_musicNotes, _indexOfNextMusicNoteToSchedule))
             {
                 MusicNoteMidiEvent musicNoteMidiEvent = _musicNotes[_indexOfNextMusicNoteToSchedule];
-                MusicController.GetInstance().SheduleMusicNoteMidiEvent(musicNoteMidiEvent, _currentPlayTime);
+                MusicController.GetInstance().ScheduleMusicNoteMidiEvent(musicNoteMidiEvent, _currentPlayTime);
                 _indexOfNextMusicNoteToSchedule++;
             }
         }
@@ -1384,7 +1384,7 @@ namespace FendaVex
             while (ShouldSchedulePedal(_musicPedals, _indexOfNextMusicPedalToSchedule))
             {
                 MusicPedalMidiEvent musicPedalMidiEvent = _musicPedals[_indexOfNextMusicPedalToSchedule];
-                MusicController.GetInstance().SheduleMusicPedalMidiEvent(musicPedalMidiEvent, _currentPlayTime);
+                MusicController.GetInstance().ScheduleMusicPedalMidiEvent(musicPedalMidiEvent, _currentPlayTime);
                 _indexOfNextMusicPedalToSchedule++;
             }
         }

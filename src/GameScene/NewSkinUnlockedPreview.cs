@@ -34,10 +34,10 @@ namespace GameScene
             _animator.SetTrigger("FadeTrigger");
         }
 
-        public void OnSkinAvailableToEvolve(string skinvailableToEvolveId)
+        public void OnSkinAvailableToEvolve(string skinAvailableToEvolveId)
         {
             // Evolving and unlocking share the same preview and fade.
-            OnSkinUnlockedEvent(skinvailableToEvolveId);
+            OnSkinUnlockedEvent(skinAvailableToEvolveId);
         }
 
         /**

@@ -46,8 +46,7 @@ namespace GameScene
         private void OnSnailReward()
         {
             // The amount is read again because the reward event carries no amount.
-            int currentAmounteOfAvailableSnailBonus = ApplicationGraph.GetConsumablesManager().GetOrCreateConsumable<SnailBonus>().CurrentAmount; 
-            SyncButtonWithSnailBonusAmount(currentAmounteOfAvailableSnailBonus);
+            SyncButtonWithSnailBonusAmount(ApplicationGraph.GetConsumablesManager().GetOrCreateConsumable<SnailBonus>().CurrentAmount);
         }
     }
 }

@@ -226,8 +226,7 @@ namespace Skins
             }
             else
             {
-                float normalizedPosition = selectedIndex / (float)numberOfItems;
-                this._scrollRect.horizontalNormalizedPosition = normalizedPosition;
+                this._scrollRect.horizontalNormalizedPosition = selectedIndex / (float)numberOfItems;
             }
         }
 

@@ -130,7 +130,7 @@ namespace Music.Midi {
             ParseStartLevelMidiEvents(midiFile, midiEvents, startTimeOffset);
             ParseUserActionMidiEvents(midiFile, midiEvents, startTimeOffset);
             ParseMusicNoteMidiEvents(midiFile, midiEvents, startTimeOffset);
-            ParseMusicPedatMidiEvents(midiDictionary, midiEvents, startTimeOffset);
+            ParseMusicPedalMidiEvents(midiDictionary, midiEvents, startTimeOffset);
 
             midiEvents.Sort(MidiEvent.MidiEventComparison);
 
@@ -159,13 +159,13 @@ namespace Music.Midi {
             }
         }
 
-        private static void ParseMusicPedatMidiEvents(Dictionary<string, object> midiDicionary,
+        private static void ParseMusicPedalMidiEvents(Dictionary<string, object> midiDictionary,
             List<MidiEvent> outMidiEvents, float startTimeOffset) {
-            if (!midiDicionary.ContainsKey("tracks")) {
+            if (!midiDictionary.ContainsKey("tracks")) {
                 throw new ArgumentException("Midi events tracks not found");
             }
 
-            var trackList = midiDicionary["tracks"] as JArray;
+            var trackList = midiDictionary["tracks"] as JArray;
             if (trackList == null) {
                 throw new ArgumentException("Midi events tracks null");
             }
