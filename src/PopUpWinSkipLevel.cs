@@ -21,7 +21,7 @@ public class PopUpWinSkipLevel : MonoBehaviour
 		if (DelayInteractionEnablingAfterFirstAppear)
 		{
 			EnableInteractions = false;
-			StartCoroutine(DispatchEnableInterations());
+			StartCoroutine(DispatchEnableInteractions());
 		}
 		else
 		{
@@ -63,7 +63,7 @@ public class PopUpWinSkipLevel : MonoBehaviour
 		}
 	}
 
-	IEnumerator DispatchEnableInterations()
+	IEnumerator DispatchEnableInteractions()
 	{
 		// The delay is shared with PopupGenericReward, so changing it affects both popups.
 		yield return new WaitForSeconds(PopupGenericReward.InteractionEnablingDelay);

@@ -133,11 +133,10 @@ public class SnailBonusRewarderPersistenceFile
             BinaryFormatter bf = new BinaryFormatter();
             using (FileStream file = File.Open(path, FileMode.Open))
             {
-                var consumableFile = (SnailBonusRewarderPersistenceFile) bf.Deserialize(file);
-                return consumableFile;
+                return (SnailBonusRewarderPersistenceFile) bf.Deserialize(file);
             }
         }
-        return new SnailBonusRewarderPersistenceFile(); // No save file ? Return ad default one
+        return new SnailBonusRewarderPersistenceFile(); // No save file? Return a default one
     }
 
     public void saveToFile(string path)

@@ -539,8 +539,7 @@ namespace User
         {
             var universe = GameModels.GetUniverseById(universeId);
             var worlds = universe.Worlds;
-            var lastAvailableLevel = GetLastAvailableLevel(worlds);
-            return lastAvailableLevel;
+            return GetLastAvailableLevel(worlds);
         }
 
         /// <summary>
