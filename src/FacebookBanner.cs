@@ -31,7 +31,7 @@ public class FacebookBanner : MonoBehaviour, IPointerClickHandler
         userSocialModule.facebookStartConnectingDelegate -= OnFacebookStartConnecting;
         userSocialModule.facebookDidRetrievedFriendsDelegate -= OnFriendsRetrieved;
         userSocialModule.facebookStartRetrievingFriendsDelegate -= OnFacebookStartRetrievedFriend;
-        userSocialModule.facebookDidFailedConnectDelegate -= OnFacebookFaildedConnect;
+        userSocialModule.facebookDidFailedConnectDelegate -= OnFacebookFailedConnect;
         userSocialModule.facebookDidFailedRetrievedFriendsDelegate -= OnFriendsFailedRetrieve;
         FacebookManager.sharedInstance().onFacebookFriendPictureLoadedEvent -= OnFacebookFriendPictureLoaded;
     }
@@ -46,7 +46,7 @@ public class FacebookBanner : MonoBehaviour, IPointerClickHandler
 		userSocialModule.facebookStartConnectingDelegate += OnFacebookStartConnecting;
 		userSocialModule.facebookDidRetrievedFriendsDelegate += OnFriendsRetrieved;
 		userSocialModule.facebookStartRetrievingFriendsDelegate += OnFacebookStartRetrievedFriend;
-		userSocialModule.facebookDidFailedConnectDelegate += OnFacebookFaildedConnect;
+		userSocialModule.facebookDidFailedConnectDelegate += OnFacebookFailedConnect;
 		userSocialModule.facebookDidFailedRetrievedFriendsDelegate += OnFriendsFailedRetrieve;
 	}
 
@@ -105,13 +105,13 @@ public class FacebookBanner : MonoBehaviour, IPointerClickHandler
 		case UserSocialModule.ConnectionStatus.connected:
 			switch (UserManager.GetInstance().SocialModule.friendsRetrievingStatus) {
 			case UserSocialModule.FriendsRetrievingStatus.notRetrieved:
-				DisplayLeaderbord(UserManager.GetInstance().SocialModule.FacebookFriends);
+				DisplayLeaderboard(UserManager.GetInstance().SocialModule.FacebookFriends);
 				break;
 			case UserSocialModule.FriendsRetrievingStatus.retrieving:
 				DisplayFacebookConnecting();
 				break;
 			case UserSocialModule.FriendsRetrievingStatus.retrieved:
-				DisplayLeaderbord(UserManager.GetInstance().SocialModule.FacebookFriends);
+				DisplayLeaderboard(UserManager.GetInstance().SocialModule.FacebookFriends);
 				break;
 			}
 			break;
@@ -142,7 +142,7 @@ public class FacebookBanner : MonoBehaviour, IPointerClickHandler
 		this.facebookReloadUI.SetActive(true);
 	}
 
-    private void DisplayLeaderbord(List<FacebookFriend> friends)
+    private void DisplayLeaderboard(List<FacebookFriend> friends)
     {
         facebookConnectUI.SetActive(false);
         facebookConnectingUI.SetActive(false);
@@ -185,7 +185,7 @@ public class FacebookBanner : MonoBehaviour, IPointerClickHandler
 		UpdateUIToDisplay ();
 	}
 	
-	void OnFacebookFaildedConnect()
+	void OnFacebookFailedConnect()
 	{
 		UpdateUIToDisplay ();
 	}
@@ -200,7 +200,7 @@ public class FacebookBanner : MonoBehaviour, IPointerClickHandler
     /// </summary>
     void OnFacebookFriendPictureLoaded(FacebookFriend friend)
     {
-        DisplayLeaderbord(UserManager.GetInstance().SocialModule.FacebookFriends);
+        DisplayLeaderboard(UserManager.GetInstance().SocialModule.FacebookFriends);
     }
 
     #endregion

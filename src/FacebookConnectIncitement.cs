@@ -125,13 +125,13 @@ public class FacebookConnectIncitement : MonoBehaviour
         {
             NotifactionAskRegistrationPopupScript.gameObject.SetActive(true);
             // The same self-removing subscription: Hide runs once, when the consent popup closes.
-            NotifactionAskRegistrationPopupScript.PopupDillCloseDelegate += NotificationRegisterPopupDidCloseDelegate;
+            NotifactionAskRegistrationPopupScript.PopupDidCloseDelegate += NotificationRegisterPopupDidCloseDelegate;
             NotifactionAskRegistrationPopupScript.ShowPopup();
         }
     }
     private void NotificationRegisterPopupDidCloseDelegate()
     {
-        NotifactionAskRegistrationPopupScript.PopupDillCloseDelegate -= NotificationRegisterPopupDidCloseDelegate;
+        NotifactionAskRegistrationPopupScript.PopupDidCloseDelegate -= NotificationRegisterPopupDidCloseDelegate;
         Hide();
     }
 

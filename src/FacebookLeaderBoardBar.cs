@@ -361,7 +361,7 @@ public class FacebookLeaderBoardBar : MonoBehaviour
                     float value = 0f;
                     if ((minAndMaxScore[1] - minAndMaxScore[0]) != 0f)
                     {
-                        value = Mathf.Lerp(minAndMaxPos[0], minAndMaxPos[1], (elem.scoreByUniverseId(universeId) - (float)minAndMaxScore[0]) / (minAndMaxScore[1] - (float)minAndMaxScore[0]));
+                        value = Mathf.Lerp(minAndMaxPos[0], minAndMaxPos[1], (elem.scoreByUniverseId(universeId) - minAndMaxScore[0]) / (minAndMaxScore[1] - minAndMaxScore[0]));
                     }
 
                     otherObject.GetComponent<RectTransform>().offsetMin = new Vector2(value - size / 2, -size / 2);
@@ -380,7 +380,7 @@ public class FacebookLeaderBoardBar : MonoBehaviour
                     float value = 0f;
                     if ((minAndMaxScoreBetweenMe[1] - minAndMaxScoreBetweenMe[0]) != 0f)
                     {
-                        value = Mathf.Lerp(minAndMaxPosBetweenMe[0], minAndMaxPosBetweenMe[1], (elem.scoreByUniverseId(universeId) - (float)minAndMaxScoreBetweenMe[0]) / (minAndMaxScoreBetweenMe[1] - (float)minAndMaxScoreBetweenMe[0]));
+                        value = Mathf.Lerp(minAndMaxPosBetweenMe[0], minAndMaxPosBetweenMe[1], (elem.scoreByUniverseId(universeId) - minAndMaxScoreBetweenMe[0]) / (minAndMaxScoreBetweenMe[1] - minAndMaxScoreBetweenMe[0]));
                     }
 
                     otherObject.GetComponent<RectTransform>().offsetMin = new Vector2(value - size / 2, -size / 2);

@@ -316,7 +316,7 @@ public class LaunchController : MonoBehaviour
 	{
 		if (End.EndSdk.ShouldRegisterToNotification())
 		{
-			NotifactionAskRegistrationPopupScript.PopupDillCloseDelegate += NotifactionAskRegistrationPopupScriptDidClose;
+			NotifactionAskRegistrationPopupScript.PopupDidCloseDelegate += NotifactionAskRegistrationPopupScriptDidClose;
 			NotifactionAskRegistrationPopupScript.gameObject.SetActive(true);
 			NotifactionAskRegistrationPopupScript.ShowPopup();
 		} else
@@ -327,7 +327,7 @@ public class LaunchController : MonoBehaviour
 
 	private void NotifactionAskRegistrationPopupScriptDidClose()
 	{
-		NotifactionAskRegistrationPopupScript.PopupDillCloseDelegate -= NotifactionAskRegistrationPopupScriptDidClose;
+		NotifactionAskRegistrationPopupScript.PopupDidCloseDelegate -= NotifactionAskRegistrationPopupScriptDidClose;
 		NotifactionAskRegistrationPopupScript.gameObject.SetActive(false);
 		NotifactionAskRegistrationPopupScript.HidePopup();
 

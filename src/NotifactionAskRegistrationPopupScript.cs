@@ -10,8 +10,8 @@ public class NotifactionAskRegistrationPopupScript : MonoBehaviour
 	public Canvas Canvas;
 	public Camera Camera;
 
-	public delegate void PopupDillClose();
-	public event PopupDillClose PopupDillCloseDelegate;
+	public delegate void PopupDidClose();
+	public event PopupDidClose PopupDidCloseDelegate;
 	
 	public void ShowPopup()
 	{
@@ -23,11 +23,11 @@ public class NotifactionAskRegistrationPopupScript : MonoBehaviour
 	{
 		Canvas.gameObject.SetActive(false);
 		Camera.gameObject.SetActive(false);
-		if(PopupDillCloseDelegate != null)
+		if(PopupDidCloseDelegate != null)
 		{
 			// The close event fires on every hide, whether the player accepted or declined, so
 			// listeners cannot tell the two apart.
-			PopupDillCloseDelegate();
+			PopupDidCloseDelegate();
 		}
 	}
 

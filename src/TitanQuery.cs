@@ -21,8 +21,7 @@ public class TitanQuery : MonoBehaviour
             }
 
             var titanFacebookInfoObject = new TitanFacebookInfoObject();
-            string advertisingId = ApplicationGraph.GetAdvertisingIdProvider().GetAdvertisingId();
-            titanFacebookInfoObject.uid = advertisingId;
+            titanFacebookInfoObject.uid = ApplicationGraph.GetAdvertisingIdProvider().GetAdvertisingId();
 
             int[] ints = ExtractBirthdayMonthDayAndYear(user);
             titanFacebookInfoObject.fid = user.id;

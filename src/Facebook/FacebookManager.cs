@@ -203,11 +203,11 @@ namespace Facebook {
                     case FacebookGraphAPIResponse.Success:
                         object friendsAsObject;
                         var responseDictionary = result.resultObject.ResultDictionary;
-                        bool succeded = responseDictionary.TryGetValue("data", out friendsAsObject);
+                        bool succeeded = responseDictionary.TryGetValue("data", out friendsAsObject);
 
                         // Without a "data" key the cache keeps its previous contents, and the
                         // callback below still reports Success with that older list.
-                        if (succeded) {
+                        if (succeeded) {
                             List<object> friendsAsObjectList = (List<object>)friendsAsObject;
                             List<FacebookFriend> friends = new List<FacebookFriend>();
 

@@ -28,9 +28,9 @@ namespace UserGift
         {
             if (File.Exists(path)) {
                 try {
-                    var file2 = JsonConvert.DeserializeObject<UserGiftStorageFile>(File.ReadAllText(path));
-                    if (file2 != null) {
-                        return file2;
+                    var storedFile = JsonConvert.DeserializeObject<UserGiftStorageFile>(File.ReadAllText(path));
+                    if (storedFile != null) {
+                        return storedFile;
                     }
                 } catch (JsonException) {
                 }

@@ -21,7 +21,7 @@ namespace End.Installation
         private readonly bool _debugMode;
 
         private bool _isAQueryScheduled;
-        private float _scheduledRemaingTime;
+        private float _scheduledRemainingTime;
         private bool _isQueryRunning;
         private bool _installationShouldBePush;
 
@@ -60,7 +60,7 @@ namespace End.Installation
 
             _installationShouldBePush = false;
             _isAQueryScheduled = false;
-            _scheduledRemaingTime = 0f;
+            _scheduledRemainingTime = 0f;
             // Always pushes once at startup, even when nothing changed since the last run.
             RequestInstallationUpdate();
         }
@@ -173,11 +173,11 @@ namespace End.Installation
         {
             if (_isAQueryScheduled)
             {
-                _scheduledRemaingTime = 0.1f;
+                _scheduledRemainingTime = 0.1f;
                 return;
             }
 
-            _scheduledRemaingTime = 0.1f;
+            _scheduledRemainingTime = 0.1f;
             _isAQueryScheduled = true;
             _monoBehaviour.StartCoroutine(ScheduledServerQuery());
         }
@@ -185,9 +185,9 @@ namespace End.Installation
         private IEnumerator ScheduledServerQuery()
         {
             // Counts down by frame time, so the actual delay is rounded up to whole frames.
-            while (_scheduledRemaingTime > 0)
+            while (_scheduledRemainingTime > 0)
             {
-                _scheduledRemaingTime -= Time.deltaTime;
+                _scheduledRemainingTime -= Time.deltaTime;
                 yield return null;
             }
 

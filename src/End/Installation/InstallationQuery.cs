@@ -110,8 +110,7 @@ namespace End.Installation
 				throw new ArgumentException("Monobehaviour cannot be null.");
 			}
 			_monoBehaviour = monoBehaviour;
-			var installationEndpoint = debugMode ? EndInstallationEndPointDev : EndInstallationEndPointProd;
-			_endPoint = installationEndpoint;
+			_endPoint = debugMode ? EndInstallationEndPointDev : EndInstallationEndPointProd;
 			_appId = appId;
 			_appKey = appKey;
 			_appIdentifier = appIdentifier;
