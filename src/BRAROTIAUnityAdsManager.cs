@@ -68,8 +68,7 @@ public class BRAROTIAUnityAdsManager : BRAROTIAAdvertiserManager
         if (unityPlacementId == null) {
             return false;
         }
-        bool isReady = Advertisement.IsReady(unityPlacementId);
-        return isReady;
+        return Advertisement.IsReady(unityPlacementId);
     }
         
     /// <summary>

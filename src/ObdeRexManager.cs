@@ -278,7 +278,7 @@ public class ObdeRexManager : MonoBehaviour, BRAROTIAAdvertiserManagerEventDeleg
         if (mediationPlacement == null) {
             return mopubDisplayInterstitialAd();
         }
-        bool shouldLaunchMopubDisplayInterstital = true;
+        bool shouldLaunchMopubDisplayInterstitial = true;
         for (int i = 0; i < mediationPlacement.advertisers.Count; i++) {
             BRAROTIAAdvertiserManager advertiserManager = this.advertiserManagerForAdvertiserId(mediationPlacement.advertisers[i].advertiser_id);
             if (advertiserManager == null) {
@@ -290,11 +290,11 @@ public class ObdeRexManager : MonoBehaviour, BRAROTIAAdvertiserManagerEventDeleg
                 // Resetting lets the next prepareInterstitialAd load again instead of returning
                 // early.
                 this.placementsLoadingStates[placementId] = ObdeRexPlacementLoadingStates.notLoaded;
-                shouldLaunchMopubDisplayInterstital = false;
+                shouldLaunchMopubDisplayInterstitial = false;
                 return true;
             }
         }
-        if (shouldLaunchMopubDisplayInterstital) {
+        if (shouldLaunchMopubDisplayInterstitial) {
             return mopubDisplayInterstitialAd();
         }
         return false;

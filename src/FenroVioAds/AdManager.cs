@@ -131,7 +131,7 @@ namespace FenroVioAds
             }
             _interstitialClosed = intersitialClosedDelegate;
             _interstitialDisplayed = intersitialDisplayedDelegate;
-            return MoPubAdsManager.playInterstitalAd(placement, waitForReady);
+            return MoPubAdsManager.playInterstitialAd(placement, waitForReady);
         }
 
         public void displayRewardVideoAd(string placement, RewardAdFinishedWithSuccessDelegate successDelegate, RewardAdFinishedWithFailureDelegate failureDelegate, RewardAdStartDelegate startDelegate = null)

@@ -174,7 +174,7 @@ namespace FenroVioAds {
           StartCoroutine(LoadEndImage(_crossPromoDictionary[distantVideo.link]));
           SaveCurrentCrossVideoData();
         } else if (distantVideo.link == LOCAL_VIDEO_URL && _shouldDisplayAfterLoad) {
-          PlayEmbededVideo();
+          PlayEmbeddedVideo();
         } else {
           // Runs even when no display is wanted, so the video gets cached for a later call.
           GetFirstDistantVideoCoroutine = LoadCrossPromoFile(distantVideo);
@@ -246,7 +246,7 @@ namespace FenroVioAds {
       EndImage.preserveAspect = true;
     }
 
-    private void PlayEmbededVideo() {
+    private void PlayEmbeddedVideo() {
       // Id is "local"; the link and local_url both hold the bundled-clip marker, so the display
       // event reports that marker.
       var crossPromoObject = new CrossPromoObject("local", LOCAL_VIDEO_URL, LOCAL_VIDEO_REDIRECT, LOCAL_IMAGE_LINK, LOCAL_VIDEO_URL, 0);
@@ -257,8 +257,7 @@ namespace FenroVioAds {
       VideoPlayer.gameObject.SetActive(true);
       EndImage.gameObject.SetActive(false);
 
-      VideoClip clip = Resources.Load("cross_promo") as VideoClip;
-      VideoPlayer.clip = clip;
+      VideoPlayer.clip = Resources.Load("cross_promo") as VideoClip;
       VideoPlayer.isLooping = false;
       VideoPlayer.Play();
       StartCoroutine(LoadEndImage(crossPromoObject));

@@ -48,7 +48,7 @@ namespace FenroVioAds {
 
     public event BannerDisplayed bannerDisplayed;
 
-    private bool _IsRewardRecieved = true;
+    private bool _isRewardReceived = true;
 
     private Dictionary<string, bool> _interstitialReady = new Dictionary<string, bool>();
 
@@ -57,14 +57,14 @@ namespace FenroVioAds {
     /// </summary>
     public void Initialize(
         Dictionary<string, string> adIds,
-        Dictionary<string, string> interstialID,
+        Dictionary<string, string> interstitialIds,
         Dictionary<string, string> bannerID) {
 
       _placementsDic = new Dictionary<string, string>();
       foreach (KeyValuePair<string, string> adID in adIds) {
         _placementsDic.Add(adID.Key, adID.Value);
       }
-      foreach (KeyValuePair<string, string> adID in interstialID) {
+      foreach (KeyValuePair<string, string> adID in interstitialIds) {
         _placementsDic.Add(adID.Key, adID.Value);
       }
       foreach (KeyValuePair<string, string> adID in bannerID) {
@@ -73,7 +73,7 @@ namespace FenroVioAds {
 
 
       MoPub.loadRewardedVideoPluginsForAdUnits(adIds.Values.ToArray());
-      MoPub.loadInterstitialPluginsForAdUnits(interstialID.Values.ToArray());
+      MoPub.loadInterstitialPluginsForAdUnits(interstitialIds.Values.ToArray());
       MoPub.loadBannerPluginsForAdUnits(bannerID.Values.ToArray());
 
       MoPub.initializeRewardedVideo();
@@ -103,7 +103,7 @@ namespace FenroVioAds {
         if (rewardFinishedSuccessfullyEvent != null && !_rewardVideoCanceled) {
           rewardFinishedSuccessfullyEvent(_selectedVideoRewardPlacement);
         }
-        _IsRewardRecieved = true;
+        _isRewardReceived = true;
         ObdeRexManager.instance.sendMopubMediationEvent(ObdeRexConstants.Type_Ad_Displayed_From_Event_completed, id.adUnitId, id.adUnitId);
       };
 
@@ -124,7 +124,7 @@ namespace FenroVioAds {
         ObdeRexManager.instance.sendMopubMediationEvent(ObdeRexConstants.Type_Ad_Filled, id + ObdeRexConstants.Value_Ad_Filled_Success, id);
       };
 
-      /// Interstital Events
+      /// Interstitial Events
 
       MoPubManager.onInterstitialFailedEvent += (string id) => {
         _isInterstitialLoading = false;
@@ -248,7 +248,7 @@ namespace FenroVioAds {
         _showRewardVideoOnceLoaded = false;
         // Cleared here and set by the reward event; if still clear after closing, the ad counts as
         // failed.
-        _IsRewardRecieved = false;
+        _isRewardReceived = false;
         MoPub.showRewardedVideo(adUnitId);
         ObdeRexManager.instance.sendMopubMediationEvent(ObdeRexConstants.Type_Ad_Displayed, adUnitId, adUnitId);
         if(rewardAdStartEvent != null){
@@ -279,7 +279,7 @@ namespace FenroVioAds {
     }
 
     // Returns wether we should wait for the ad to be ready (and trigger call back).
-    public bool playInterstitalAd(string placement, bool waitForReady = true) 
+    public bool playInterstitialAd(string placement, bool waitForReady = true) 
    { 
      _selectedInterstitialPlacement = placement;
      string adUnitId = _placementsDic[placement];
@@ -352,10 +352,10 @@ namespace FenroVioAds {
     
     private IEnumerator waitForEndOfRewardVideoAd() {
       yield return new WaitForSeconds(0.5f);
-      if (!_IsRewardRecieved && rewardFinishedWithFailureEvent != null && !_rewardVideoCanceled) {
+      if (!_isRewardReceived && rewardFinishedWithFailureEvent != null && !_rewardVideoCanceled) {
         rewardFinishedWithFailureEvent(_selectedVideoRewardPlacement);
       }
-      _IsRewardRecieved = true;
+      _isRewardReceived = true;
     }
 }
 }
