@@ -109,7 +109,7 @@ namespace FendaVex
         public bool SyncWithEndOfWorld()
         {
             // Returns true when the fourth step starts here.
-            if (_nextTutoStep == 4 && _isGameTutoEnabled)
+            if (_nextTutoStep == FourthStep && _isGameTutoEnabled)
             {
                 _currentTutoStep = FourthStep;
                 _nextTutoStep = InvalidStep;
