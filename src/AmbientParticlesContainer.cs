@@ -10,7 +10,7 @@ public class AmbientParticlesContainer : MonoBehaviour
 
 	void Start () 
 	{
-		GameObject skinObjectParticles = (GameObject) Instantiate (ApplicationGraph.GetUniverseManager().GetCurrentUniverseSkin().ParticlesPrefab, this.transform);
+		GameObject skinObjectParticles = Instantiate (ApplicationGraph.GetUniverseManager().GetCurrentUniverseSkin().ParticlesPrefab, this.transform);
 		skinObjectParticles.SetActive(true);
 		this.transform.position = player.transform.position;
 	}
