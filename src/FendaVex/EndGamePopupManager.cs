@@ -84,10 +84,10 @@ namespace FendaVex
         static DeathCountTracker _giftAsticornDeathTracker;
 
         /// <summary>
-        /// The skip-level gift state: _GiftSkipLevelPopupState drives the flow in InternalPerformFlow
+        /// The skip-level gift state: _giftSkipLevelPopupState drives the flow in InternalPerformFlow
         /// and DisplayGiftSkipLevel, and the other offers rule it out through it.
         /// </summary>
-        PopupDisplayState _GiftSkipLevelPopupState;
+        PopupDisplayState _giftSkipLevelPopupState;
 
         static DeathCountTracker _giftSkipLevelDeathTracker;
 
@@ -147,7 +147,7 @@ namespace FendaVex
             _interstitialPopupState = PopupDisplayState.NotChecked;
             _useAsticornPopupState = PopupDisplayState.NotChecked;
             _giftAsticornPopupState = PopupDisplayState.NotChecked;
-            _GiftSkipLevelPopupState = PopupDisplayState.NotChecked;
+            _giftSkipLevelPopupState = PopupDisplayState.NotChecked;
         }
 
         public void GameStart(Level level, World world, string universe)
@@ -264,7 +264,7 @@ namespace FendaVex
                 return;
             }
 
-            if (_GiftSkipLevelPopupState == PopupDisplayState.NotChecked)
+            if (_giftSkipLevelPopupState == PopupDisplayState.NotChecked)
             {
                 DisplayGiftSkipLevel();
                 return;
@@ -503,7 +503,7 @@ namespace FendaVex
             // Showing the use-snail offer rules out both gift offers for this flow.
             _useAsticornPopupState = PopupDisplayState.DidDisplay;
             _giftAsticornPopupState = PopupDisplayState.WontDisplay;
-            _GiftSkipLevelPopupState = PopupDisplayState.WontDisplay;
+            _giftSkipLevelPopupState = PopupDisplayState.WontDisplay;
 
             // With snails in stock, offer to use one. With none, offer to invite friends if the
             // social account is connected, otherwise offer a rewarded video.
@@ -626,7 +626,7 @@ namespace FendaVex
             {
                 // The gift snail is granted as soon as this popup opens, before the player
                 // answers. Showing it also rules out the skip-level gift.
-                _GiftSkipLevelPopupState = PopupDisplayState.WontDisplay;
+                _giftSkipLevelPopupState = PopupDisplayState.WontDisplay;
                 _giftAsticornPopupState = PopupDisplayState.DidDisplay;
 
                 SnailBonusRewarder.sharedInstance().rewardSnails(1);
@@ -657,7 +657,7 @@ namespace FendaVex
         void OnGiftSnailRefused()
         {
             ApplicationGraph.GetLtvEventSender().SendPopupDismissEvent(PopupPlacementName.giftSnailAfterFailPopup);
-            _GiftSkipLevelPopupState = PopupDisplayState.WontDisplay;
+            _giftSkipLevelPopupState = PopupDisplayState.WontDisplay;
             InternalPerformFlow();
         }
 
@@ -667,19 +667,19 @@ namespace FendaVex
             // display.
             if (_giftAsticornPopupState != PopupDisplayState.WontDisplay)
             {
-                _GiftSkipLevelPopupState = PopupDisplayState.WontDisplay;
+                _giftSkipLevelPopupState = PopupDisplayState.WontDisplay;
                 InternalPerformFlow();
                 return;
             }
 
             if (!_giftSkipLevelDeathTracker.GetIsAnyDeathTargetReached())
             {
-                _GiftSkipLevelPopupState = PopupDisplayState.WontDisplay;
+                _giftSkipLevelPopupState = PopupDisplayState.WontDisplay;
                 InternalPerformFlow();
                 return;
             }
 
-            _GiftSkipLevelPopupState = PopupDisplayState.DidDisplay;
+            _giftSkipLevelPopupState = PopupDisplayState.DidDisplay;
 
             giftSkipLevelPopup.SetCount("+1");
             // The index is shown 1-based and zero-padded to two digits. Example: index 4 becomes

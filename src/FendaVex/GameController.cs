@@ -197,7 +197,7 @@ namespace FendaVex
             Unicorn.GetPlayerMover().transform.eulerAngles = Vector3.zero;
             EndGamePopupManager.ResetState();
 
-            // SetupLevel is called with false, but its parameter is not used in the code shown.
+            // SetupLevel is called with false, but it does not use its parameter.
             SetupLevel(false);
             SyncUiLevel();
             SetupMenuUi();
@@ -465,7 +465,7 @@ namespace FendaVex
             // completed. Its score is saved and reported before the level index moves on.
             if (!_isEnteringFirstCheckpointOfGame && levelIndexWithinWorld > 0)
             {
-                //User calidated previous level.
+                // The user validated the previous level.
                 SaveNumberOfPointForCurrentLevel();
 				ApplicationGraph.GetLtvEventSender().SendLevelCompleted(_currentWorld.Levels[_indexOfCurrentLevel]);
             }
@@ -494,7 +494,7 @@ namespace FendaVex
                 // Each level is worth 100 points shared equally among its taps. For example, 8
                 // actions give 12.5 points each. A level with no actions makes this divide by zero
                 // and yields infinity.
-                _maxNumberOfPointsPerAction = 100f / _remainingUserActionsForCurrentLevel;
+                _maxNumberOfPointsPerAction = GameUtils.MaxNumberOfPointsPerLevel / _remainingUserActionsForCurrentLevel;
 
                 // On the first checkpoint of a run, the score bars keep the values SetupLevel gave
                 // them.
@@ -755,7 +755,7 @@ namespace FendaVex
                     // under 100.
                     if(_remainingUserActionsForCurrentLevel == 0 && _hasPerformedOnlyPerfectActionsForCurrentLevel)
                     {
-                        _numberOfPointsForCurrentLevel = 100f;
+                        _numberOfPointsForCurrentLevel = GameUtils.MaxNumberOfPointsPerLevel;
                     }
                     ScoreTopBarGameUi.SetPointsEarned(_numberOfPointsForCurrentLevel);
                     ScoreTopBarMenuUi.SetPointsEarned(_numberOfPointsForCurrentLevel);

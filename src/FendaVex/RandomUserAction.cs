@@ -131,42 +131,42 @@ namespace FendaVex
 			private readonly GameUtils.UserAction _userAction;
 			private readonly int _maxWeight;
 
-			private int _weigth;
+			private int _weight;
 
 			public WeightedUserAction(GameUtils.UserAction userAction, int initialWeight, int maxWeight)
 			{
 				_userAction = userAction;
-				_weigth = initialWeight;
+				_weight = initialWeight;
 				_maxWeight = maxWeight;
 			}
 
 			public void Increase()
 			{
-				if (_weigth < _maxWeight)
+				if (_weight < _maxWeight)
 				{
-					_weigth += 1;
+					_weight += 1;
 				}
 
 			}
 
 			public void Decrease()
 			{
-				if (_weigth > 0)
+				if (_weight > 0)
 				{
-					_weigth -= 1;
+					_weight -= 1;
 				}
 
 			}
 
 			public int GetWeight()
 			{
-				return _weigth;
+				return _weight;
 			}
 
 			public void SetWeight(int newWeight)
 			{
 				// Clamped to 0..max, so restoring a weight can never exceed its limit.
-				_weigth = Math.Max(0, Math.Min(newWeight, _maxWeight));
+				_weight = Math.Max(0, Math.Min(newWeight, _maxWeight));
 			}
 
 			public GameUtils.UserAction GetUserAction()
