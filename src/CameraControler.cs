@@ -395,7 +395,7 @@ public class CameraControler : MonoBehaviour
                     }
                     else
                     {
-                        result = DefaultBaseCameraHeight - _currentRotationAngle;
+                        result = _cameraRotationStep - _currentRotationAngle;
                     }
 
                     break;
