@@ -40,8 +40,7 @@ namespace FenroVioAds
 			// If ad played and video asked by user
 			if (_showRewardVideoOnceLoaded && !_rewardVideoCanceled && playable && placement == placementsDic [_currentPlacement]) {
 				_showRewardVideoOnceLoaded = false;
-				string vunglePlacement = placementsDic [_currentPlacement];
-				Vungle.playAd(vunglePlacement);
+				Vungle.playAd(placement);
 				if (rewardAdStartEvent != null) {
 					rewardAdStartEvent.Invoke (_currentPlacement);
 				}

@@ -285,9 +285,10 @@ namespace Skins
         /// </summary>
         private void UpdateSelectedSkin(Skin skin)
         {
+            string maxEvolutionId = GetMaxEvolution(skin).Id;
             foreach (SkinChooserItem skinChooserItem in this._skinChooserItems)
             {
-                bool isSameId = skinChooserItem.GetModel().Id.Equals(GetMaxEvolution(skin).Id);
+                bool isSameId = skinChooserItem.GetModel().Id.Equals(maxEvolutionId);
                 skinChooserItem.SetSelected(isSameId);
                 if (isSameId)
                 {

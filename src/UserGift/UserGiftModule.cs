@@ -48,16 +48,15 @@ namespace UserGift
                 throw new Exception("UserGiftModule: invalid Facebook identifier");
             }
 
-            // The timeout coroutine starts before the gameQuery check, so that check stops it
-            // before it throws: the callback is called once.
-            var softTimeOutCallback = Coroutiner.StartCoroutine(SoftTimeOut(callback));
-            
+            // The timeout coroutine starts after the gameQuery check, so a throw there leaves no
+            // timeout to call the callback a second time.
             if(User.UserManager.GetInstance().SocialModule.gameQuery == null)
             {
-                Coroutiner.StopCoroutine(softTimeOutCallback);
                 callback(false);
                 throw new Exception("UserGiftModule: gameQuery not ready");
             }
+
+            var softTimeOutCallback = Coroutiner.StartCoroutine(SoftTimeOut(callback));
             
             User.UserManager.GetInstance().SocialModule.gameQuery.GetUserGifts(
                 userId, 
